@@ -1,0 +1,22 @@
+namespace DeviceCloud.Domain {
+    /// <summary>
+    /// Values are fixed explicitly; Red is 0, so an unset CalibrationStatus reads as Red.
+    /// </summary>
+    public enum CalibrationStatus {
+        Red = 0,
+        Yellow = 1,
+        Green = 2
+    }
+
+    public class MelvavelDeviceVm : DocViewModelBase  
+    {
+        public string Id { get; set; }
+        public long AccountId { get; set; }
+        public string Name { get; set; }
+        public string SerialNumber { get; set; }
+        public string DeviceModel { get; set; }
+        public string LocationName { get; set; }
+        public CalibrationStatus CalibrationStatus { get; set; }
+        public string GroupId { get; set; }
+    }
+}

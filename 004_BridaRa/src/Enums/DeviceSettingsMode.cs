@@ -1,0 +1,11 @@
+namespace BridaRa.Enums
+{
+    /// <summary>
+    /// Whether the device settings screen allows changes.
+    /// </summary>
+    public enum DeviceSettingsMode
+    {
+        ReadOnly,
+        Edit
+    }
+}

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using Common.Xamarin;
+using Common.Xamarin.UserDialogs;
+using Common.Xamarin.Utils;
+using Common.Xamarin.Views.LazyList;
+using Refit;
+using BridaRa.Services;
+using Xamarin.Forms;
+
+namespace BridaRa.ViewModels
+{
+	public class InactiveDevicesPageViewModel : BaseViewModel
+	{
+		private readonly NavigationService _navigationService;
+		private readonly IDataService _dataService;
+		private readonly IUserDialogs _userDialogs;
+
+		public InactiveDevicesPageViewModel(NavigationService navigationService, IUserDialogs userDialogs, IDataService dataService)
+		{
+			_navigationService = navigationService;
+			_dataService = dataService;
+			_userDialogs = userDialogs;
+
+			LazyCollection = new LazyListCollection(15, LoadPage);
+		}
+
+		public LazyListCollection LazyCollection { get; }
+
+		public override async void OnNavigatedTo()
+		{
+			base.OnNavigatedTo();
+
+			await LazyCollection.RefreshAsync();
+		}
+
+		private async Task<IList<object>> LoadPage(int pageSize, int pageIndex)
+		{
+			IList<object> result = new ObservableCollection<object>();
+			await _userDialogs.HandleRequestsAsync(RequestLoadingIndicator.Show, async () =>
+				{
+					var devices = await _dataService.GetDevices(pageSize, pageIndex, false);
+					result = devices.Cast<object>().ToList();
+				});
+
+			return result;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace BridaRa.ViewModels
+{
+    public enum MemoryMode
+    {
+        /// <summary>
+        /// Logging behaviour once device memory fills: overwrite oldest data or halt.
+        /// </summary>
+        WrapWhenMemoryFull,
+        StopWhenMemoryFull,
+    }
+}

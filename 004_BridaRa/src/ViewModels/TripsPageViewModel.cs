@@ -1,0 +1,129 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using Xamarin.Forms;
+using BridaRa.Services;
+using Acr.UserDialogs;
+using Common.Xamarin.Trip;
+using Common.Xamarin.Utils;
+using BridaRa.Helper;
+
+namespace BridaRa.ViewModels
+{
+    /// <summary>
+    /// Lists all trips, newest start date first, and filters them by search text.
+    /// </summary>
+    public class TripsPageViewModel : BaseViewModel
+    {
+        readonly IDataService _dataService;
+        readonly IUserDialogs _idialogService;
+        readonly NavigationService _navigationService;
+        /// <summary>
+        /// An unfiltered snapshot that the search filter runs against; Trips holds the currently
+        /// shown subset.
+        /// </summary>
+        ObservableCollection<TripViewModel> _allTrips;
+        ObservableCollection<TripViewModel> trips;
+        public TripsPageViewModel(NavigationService navigationService,
+                                     IUserDialogs idialogService,
+                                     IDataService dataService)
+        {
+            _navigationService = navigationService;
+            Title = "Trips";
+            _dataService = dataService;
+            _idialogService = idialogService;
+
+            SelectTrip = new Command<object>(OnTripSelectedAsync);
+
+        }
+
+        void OnTripSelectedAsync(object obj)
+        {
+            var tripViewModel = obj as TripViewModel;
+            // The navigation task is not awaited; a null results if the selected object is not a
+            // TripViewModel.
+            _navigationService.GoToTripInfoAsync(tripViewModel);
+        }
+
+        /// <summary>
+        /// async void override: a fetch failure escapes to the caller's context, and IsBusy is then
+        /// left true.
+        /// </summary>
+        public async override void OnNavigatedTo()
+        {
+            IsBusy = true;
+            // The loading dialog is disposed when the block exits, including on an exception.
+            using (_idialogService.Loading())
+            {
+                var results = new ObservableCollection<TripViewModel>(await _dataService.GetAllTripsLite());
+                var ordered = new System.Collections.Generic.List<TripViewModel>(results)
+                           .OrderByDescending(arg => arg.StartDate).ToList();
+
+                Trips = new ObservableCollection<TripViewModel>(ordered);
+
+                // The snapshot is a copy, so filtering Trips never shrinks the set that searches
+                // run against.
+                _allTrips = new ObservableCollection<TripViewModel>(Trips);
+
+                IsBusy = false;
+
+                NoTrips = !Trips.Any();
+                ShowTripsList = !NoTrips;                
+            }
+        }
+      
+        
+        public ObservableCollection<TripViewModel> Trips
+        {
+            get => trips;
+            set
+            {
+                SetProperty(ref trips, value);
+            }
+        }
+
+        bool _noTrips;
+        public bool NoTrips
+        {
+            get => _noTrips;
+            set
+            {
+                SetProperty(ref _noTrips, value);
+            }
+        }
+
+        bool _showTripsList;
+        public bool ShowTripsList
+        {
+            get => _showTripsList;
+            set
+            {
+                SetProperty(ref _showTripsList, value);
+            }
+        }
+
+        string _searchText;
+        public string SearchText { 
+            get => _searchText;
+            set{
+                SetProperty(ref _searchText, value);
+                // Throws if set before the first load, because _allTrips is still null.
+                if (!string.IsNullOrEmpty(_searchText))
+                {
+                    // Name matching ignores case. The serial number is compared as-is against
+                    // lowercased text, so serials containing uppercase letters match only
+                    // lowercase or digit queries.
+                    var results = _allTrips.Where(x => x.Name.ToLower().Contains(_searchText.ToLower()) || x.SerialNumber.Contains(_searchText.ToLower())).ToList();
+                    Trips = new ObservableCollection<TripViewModel>(results);
+                }
+                else
+                {
+                    // Empty or null text restores the full list.
+                    Trips = new ObservableCollection<TripViewModel>(_allTrips);
+                }
+            }
+        }
+
+
+        public Command<object> SelectTrip { get; }
+    }
+}
