@@ -14,7 +14,13 @@ namespace DeviceCloud.Domain
         MelvavelCsvReport,
         PumpPdfReport,
         DataHistorianPdfReport,
-        DataHistorianCsvReport
+        DataHistorianCsvReport,
+        EncryptedPdf,
+        pdf = AssembledReport,
+        Pdf = AssembledReport,
+        PDF = AssembledReport,
+        csv = CsvReport,
+        vfc = VfcReport
     }
 
     /// <summary>
@@ -25,7 +31,12 @@ namespace DeviceCloud.Domain
         Day,
         Month,
         Year,
-        Custom
+        Custom,
+        CustomPeriod = Custom,
+        day = Day,
+        month = Month,
+        year = Year,
+        custom = Custom
     }
 
     public enum RequestStatus

@@ -7,7 +7,9 @@ namespace DeviceCloud.Domain {
     public enum ServiceLevel {
         Free,
         Standard,
-        Premium
+        Premium,
+        Basic = Free,
+        Core = Standard
 
     }
 }
