@@ -6,7 +6,6 @@ using Android.Media;
 using Android.Support.V4.App;
 using Android.Util;
 using Firebase.Messaging;
-using Java.Lang;
 using Exception = System.Exception;
 
 namespace Common.Push.Droid

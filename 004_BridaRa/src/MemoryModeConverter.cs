@@ -22,9 +22,9 @@ namespace BridaRa
 		/// </summary>
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			// The label offers the opposite of the current mode. StopWhenMemoryIsFull shows the
+			// The label offers the opposite of the current mode. StopWhenMemoryFull shows the
 			// wrap option, and every other mode shows the stop option.
-			if (((MemoryMode)value) == MemoryMode.StopWhenMemoryIsFull)
+			if (((MemoryMode)value) == MemoryMode.StopWhenMemoryFull)
 				return "Wrap when memory full";
 
 			return "Stop when memory full";

@@ -14,7 +14,7 @@ namespace BridaRa.Helper
         /// </summary>
         /// <param name="page">The Xamarin forms page to wire up</param>
         /// <param name="viewModel">The view model to set to the binding context</param>
-        public static void WireViewModel(this Page page, BaseViewModel viewModel)
+        public static void WireViewModel<T>(this Page page, T viewModel) where T : BaseViewModel
         {
             page.BindingContext = viewModel;
 

@@ -1,4 +1,5 @@
 using Common.Xamarin.Device;
+using Common.Xamarin.Device.Alarm;
 using Common.Xamarin.Device.Model;
 using Common.Xamarin.Device.Predecessor;
 using Common.Xamarin.Device.Summary;
@@ -22,7 +23,7 @@ namespace BridaRa.Services
         /// pageSize and pageIndex page the device list; isActive selects active or inactive
         /// devices.
         /// </summary>
-        Task<ObservableCollection<DeviceViewModel>> GetDevices(int pageSize, int pageIndex, bool isActive);
+        Task<ObservableCollection<DeviceViewModel>> GetDevices(int pageSize = 0, int pageIndex = 1, bool isActive = true);
         Task<List<DeviceViewModel>> GetDevicesInUserLocations(int pageSize, int pageIndex, bool isActive);
         Task<ObservableCollection<DeviceViewModel>> GetDevicesForLocationPaginated(int locId , int pagesize, int index);
         /// <summary>
@@ -80,5 +81,11 @@ namespace BridaRa.Services
         Task DeleteTrip(TripViewModel trip);
         Task<List<LocationViewModel>> GetCurrentUserLocationsWithTransport();
         Task UpdateDeviceModelsAsync();
+        Task<ObservableCollection<DeviceAlarmViewModel>> GetEventHistory(string serialNumber, int pagesize, int index);
+        /// <summary>
+        /// id is the trip's absolute events address (TripUploadEventsUrl).
+        /// </summary>
+        Task<List<DeviceAlarmViewModel>> GetTripEventHistory(string id);
+        Task UpdateDeviceAlarm(DeviceAlarmViewModel item);
     }
 }

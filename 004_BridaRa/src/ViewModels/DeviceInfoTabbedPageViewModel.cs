@@ -5,7 +5,6 @@ using Common.Xamarin.Device;
 using Common.Xamarin.Utils;
 using BridaRa.Services;
 using BridaRa.Views;
-using BridaRa.Views.DeviceInfoTabbedPages;
 using Xamarin.Forms;
 
 namespace BridaRa.ViewModels

@@ -14,7 +14,6 @@ using Common.Xamarin.User.Location;
 using Common.Xamarin.User.Preferences;
 using Common.Xamarin.UserDialogs;
 using Common.Xamarin.Utils;
-using DeviceCloud.Domain.Standard.Exceptions;
 using Newtonsoft.Json;
 using BridaRa.Enums;
 using BridaRa.Helper;

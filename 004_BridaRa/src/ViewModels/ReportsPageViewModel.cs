@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Common.DeviceCloud.APIClient.Client;
-using Common.DeviceCloud.APIClient.Device;
 using Common.Xamarin.Device;
 using Common.Xamarin.Report;
 using Refit;
@@ -13,7 +11,6 @@ using BridaRa.Helper;
 using BridaRa.Models;
 using BridaRa.Services;
 using BridaRa.Views;
-using BridaRa.Views.SubViews;
 using Xamarin.Forms;
 using DeviceCloud.Domain;
 using Common.Xamarin.UserDialogs;
@@ -21,8 +18,6 @@ using EmailValidation;
 using Syncfusion.ListView.XForms.Control;
 using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
-using BridaRa.Core.Wrapper;
-using BridaRa.CustomRenderer;
 
 namespace BridaRa.ViewModels
 {
@@ -343,8 +338,8 @@ namespace BridaRa.ViewModels
         {
             await _userDialogs.HandleRequestsAsync(RequestLoadingIndicator.Show, async () =>
             {
-                var activeDevices = await _dataService.GetDevices();
-                var inactiveDevices = await _dataService.GetDevices(isActive: false);
+                var activeDevices = await _dataService.GetDevices(0, 0, true);
+                var inactiveDevices = await _dataService.GetDevices(0, 0, false);
                 var locations = await _dataService.GetAllLocations();
                 Devices = activeDevices.Concat(inactiveDevices).Select(dev => new DeviceItem()
                 {

@@ -71,6 +71,10 @@ namespace BridaRa.ViewModels
             get => _yAxisTitle;
             set => SetProperty(ref _yAxisTitle, value);
         }
+
+        public DateTime PointTimestamp { get; set; }
+
+        public bool ShowPointData { get; set; }
         #endregion
 
         #region commands
@@ -78,6 +82,8 @@ namespace BridaRa.ViewModels
         public Command RefreshCommand { get; }
 
         public Command PreviousChannelCommand { get; }
+
+        public Command NextChannelCommand { get; }
 
         #endregion
 
@@ -89,6 +95,7 @@ namespace BridaRa.ViewModels
             this._userDialogs = userDialogs;
             this.RefreshCommand = new Command(this.DoRefresh);
             this.PreviousChannelCommand = new Command(this.DoPreviousChannel);
+            this.NextChannelCommand = new Command(this.DoNextChannel);
         }
 
         private async void DoRefresh()
@@ -164,6 +171,18 @@ namespace BridaRa.ViewModels
             this.SelectedTripChannel = SelectedTripChannel.ChannelName == Sensors.Sensor1
                 ? this.SelectedTrip.Settings[1]
                 : this.SelectedTrip.Settings[0];
+            this.DoRefresh();
+        }
+
+        /// <summary>
+        /// Moves to the next setting, wrapping from the last to the first; skipped when the trip
+        /// has only one setting.
+        /// </summary>
+        private void DoNextChannel()
+        {
+            if (this.SelectedTrip.Settings.Count < 2) return;
+            var index = this.SelectedTrip.Settings.IndexOf(SelectedTripChannel) + 1;
+            this.SelectedTripChannel = this.SelectedTrip.Settings[index < this.SelectedTrip.Settings.Count ? index : 0];
             this.DoRefresh();
         }
 

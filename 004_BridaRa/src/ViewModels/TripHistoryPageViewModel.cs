@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Common.DeviceCloud.APIClient.Exceptions;
 using Common.Xamarin.Device.Alarm;
 using Common.Xamarin.Device.Channel;
 using Common.Xamarin.Trip;

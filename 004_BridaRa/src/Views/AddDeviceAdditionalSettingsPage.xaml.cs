@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using Common.Xamarin.Extensions;
 using Common.Xamarin.UserDialogs;
 using Common.Xamarin.Utils;
-using Syncfusion.Licensing;
 using System;
 using BridaRa.Helper;
 using BridaRa.ViewModels;

@@ -13,13 +13,36 @@ namespace BridaRa.Views
         private static readonly Color AdminCheckColor = Color.FromRgb(25, 152, 212);
         private static readonly Color DeleteColor = Color.FromRgb(255, 112, 66);
 
+        private BorderlessEntry firstNameEntry;
+        private BorderlessEntry lastName;
+        private BorderlessEntry emailEntry;
+        private BorderlessEntry passwordEntry;
+        private BorderlessEntry confirmPasswordEntry;
+        private Picker DailCodeLabel;
+        private Label CountryCodeLabel;
+        private BorderlessEntry phoneEntry;
+        private Image locationsDropDown;
+        private Label LocationsListLabel;
+        private ListView LocationsList;
+        private Image EmailSelected;
+        private Image PushSelected;
+        private Image SmsSelected;
+        private Image FahrenheitSelected;
+        private Image CelsiusSelected;
+        private Image mbSelected;
+        private Image inHgSelected;
+        private Image mmHgSelected;
+        private Button switchButton;
+        private Button cancel;
+        private Button delete;
+
         /// <summary>
         /// Builds the whole page in code: row 0 (50 high) holds the admin checkbox, row 1 the
         /// scrolling form, which is hidden while IsBusy is true.
         /// </summary>
         private void InitializeComponent()
         {
-            SetBinding(Page.TitleProperty, "UserFullName");
+            this.SetBinding(Page.TitleProperty, "UserFullName");
 
             var rootGrid = new Grid { BackgroundColor = Color.White };
             rootGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(50) });
@@ -169,8 +192,7 @@ namespace BridaRa.Views
                 IsVisible = false
             };
             LocationsList.SetBinding(ListView.ItemsSourceProperty, "LocationItems");
-            var locationTemplate = new LocationItemTemplate { root = this };
-            LocationsList.ItemTemplate = new DataTemplate(locationTemplate.LoadDataTemplate);
+            LocationsList.ItemTemplate = CreateLocationItemTemplate();
             formLayout.Children.Add(LocationsList);
             formLayout.Children.Add(Separator());
 

@@ -1,22 +1,12 @@
 using Refit;
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using ZXing.Mobile;
-using TmpUser = DeviceCloud.Domain.Dto.User;
-using DeviceCloud.Domain.Dto;
-using DeviceCloud.Domain.Requests;
-using DeviceCloud.Domain.Responses;
-using DeviceCloud.Api.Client;
 using BridaRa.Resources;
 using Common.Xamarin;
 using Plugin.Permissions.Abstractions;
-using static BridaRa.Util.Code;
-using Plugin.Messaging;
-using DeviceCloud.Domain.Constants;
 using ZXing;
 using Xamarin.Forms.Xaml;
 using DeviceCloud.Domain;
-using BridaRa.Converters;
 
 namespace BridaRa.Views
 {

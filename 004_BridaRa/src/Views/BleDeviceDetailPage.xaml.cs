@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BridaRa.Views
 {
-    [XamlFilePath("Views/BleDeviceDetailPage.xaml")]
     public partial class BleDeviceDetailPage : ContentPage
     {
         private BleDeviceDetailPageViewModel ViewModel;

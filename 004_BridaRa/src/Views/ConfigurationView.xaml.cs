@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 
 using BridaRa.ViewModels;
-using BridaRa.Core.Model;
 using Acr.UserDialogs;
 
 namespace BridaRa.Views

@@ -28,7 +28,7 @@ namespace BridaRa.Views
         {
             BackgroundColor = Color.White;
             Title = "Graph";
-            Resources.Add("TrackballTemplate", new DataTemplate(LoadTrackballTemplate));
+            Resources.Add("TrackballTemplate", CreateGraphDataTemplate());
 
             Grid rootView = new Grid();
             rootView.BackgroundColor = Color.White;

@@ -9,6 +9,9 @@ namespace BridaRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeviceGraphInfoPage : ContentPage
     {
+        public static readonly BindableProperty BatteryProperty =
+            BindableProperty.Create("Battery", typeof(double), typeof(DeviceGraphInfoPage), 0d);
+
         /// <summary>
         /// Expects the XAML to set a DeviceGraphInfoPageViewModel as BindingContext during
         /// InitializeComponent; any other context makes the casts below throw.
@@ -20,13 +23,13 @@ namespace BridaRa.Views
             // Seeds the bar once, since the binding below only raises a change when the battery
             // value later differs.
             Battery.Progress = ((DeviceGraphInfoPageViewModel)this.BindingContext).SelectedDevice.Battery;
-            this.SetBinding(MainPage.BatteryProperty, new Binding("SelectedDevice.Battery", BindingMode.OneWay, source: BindingContext));
+            this.SetBinding(BatteryProperty, new Binding("SelectedDevice.Battery", BindingMode.OneWay, source: BindingContext));
         }
 
         protected override void OnPropertyChanged(string propertyName = null)
         {
             // Thresholds apply in order: 24 gives red, 25 to 49 amber, 50 and above green.
-            if (propertyName == MainPage.BatteryProperty.PropertyName)
+            if (propertyName == BatteryProperty.PropertyName)
             {
                 Battery.Progress = ((DeviceGraphInfoPageViewModel)this.BindingContext).SelectedDevice.Battery;
                 ((DeviceGraphInfoPageViewModel)this.BindingContext).BatteryIconColor = (Battery.Progress < 25)

@@ -4,12 +4,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
 using Xamarin;
-using BridaRa.Logger;
 using Common.Xamarin.Device.Alarm;
 
 namespace BridaRa.Views
 {
-    [XamlFilePath("Views/DeviceHistoryPage.xaml")]
     public partial class DeviceHistoryPage : ContentPage
     {
         DeviceHistoryPageViewModel ViewModel => BindingContext as DeviceHistoryPageViewModel;

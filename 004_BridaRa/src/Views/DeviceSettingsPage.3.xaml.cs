@@ -1,6 +1,4 @@
 using Common.Xamarin;
-using Domain.Interfaces;
-using BridaRa.Constants;
 using BridaRa.Models;
 using BridaRa.ViewModels;
 using Xamarin.Forms;

@@ -6,6 +6,10 @@ namespace BridaRa.Views {
     
     public partial class DeviceSettingsPage : ContentPage {
         
+        private Button switchButton;
+        private Button cancel;
+        private Button delete;
+        
         private void InitializeComponent() {
             var scrollView = new ScrollView();
             var content = new StackLayout();

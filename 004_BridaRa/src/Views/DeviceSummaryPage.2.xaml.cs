@@ -2,11 +2,8 @@ using System.Net.Http;
 
 using Common.DeviceCloud.APIClient;
 
-using DeviceCloud.Domain.Standard;
-
 using Newtonsoft.Json;
 
-using BridaRa.Model;
 using BridaRa.Services;
 using BridaRa.ViewModels;
 
@@ -18,8 +15,6 @@ namespace BridaRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeviceSummaryPage : ContentPage
     {
-        private const int ChannelCount = 6;
-
         private ListView summaryList;
         private Button ReloadBtn;
 
@@ -67,7 +62,7 @@ namespace BridaRa.Views
 
             // Only the phone list is stored in summaryList; the tablet layout builds its own list
             // and reload button that this page keeps no field for.
-            summaryList = CreateReadingList(new DataTemplate(LoadPhoneReadingTemplate));
+            summaryList = CreateReadingList(new DataTemplate(new SummaryRowTemplate().LoadDataTemplate));
             AddToGrid(grid, summaryList, 2, 0, columnSpan: 4);
 
             // ReloadBtn refers to the phone button only, since each layout needs its own instance
@@ -102,7 +97,7 @@ namespace BridaRa.Views
             // The negative left margin pulls the 30d label 10 units into the column before it.
             AddToGrid(grid, CreatePeriodLabel("30d", new Thickness(-10, 0, 0, 0), LayoutOptions.CenterAndExpand), 1, 3);
 
-            AddToGrid(grid, CreateReadingList(new DataTemplate(LoadTabletReadingTemplate)), 2, 0, columnSpan: 4);
+            AddToGrid(grid, CreateReadingList(CreateSummaryTemplate()), 2, 0, columnSpan: 4);
             AddToGrid(grid, CreateErrorPanel(CreateReloadButton()), 0, 0, rowSpan: 3, columnSpan: 4);
 
             return grid;

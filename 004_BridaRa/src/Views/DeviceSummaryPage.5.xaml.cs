@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BridaRa.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DeviceSummaryPage : ContentPage
 	{
 		/// <summary>
@@ -11,11 +10,6 @@ namespace BridaRa.Views
 		/// exist for every channel from 1 up to this value.
 		/// </summary>
 		private const int ChannelCount = 6;
-
-		public DeviceSummaryPage ()
-		{
-			InitializeComponent ();
-		}
 
 		private static DataTemplate CreateSummaryTemplate ()
 		{

@@ -17,6 +17,14 @@ namespace BridaRa.Views
         /// </summary>
         private readonly TaskCompletionSource<QRDeviceViewModel> _scanningDevicesCompletionSource;
 
+        public QRPage()
+        {
+            InitializeComponent();
+
+            _scanningDevicesCompletionSource = new TaskCompletionSource<QRDeviceViewModel>();
+            OnScanResult += OnScanned;
+        }
+
         private void OnScanned(ZXing.Result result)
         {
             // Unrecognised codes are ignored so scanning continues.

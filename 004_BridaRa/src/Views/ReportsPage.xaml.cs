@@ -6,7 +6,6 @@ using BridaRa.Helper;
 using BridaRa.Effects;
 using BridaRa.Models;
 using BridaRa.ViewModels;
-using BridaRa.Interfaces;
 
 namespace BridaRa.Views
 {
@@ -27,7 +26,8 @@ namespace BridaRa.Views
             Padding = new Thickness(0, 20, 0, 0);
             InitializeComponent();
 
-
+            DevicesList.ItemTemplate = new DataTemplate(CreateDeviceCell);
+            EmailListView.ItemTemplate = new DataTemplate(CreateEmailCell);
 
             DevicesList.ItemSelected += OnItemSelected;
             DevicesList.Effects.Add(new NestedListEffect());
@@ -142,9 +142,9 @@ namespace BridaRa.Views
             }
             else if (PDFSecuredSelected.IsChecked != null && PDFSecuredSelected.IsChecked.Value)
             {
-                // Secured PDF maps to the same pdf format as plain PDF. Only the visible password
-                // layout tells the two apart on this page.
-                ViewModel.SelectedReportFormat = DeviceCloud.Domain.ReportType.pdf;
+                // Secured PDF is EncryptedPdf, which the view model checks for a password and
+                // sends as a plain pdf with that password.
+                ViewModel.SelectedReportFormat = DeviceCloud.Domain.ReportType.EncryptedPdf;
                 PasswordLayout.IsVisible = true;
                 ReportTypesLayout.IsVisible = true;
             }

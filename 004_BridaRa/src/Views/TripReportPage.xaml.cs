@@ -3,7 +3,6 @@ using BridaRa.ViewModels;
 using BridaRa.Helper;
 using Xamarin.Forms;
 using Syncfusion.XForms.Buttons;
-using BridaRa.Resx;
 using System.ComponentModel.DataAnnotations;
 using DeviceCloud.Domain;
 

@@ -157,9 +157,8 @@ namespace BridaRa.ViewModels {
 
         public async void Initialize() {
             IsBusy = true;
-            // Mode comes only from CurrentLocation.Edit, so this method never sets Add mode, and
-            // the Add branches below and DeleteDisabled depend on Mode being set to Add elsewhere.
-            Mode = CurrentLocation.Edit ? LocationDetailMode.Edit : LocationDetailMode.ReadOnly;
+            // A location not opened for editing and not yet stored (Id 0) is a new one: Add mode.
+            Mode = CurrentLocation.Edit ? LocationDetailMode.Edit : CurrentLocation.Id == 0 ? LocationDetailMode.Add : LocationDetailMode.ReadOnly;
             DeleteDisabled = Mode == LocationDetailMode.Add;
 
             try {

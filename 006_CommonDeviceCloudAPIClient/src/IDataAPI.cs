@@ -1,0 +1,176 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Common.DeviceCloud.APIClient.Models;
+using DeviceCloud.Domain;
+using Refit;
+
+namespace Common.DeviceCloud.APIClient
+{
+    /// <summary>
+    /// The device cloud's routes. token is the whole Authorization header value (TokenVm.AccessToken).
+    /// </summary>
+    public interface IDataAPI
+    {
+        #region Account
+        [Post("/token")]
+        Task<TokenVm> GetToken([Body(BodySerializationMethod.UrlEncoded)] Dictionary<string, string> credentials);
+
+        [Post("/api/Account/ForgotPassword")]
+        Task RequestPasswordReset([Body] PasswordResetVm passwordReset);
+        #endregion
+
+        #region Devices
+        [Get("/api/DeviceModels")]
+        Task<List<DeviceModelVm>> GetDeviceModelCatalog([Header("Authorization")] string token);
+
+        [Get("/api/Devices")]
+        Task<List<DeviceVm>> GetDevices(int pageSize, int pageIndex, bool isActive, [Header("Authorization")] string token);
+
+        [Get("/api/Devices/InUserLocations")]
+        Task<List<DeviceVm>> GetDevicesInUserLocations(int pageSize, int pageIndex, bool isActive, [Header("Authorization")] string token);
+
+        [Get("/api/Locations/{locationId}/Devices")]
+        Task<List<DeviceVm>> GetDevicesForLocationPaginated(int locationId, int pageSize, int pageIndex, [Header("Authorization")] string token);
+
+        [Get("/api/Devices/ForLocations")]
+        Task<List<DeviceVm>> GetDevicesForALocation([Header("Authorization")] string token);
+
+        [Get("/api/Devices/{serialNumber}")]
+        Task<DeviceVm> GetDevice([Header("Authorization")] string token, string serialNumber);
+
+        [Post("/api/Devices/Verify")]
+        Task<VerifyDeviceVm> VerifyDeviceSerialNumberAndKey([Body] AddDeviceWizardViewModel device, [Header("Authorization")] string token);
+
+        [Post("/api/Devices")]
+        Task CreateDevice([Body] DeviceVm device, [Header("Authorization")] string token);
+
+        [Put("/api/Devices")]
+        Task EditDevice([Header("Authorization")] string token, [Body] DeviceVm device);
+
+        [Delete("/api/Devices/{serialNumber}")]
+        Task DeleteDevice([Header("Authorization")] string token, string serialNumber);
+
+        [Put("/api/Devices/{serialNumber}/Reactivate")]
+        Task ReactivateDevice(string serialNumber, [Header("Authorization")] string token);
+
+        [Get("/api/Devices/PredecessorCandidates/{modelId}")]
+        Task<List<PredecessorVm>> GetPredecessorCandidates(string modelId, [Header("Authorization")] string token);
+        #endregion
+
+        #region Device data
+        [Get("/api/DeviceData/Latest")]
+        Task<List<DeviceSummaryVm>> GetAllLatestDeviceData([Header("Authorization")] string token);
+
+        [Get("/api/DeviceData/Latest/{serialNumber}")]
+        Task<DeviceSummaryVm> GetLatestDeviceData(string serialNumber, [Header("Authorization")] string token);
+
+        [Get("/api/DeviceData/{serialNumber}/Summary")]
+        Task<List<ChannelDetailVm>> GetDeviceSummary(string serialNumber, [Header("Authorization")] string token);
+
+        [Get("/api/DeviceData/{serialNumber}/History")]
+        Task<List<DeviceDataVm>> GetDeviceDataHistory(string serialNumber, string channel, int hours, [Header("Authorization")] string token);
+
+        [Get("/api/DeviceData/{serialNumber}/Day")]
+        Task<List<DeviceDataVm>> GetDeviceDay(string serialNumber, string channel, [Header("Authorization")] string token);
+
+        [Get("/api/DeviceData/{serialNumber}/Month")]
+        Task<List<DeviceDataVm>> GetDeviceMonth(string serialNumber, string channel, [Header("Authorization")] string token);
+
+        [Get("/api/DeviceData/{serialNumber}/Year")]
+        Task<List<DeviceDataVm>> GetDeviceYear(string serialNumber, string channel, [Header("Authorization")] string token);
+        #endregion
+
+        #region Device settings
+        [Get("/api/DeviceSettings")]
+        Task<List<DeviceSettingVm>> GetDeviceSettings([Header("Authorization")] string token);
+
+        [Get("/api/DeviceSettings/{serialNumber}")]
+        Task<List<DeviceSettingVm>> GetDeviceSettingsBySerialNumber(string serialNumber, [Header("Authorization")] string token);
+        #endregion
+
+        #region Alarms
+        [Get("/api/DeviceAlarms/{serialNumber}")]
+        Task<List<DeviceAlarmVm>> GetEventHistory(string serialNumber, int pageSize, int pageIndex, [Header("Authorization")] string token);
+
+        [Get("/api/DeviceAlarms/{serialNumber}/24Hour")]
+        Task<List<DeviceAlarmVm>> GetDeviceAlarm24HourFiltered(string serialNumber, string channel, [Header("Authorization")] string token);
+
+        [Get("/api/DeviceAlarms/{serialNumber}/30Day")]
+        Task<List<DeviceAlarmVm>> GetDeviceAlarm30DayFiltered(string serialNumber, string channel, [Header("Authorization")] string token);
+
+        [Get("/api/DeviceAlarms/{serialNumber}/1Year")]
+        Task<List<DeviceAlarmVm>> GetDeviceAlarm1YearFiltered(string serialNumber, string channel, [Header("Authorization")] string token);
+
+        [Put("/api/DeviceAlarms")]
+        Task UpdateDeviceAlarm([Body] DeviceAlarmVm deviceAlarm, [Header("Authorization")] string token);
+        #endregion
+
+        #region Trips
+        [Get("/api/Trips")]
+        Task<List<TripVm>> GetAllTrips([Header("Authorization")] string token);
+
+        [Get("/api/Trips/Lite")]
+        Task<List<TripVm>> GetAllTripsLite([Header("Authorization")] string token);
+
+        [Get("/api/Trips/{id}/Curve")]
+        Task<List<DeviceDataVm>> GetTripCurveData(string id, string sensor, [Header("Authorization")] string token);
+
+        [Get("/api/Trips/{tripId}/Summary")]
+        Task<TripSummaryVm> GetTripSummary(string tripId, [Header("Authorization")] string token);
+
+        [Post("/api/Trips/Delete")]
+        Task DeleteTrip([Body] TripVm trip, [Header("Authorization")] string token);
+        #endregion
+
+        #region Locations
+        [Get("/api/Locations")]
+        Task<List<LocationVm>> GetAllLocations([Header("Authorization")] string token);
+
+        [Get("/api/Locations/User")]
+        Task<List<LocationVm>> GetUsersLocation([Header("Authorization")] string token);
+
+        [Get("/api/Locations/{id}")]
+        Task<LocationVm> GetLocation(long id, [Header("Authorization")] string token);
+
+        [Get("/api/Locations/WithDevices")]
+        Task<List<LocationVm>> GetAllLocationsWithDevices(int pageSize, int pageIndex, [Header("Authorization")] string token);
+
+        [Post("/api/Locations")]
+        Task AddNewLocation([Body] LocationVm location, [Header("Authorization")] string token);
+
+        [Put("/api/Locations")]
+        Task EditLocation([Body] LocationVm location, [Header("Authorization")] string token);
+
+        [Delete("/api/Locations/{id}")]
+        Task DeleteLocation(long id, [Header("Authorization")] string token);
+
+        [Get("/api/Locations/UserWithTransport")]
+        Task<List<LocationVm>> GetCurrentUserLocationsWithTransport([Header("Authorization")] string token);
+        #endregion
+
+        #region Reports
+        [Post("/api/Reports")]
+        Task GenerateReport([Body] ReportRequestVm report, [Header("Authorization")] string token);
+        #endregion
+
+        #region Users
+        [Get("/api/Users")]
+        Task<List<UserVm>> GetAllUsers([Header("Authorization")] string token);
+
+        [Get("/api/Users/ByUsername")]
+        Task<UserVm> GetUserByUsername(string username, [Header("Authorization")] string token);
+
+        [Get("/api/Users/{id}")]
+        Task<UserVm> GetUser(long id, [Header("Authorization")] string token);
+
+        [Post("/api/Users")]
+        Task AddNewUser([Body] UserVm user, [Header("Authorization")] string token);
+
+        [Put("/api/Users")]
+        Task EditUser([Body] UserVm user, [Header("Authorization")] string token);
+
+        [Delete("/api/Users/{id}")]
+        Task DeleteUser(long id, [Header("Authorization")] string token);
+        #endregion
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for ble.net (nexus.protocols.ble): the adapter interface BridaRa's BluetoothService calls.
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace nexus.protocols.ble
+{
+    /// <summary>The platform's Bluetooth LE adapter: its state, scanning and connecting.</summary>
+    public interface IBluetoothLowEnergyAdapter
+    {
+        bool AdapterCanBeEnabled { get; }
+
+        bool AdapterCanBeDisabled { get; }
+
+        IAdapterState CurrentState { get; }
+
+        Task<bool> EnableAdapter();
+
+        Task<bool> DisableAdapter();
+
+        /// <summary>Reports each advertisement heard until <paramref name="ct"/> is cancelled.</summary>
+        Task ScanForBroadcasts(Action<IBlePeripheral> advertisementDiscovered, CancellationToken ct);
+
+        Task<BleDeviceConnection> ConnectToDevice(IBlePeripheral device, TimeSpan timeout);
+    }
+
+    public interface IAdapterState
+    {
+        EnabledDisabledState Value { get; }
+    }
+
+    public enum EnabledDisabledState
+    {
+        Unknown = 0,
+        Disabled = 1,
+        Disabling = 2,
+        Enabled = 3,
+        Enabling = 4
+    }
+}

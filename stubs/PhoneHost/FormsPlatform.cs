@@ -1,0 +1,140 @@
+// Stand-in for the Xamarin.Forms Android platform's set-up (Forms.Init): platform services on the main
+// loop, device info of a phone, the system resources, and a ticker that finishes animations at once.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace PhoneHost
+{
+    public static class FormsPlatform
+    {
+        /// <summary>What Forms.Init does on the phone: Device.PlatformServices, Device.Info, idiom, system resources.</summary>
+        public static void Install(MainLoop loop)
+        {
+            Device.PlatformServices = new HostPlatformServices(loop);
+            Device.Info = new HostDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            Device.SetFlags(new string[0]);
+            DependencyService.Register<ISystemResourcesProvider, HostSystemResourcesProvider>();
+        }
+    }
+
+    public sealed class HostPlatformServices : IPlatformServices
+    {
+        private static readonly HttpClient Http = new HttpClient();
+        private readonly MainLoop _loop;
+
+        public HostPlatformServices(MainLoop loop)
+        {
+            _loop = loop;
+        }
+
+        public bool IsInvokeRequired => !_loop.IsMainThread;
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public string RuntimePlatform => Device.Android;
+
+        public void BeginInvokeOnMainThread(Action action) => _loop.BeginInvoke(action);
+
+        public Ticker CreateTicker() => new HostTicker();
+
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+
+        public string GetHash(string input) => GetMD5Hash(input);
+
+        public string GetMD5Hash(string input)
+        {
+            using (var md5 = MD5.Create())
+            {
+                var builder = new StringBuilder();
+                foreach (var b in md5.ComputeHash(Encoding.UTF8.GetBytes(input)))
+                    builder.Append(b.ToString("x2"));
+                return builder.ToString();
+            }
+        }
+
+        // Android's named font sizes (sp).
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        {
+            switch (size)
+            {
+                case NamedSize.Micro: return 10;
+                case NamedSize.Small: return 14;
+                case NamedSize.Medium: return 17;
+                case NamedSize.Large: return 22;
+                case NamedSize.Body: return 16;
+                case NamedSize.Header: return 14;
+                case NamedSize.Title: return 24;
+                case NamedSize.Subtitle: return 16;
+                case NamedSize.Caption: return 12;
+                default: return 14;
+            }
+        }
+
+        public Color GetNamedColor(string name) => Color.Default;
+
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Http.GetStreamAsync(uri, cancellationToken);
+
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the host.");
+
+        public void OpenUriAction(Uri uri) => Console.WriteLine("[open] " + uri);
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback) => _loop.StartTimer(interval, callback);
+
+        public void QuitApplication() => Console.WriteLine("[quit application]");
+
+        // Nothing is drawn, so every view measures as nothing.
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
+    }
+
+    /// <summary>A 1080x1920 phone at 2.625 (a 411x731 dp screen), portrait.</summary>
+    public sealed class HostDeviceInfo : DeviceInfo
+    {
+        public HostDeviceInfo()
+        {
+            CurrentOrientation = DeviceOrientation.Portrait;
+        }
+
+        public override Size PixelScreenSize => new Size(1080, 1920);
+        public override Size ScaledScreenSize => new Size(1080 / ScalingFactor, 1920 / ScalingFactor);
+        public override double ScalingFactor => 2.625;
+    }
+
+    public sealed class HostSystemResourcesProvider : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources()
+        {
+            var resources = new ResourceDictionary();
+            resources[Device.Styles.TitleStyleKey] = new Style(typeof(Label));
+            resources[Device.Styles.SubtitleStyleKey] = new Style(typeof(Label));
+            resources[Device.Styles.BodyStyleKey] = new Style(typeof(Label));
+            resources[Device.Styles.CaptionStyleKey] = new Style(typeof(Label));
+            resources[Device.Styles.ListItemTextStyleKey] = new Style(typeof(Label));
+            resources[Device.Styles.ListItemDetailTextStyleKey] = new Style(typeof(Label));
+            return resources;
+        }
+    }
+
+    /// <summary>Animations are switched off (as in the phone's settings), so they jump to their end.</summary>
+    public sealed class HostTicker : Ticker
+    {
+        public override bool SystemEnabled => false;
+
+        protected override void EnableTimer()
+        {
+            SendFinish();
+        }
+
+        protected override void DisableTimer()
+        {
+        }
+    }
+}

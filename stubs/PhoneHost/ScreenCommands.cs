@@ -1,0 +1,316 @@
+// Stand-in for the user's finger and keyboard on the phone's screen: the typed commands tap, type, pick,
+// row and back, carried out on the Xamarin.Forms elements the screen shows (as the Android renderers
+// would pass a touch or a key on to them).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Xamarin.Forms;
+
+namespace PhoneHost
+{
+    /// <summary>A command that names nothing on the screen, or that the element cannot do.</summary>
+    public sealed class CommandException : Exception
+    {
+        public CommandException(string message) : base(message)
+        {
+        }
+    }
+
+    public static class ScreenCommands
+    {
+        /// <summary>
+        /// Carries out one command on the main thread: `tap NAME|TEXT`, `type NAME TEXT` (a TEXT ending in \n
+        /// also presses the return key), `pick NAME INDEX`, `row LIST INDEX`, `back`. Returns what was done;
+        /// throws CommandException when the screen has no such thing.
+        /// </summary>
+        public static string Execute(Application application, string command)
+        {
+            var line = (command ?? "").Trim();
+            var space = line.IndexOf(' ');
+            var verb = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
+            var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            var screen = Screen.Capture(application);
+
+            switch (verb)
+            {
+                case "tap":
+                    return Tap(screen, rest);
+                case "type":
+                    return Type(screen, rest);
+                case "pick":
+                    return Pick(screen, rest);
+                case "row":
+                    return Row(screen, rest);
+                case "back":
+                    return Back(application);
+                default:
+                    throw new CommandException($"unknown command \"{verb}\" (tap, type, pick, row, back, push, quit)");
+            }
+        }
+
+        private static string Tap(Screen screen, string target)
+        {
+            if (target.Length == 0)
+                throw new CommandException("tap what? (tap NAME|TEXT)");
+            var item = Find(screen.Items, target, IsTappable) ?? Find(screen.Items, target, i => true);
+            if (item == null)
+                throw new CommandException($"nothing named or reading \"{target}\" on the screen");
+            return TapItem(screen, item);
+        }
+
+        private static bool IsTappable(ScreenItem item)
+        {
+            switch (item.Kind)
+            {
+                case "button":
+                case "check":
+                case "switch":
+                case "toolbar":
+                case "menu":
+                case "tab":
+                case "tap":
+                case "link":
+                case "row":
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        // By name first, then by the text it shows; what is shown comes before what only commands reach.
+        private static ScreenItem Find(IReadOnlyList<ScreenItem> items, string target, Func<ScreenItem, bool> filter)
+        {
+            var candidates = items.Where(filter).OrderBy(i => i.Shown ? 0 : 1).ToList();
+            return candidates.FirstOrDefault(i => i.HasName(target))
+                ?? candidates.FirstOrDefault(i => string.Equals(ShownText(i).Trim(), target, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private static string ShownText(ScreenItem item)
+        {
+            switch (item.Element)
+            {
+                case Button button:
+                    return button.Text ?? "";
+                case MenuItem menuItem:
+                    return menuItem.Text ?? "";
+                case Page page:
+                    return page.Title ?? "";
+                default:
+                    return item.Text;
+            }
+        }
+
+        private static string Describe(ScreenItem item)
+        {
+            return item.Name.Length > 0 ? $"{item.Kind} {item.Name}" : $"{item.Kind} \"{item.Text}\"";
+        }
+
+        private static string TapItem(Screen screen, ScreenItem item)
+        {
+            switch (item.Element)
+            {
+                case MenuItem menuItem:
+                    if (!menuItem.IsEnabled)
+                        throw new CommandException($"{Describe(item)} is disabled");
+                    ((IMenuItemController)menuItem).Activate();
+                    return "tapped " + Describe(item);
+                case Page page when page.Parent is TabbedPage tabbed:
+                    tabbed.CurrentPage = page;
+                    return "tab " + page.Title;
+                case Button button:
+                    if (!button.IsEnabled)
+                        throw new CommandException($"{Describe(item)} is disabled");
+                    button.SendClicked();
+                    return "tapped " + Describe(item);
+                case ImageButton imageButton:
+                    imageButton.SendClicked();
+                    return "tapped " + Describe(item);
+                case Switch toggle:
+                    toggle.IsToggled = !toggle.IsToggled;
+                    return $"{Describe(item)} {(toggle.IsToggled ? "on" : "off")}";
+                case CheckBox checkBox:
+                    checkBox.IsChecked = !checkBox.IsChecked;
+                    return $"{Describe(item)} {(checkBox.IsChecked ? "checked" : "unchecked")}";
+                case RadioButton radio:
+                    radio.IsChecked = true;
+                    return $"{Describe(item)} checked";
+            }
+
+            if (item.Kind == "row")
+                return TapRow(item);
+
+            // A label, image or area: the nearest tap gesture up to its row, else the row itself.
+            for (var element = item.Element; element != null && !(element is Page) && !(element is Cell); element = element.Parent)
+            {
+                if (element is View view)
+                {
+                    var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+                    if (taps.Count > 0)
+                    {
+                        foreach (var tap in taps)
+                            tap.SendTapped(view);
+                        return "tapped " + Describe(item);
+                    }
+                }
+            }
+
+            var row = item.Row;
+            while (row != null && row.Kind != "row")
+                row = row.Row;
+            if (row != null)
+                return TapRow(row);
+            throw new CommandException($"{Describe(item)} does nothing when tapped");
+        }
+
+        private static string TapRow(ScreenItem row)
+        {
+            switch (row.List)
+            {
+                case ListView listView:
+                    var cell = (Cell)row.Element;
+                    if (listView.IsGroupingEnabled)
+                        listView.NotifyRowTapped(row.Group, row.InGroup, cell);
+                    else
+                        listView.NotifyRowTapped(row.Index, cell);
+                    return $"row {row.Index} of list {Screen.NameOf(listView)}: {row.Text}";
+                default:
+                    var view = row.Element is ViewCell viewCell ? viewCell.View : row.Element as View;
+                    var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>();
+                    foreach (var tap in taps)
+                        tap.SendTapped(view);
+                    var selectedItem = row.List?.GetType().GetProperty("SelectedItem", BindingFlags.Public | BindingFlags.Instance);
+                    if (selectedItem != null && selectedItem.CanWrite)
+                        selectedItem.SetValue(row.List, row.Item);
+                    else if (taps.Count == 0)
+                        throw new CommandException($"row {row.Index} does nothing when tapped");
+                    return $"row {row.Index} of list {Screen.NameOf(row.List)}: {row.Text}";
+            }
+        }
+
+        private static string Type(Screen screen, string rest)
+        {
+            var space = rest.IndexOf(' ');
+            var name = space < 0 ? rest : rest.Substring(0, space);
+            var text = space < 0 ? "" : rest.Substring(space + 1);
+            var pressReturn = text.EndsWith("\\n", StringComparison.Ordinal);
+            if (pressReturn)
+                text = text.Substring(0, text.Length - 2);
+            if (name.Length == 0)
+                throw new CommandException("type into what? (type NAME TEXT)");
+
+            Func<ScreenItem, bool> isInput = i => i.Kind == "entry" || i.Kind == "search" || i.Kind == "date" || i.Kind == "time";
+            var item = screen.Items.Where(isInput).OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.HasName(name))
+                ?? screen.Items.Where(isInput).FirstOrDefault(i => i.Element is InputView input && string.Equals(input.Placeholder, name, StringComparison.OrdinalIgnoreCase));
+
+            if (item == null)
+            {
+                // A scanner page: its camera reads the text.
+                var scan = screen.Page?.GetType().GetMethod("RaiseScanResult", BindingFlags.Public | BindingFlags.Instance);
+                if (scan != null)
+                {
+                    var resultType = scan.GetParameters()[0].ParameterType;
+                    var formatType = resultType.Assembly.GetType("ZXing.BarcodeFormat");
+                    var pointsType = resultType.Assembly.GetType("ZXing.ResultPoint").MakeArrayType();
+                    var constructor = resultType.GetConstructor(new[] { typeof(string), typeof(byte[]), pointsType, formatType });
+                    var result = constructor.Invoke(new object[] { space < 0 ? name : rest, null, null, Enum.Parse(formatType, "QR_CODE") });
+                    scan.Invoke(screen.Page, new[] { result });
+                    return "scanned " + (space < 0 ? name : rest);
+                }
+                throw new CommandException($"no entry named \"{name}\" on the screen");
+            }
+
+            switch (item.Element)
+            {
+                case DatePicker datePicker:
+                    if (!DateTime.TryParse(text, out var date))
+                        throw new CommandException($"\"{text}\" is not a date (yyyy-MM-dd)");
+                    datePicker.Date = date.Date;
+                    return $"{Describe(item)} = {datePicker.Date:yyyy-MM-dd}";
+                case TimePicker timePicker:
+                    if (!TimeSpan.TryParse(text, out var time))
+                        throw new CommandException($"\"{text}\" is not a time (hh:mm)");
+                    timePicker.Time = time;
+                    return $"{Describe(item)} = {time:hh\\:mm}";
+                case SearchBar searchBar:
+                    searchBar.Text = text;
+                    if (pressReturn)
+                        searchBar.OnSearchButtonPressed();
+                    return $"typed \"{text}\" into {Describe(item)}";
+                case Entry entry:
+                    if (!entry.IsEnabled)
+                        throw new CommandException($"{Describe(item)} is disabled");
+                    entry.Text = text;
+                    if (pressReturn)
+                        entry.SendCompleted();
+                    return $"typed \"{(entry.IsPassword ? new string('*', text.Length) : text)}\" into {Describe(item)}";
+                case Editor editor:
+                    editor.Text = text;
+                    if (pressReturn)
+                        editor.SendCompleted();
+                    return $"typed \"{text}\" into {Describe(item)}";
+                default:
+                    throw new CommandException($"{Describe(item)} takes no text");
+            }
+        }
+
+        private static string Pick(Screen screen, string rest)
+        {
+            var parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2 || !int.TryParse(parts[1], out var index))
+                throw new CommandException("pick NAME INDEX (INDEX from 0)");
+            var item = screen.Items.OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.HasName(parts[0]) && HasSelectedIndex(i.Element));
+            if (item == null)
+                throw new CommandException($"no picker named \"{parts[0]}\" on the screen");
+
+            if (item.Element is Picker picker)
+            {
+                if (index < -1 || index >= picker.Items.Count)
+                    throw new CommandException($"{Describe(item)} has {picker.Items.Count} items (0..{picker.Items.Count - 1})");
+                picker.SelectedIndex = index;
+                return $"{Describe(item)} = {(index >= 0 ? picker.Items[index] : "(none)")}";
+            }
+
+            item.Element.GetType().GetProperty("SelectedIndex").SetValue(item.Element, index);
+            return $"{Describe(item)} = {index}";
+        }
+
+        private static bool HasSelectedIndex(Element element)
+        {
+            var property = element?.GetType().GetProperty("SelectedIndex", BindingFlags.Public | BindingFlags.Instance);
+            return property != null && property.CanWrite && property.PropertyType == typeof(int);
+        }
+
+        private static string Row(Screen screen, string rest)
+        {
+            var parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2 || !int.TryParse(parts[1], out var index))
+                throw new CommandException("row LIST INDEX (INDEX from 0)");
+            var list = screen.Items.OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.Kind == "list" && i.HasName(parts[0]));
+            if (list == null)
+                throw new CommandException($"no list named \"{parts[0]}\" on the screen");
+            var row = screen.Items.FirstOrDefault(i => i.Kind == "row" && i.List == list.Element && i.Index == index);
+            if (row == null)
+                throw new CommandException($"list {list.Name} has no row {index} ({list.Text})");
+            return TapRow(row);
+        }
+
+        private static string Back(Application application)
+        {
+            var root = application.MainPage;
+            if (root == null)
+                throw new CommandException("no page");
+            var modals = root.Navigation.ModalStack;
+            if (modals.Count > 0)
+            {
+                var top = modals[modals.Count - 1];
+                if (!top.SendBackButtonPressed())
+                    root.Navigation.PopModalAsync();
+                return "back";
+            }
+            if (!root.SendBackButtonPressed())
+                return "back on the first page (the phone would leave the app; the host stays)";
+            return "back";
+        }
+    }
+}
