@@ -1,7 +1,9 @@
 // Stand-in for the Xamarin.Forms Android platform's set-up (Forms.Init): platform services on the main
 // loop, device info of a phone, the system resources, and a ticker that finishes animations at once.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -23,6 +25,58 @@ namespace PhoneHost
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlags(new string[0]);
             DependencyService.Register<ISystemResourcesProvider, HostSystemResourcesProvider>();
+        }
+    }
+
+    /// <summary>
+    /// What the Android renderers do as pages come and go: a page that becomes visible gets
+    /// SendAppearing, one that is no longer visible SendDisappearing (Xamarin.Forms itself sends neither).
+    /// </summary>
+    public sealed class PageLifecycle
+    {
+        private List<Page> _visible = new List<Page>();
+
+        /// <summary>Brings the visible pages up to date; call on the main thread.</summary>
+        public void Update(Application application)
+        {
+            for (int round = 0; round < 10; round++)
+            {
+                var now = new List<Page>();
+                if (application?.MainPage != null)
+                {
+                    var modals = application.MainPage.Navigation.ModalStack;
+                    AddVisible(modals.Count > 0 ? modals[modals.Count - 1] : application.MainPage, now);
+                }
+                if (now.SequenceEqual(_visible))
+                    return;
+
+                var before = _visible;
+                _visible = now;
+                foreach (var page in Enumerable.Reverse(before))
+                    if (!now.Contains(page))
+                        page.SendDisappearing();
+                foreach (var page in now)
+                    if (!before.Contains(page))
+                        page.SendAppearing();
+            }
+        }
+
+        private static void AddVisible(Page page, List<Page> visible)
+        {
+            visible.Add(page);
+            switch (page)
+            {
+                case FlyoutPage flyout:
+                    if (flyout.Detail != null)
+                        AddVisible(flyout.Detail, visible);
+                    if (flyout.Flyout != null)
+                        AddVisible(flyout.Flyout, visible);
+                    break;
+                case IPageContainer<Page> container:
+                    if (container.CurrentPage != null)
+                        AddVisible(container.CurrentPage, visible);
+                    break;
+            }
         }
     }
 

@@ -69,6 +69,7 @@ namespace PhoneHost
             var phone = new Phone(output);
             phone._messagingService = new AppFirebaseMessagingService();
             phone.Activity = new MainActivity();
+            phone.Loop.MarkWorkStart();
             phone.Loop.Invoke(() =>
             {
                 phone.Activity.OnCreate(phone.Loop);

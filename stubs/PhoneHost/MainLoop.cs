@@ -17,6 +17,8 @@ namespace PhoneHost
         private readonly List<Exception> _errors = new List<Exception>();
         private bool _busy;
         private DateTime _lastActivity = DateTime.UtcNow;
+        private long _timersAtStart;
+        private DateTime _workStart = DateTime.MinValue;
 
         public MainLoop()
         {
@@ -35,6 +37,9 @@ namespace PhoneHost
         {
             get { lock (_lock) return _errors.ToArray(); }
         }
+
+        /// <summary>Runs on the main thread after each piece of work (the platform catching up with what the app changed).</summary>
+        public Action AfterEachItem { get; set; }
 
         /// <summary>Where escaped exceptions are printed.</summary>
         public System.IO.TextWriter ErrorOutput { get; set; } = Console.Out;
@@ -97,11 +102,25 @@ namespace PhoneHost
             }
         }
 
+        /// <summary>How long background work started since MarkWorkStart (busy thread-pool threads, new timers such as Task.Delay) is waited for (default 5 s).</summary>
+        public TimeSpan BackgroundWorkLimit { get; set; } = TimeSpan.FromSeconds(5);
+
+        /// <summary>
+        /// Call before a step (a command): from then on, for BackgroundWorkLimit, thread-pool threads at work
+        /// and timers beyond those running now (Task.Delay) also keep the app from counting as idle.
+        /// </summary>
+        public void MarkWorkStart()
+        {
+            Interlocked.Exchange(ref _timersAtStart, Timer.ActiveCount);
+            lock (_lock)
+                _workStart = DateTime.UtcNow;
+        }
+
         /// <summary>
         /// Waits until the app is idle: no work queued or running on the main thread, no timer due within
         /// the quiet period, no HTTP request in flight, no thread-pool work waiting, and all that for the
-        /// quiet period. Returns false when timeout passed first. Returns true at once when the main thread
-        /// waits for a line of input (a dialog reading the console).
+        /// quiet period; see also MarkWorkStart. Returns false when timeout passed first. Returns true at
+        /// once when the main thread waits for a line of input (a dialog reading the console).
         /// </summary>
         public bool WaitForIdle(TimeSpan timeout, TimeSpan quiet)
         {
@@ -137,7 +156,20 @@ namespace PhoneHost
             }
             if (HttpActivity.InFlight > 0 || now - HttpActivity.LastChange < quiet)
                 return false;
-            return ThreadPool.PendingWorkItemCount == 0;
+            if (ThreadPool.PendingWorkItemCount > 0)
+                return false;
+            DateTime workStart;
+            lock (_lock)
+                workStart = _workStart;
+            if (now - workStart < BackgroundWorkLimit)
+            {
+                ThreadPool.GetMaxThreads(out var maxWorkers, out _);
+                ThreadPool.GetAvailableThreads(out var availableWorkers, out _);
+                var busyWorkers = maxWorkers - availableWorkers - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+                if (busyWorkers > 0 || Timer.ActiveCount > Interlocked.Read(ref _timersAtStart))
+                    return false;
+            }
+            return true;
         }
 
         private void Run()
@@ -186,10 +218,17 @@ namespace PhoneHost
 
                 try
                 {
-                    if (callback != null)
-                        callback(state);
-                    else if (timerCallback())
-                        StartTimer(timerInterval, timerCallback);
+                    try
+                    {
+                        if (callback != null)
+                            callback(state);
+                        else if (timerCallback())
+                            StartTimer(timerInterval, timerCallback);
+                    }
+                    finally
+                    {
+                        AfterEachItem?.Invoke();
+                    }
                 }
                 catch (Exception e)
                 {

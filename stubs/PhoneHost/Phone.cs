@@ -27,6 +27,8 @@ namespace PhoneHost
         {
             Output = output ?? Console.Out;
             Loop = new MainLoop { ErrorOutput = Output };
+            var lifecycle = new PageLifecycle();
+            Loop.AfterEachItem = () => lifecycle.Update(Application);
             _notificationsSeen = NotificationManager.Posted.Count;
             DeviceEvents();
         }
@@ -100,6 +102,7 @@ namespace PhoneHost
             var verb = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
             var rest = space < 0 ? "" : line.Substring(space + 1);
             string result;
+            Loop.MarkWorkStart();
             try
             {
                 if (verb == "push")
@@ -140,6 +143,7 @@ namespace PhoneHost
         public string RefreshToken()
         {
             var token = FirebaseInstanceId.Instance.RenewToken();
+            Loop.MarkWorkStart();
             Loop.Invoke(() => new AppFirebaseInstanceIdService().OnTokenRefresh());
             WaitForIdle();
             return token;

@@ -391,7 +391,7 @@ namespace PhoneHost
         private void WalkListView(ListView listView, int depth, ScreenItem outerRow)
         {
             var shown = outerRow == null;
-            var templated = listView.TemplatedItems;
+            ITemplatedItemsList<Cell> templated = listView.TemplatedItems;
             var list = Add("list", listView, (listView.IsRefreshing ? "refreshing, " : "") + $"{CountRows(listView)} rows", depth, shown, outerRow);
             if (listView.Header is View header)
                 WalkView(header, depth + 1, outerRow);
@@ -405,17 +405,17 @@ namespace PhoneHost
                 {
                     var group = templated.GetGroup(g);
                     var headerCell = group.HeaderContent;
-                    var groupText = headerCell != null ? CellText(headerCell) : group.ItemsSource?.ToString();
+                    var groupText = headerCell != null ? CellText(headerCell) : group.Name ?? group.BindingContext?.ToString();
                     if (shown)
                         _text.AppendLine($"{Indent(depth + 1)}group: {groupText}");
                     for (int i = 0; i < group.Count; i++)
-                        AddRow(listView, index++, group.ListProxy[i], group[i], depth + 2, outerRow, g, i);
+                        AddRow(listView, index++, group[i].BindingContext, group[i], depth + 2, outerRow, g, i);
                 }
             }
             else
             {
                 for (int i = 0; i < templated.Count; i++)
-                    AddRow(listView, index++, templated.ListProxy[i], templated[i], depth + 1, outerRow);
+                    AddRow(listView, index++, templated[i].BindingContext, templated[i], depth + 1, outerRow);
             }
 
             if (listView.Footer is View footer)
@@ -424,7 +424,7 @@ namespace PhoneHost
 
         private static int CountRows(ListView listView)
         {
-            var templated = listView.TemplatedItems;
+            ITemplatedItemsList<Cell> templated = listView.TemplatedItems;
             if (!listView.IsGroupingEnabled)
                 return templated.Count;
             int count = 0;

@@ -3,7 +3,6 @@ using Common.Xamarin.Device.Alarm;
 using Common.Xamarin.Device.Model;
 using Common.Xamarin.Device.Predecessor;
 using Common.Xamarin.Device.Summary;
-using Common.Xamarin.Parsers;
 using Common.Xamarin.Report;
 using Common.Xamarin.Trip;
 using Common.Xamarin.Trip.Summary;

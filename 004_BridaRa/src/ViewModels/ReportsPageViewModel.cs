@@ -15,7 +15,6 @@ using Xamarin.Forms;
 using DeviceCloud.Domain;
 using Common.Xamarin.UserDialogs;
 using EmailValidation;
-using Syncfusion.ListView.XForms.Control;
 using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
 

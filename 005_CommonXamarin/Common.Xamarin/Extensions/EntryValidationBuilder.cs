@@ -87,7 +87,7 @@ namespace Common.Xamarin.Extensions
         /// Applies the corrections to a number given as text; text that is no number comes back as
         /// it is.
         /// </summary>
-        public string Correct(string text)
+        private string Correct(string text)
         {
             if (!TryParse(text, out var value))
             {

@@ -23,8 +23,6 @@ namespace Common.Xamarin.Report
         public DateTime? CustomEndDate { get; set; }
         public string Password { get; set; }
         public string Requestor { get; set; }
-        public long? UserId { get; set; }
-        public string FilterQuery { get; set; }
     }
 
     public static class ReportRequestExtensions
@@ -45,9 +43,7 @@ namespace Common.Xamarin.Report
                 CustomStartDate = report.CustomStartDate,
                 CustomEndDate = report.CustomEndDate,
                 Password = report.Password,
-                Requestor = report.Requestor,
-                UserId = report.UserId,
-                FilterQuery = report.FilterQuery
+                Requestor = report.Requestor
             };
         }
     }

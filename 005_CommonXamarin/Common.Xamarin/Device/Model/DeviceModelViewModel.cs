@@ -11,12 +11,6 @@ namespace Common.Xamarin.Device.Model
     {
         public long Id { get; set; }
         public string Model { get; set; }
-        public string Alias { get; set; }
-        public string Name { get; set; }
-        public int? DeviceType { get; set; }
-        public double MaxBattery { get; set; }
-        public double MinBattery { get; set; }
-        public double LowBattery { get; set; }
         public ChannelSpecificationViewModel[] ChannelSpecifications { get; set; }
     }
 
@@ -28,12 +22,6 @@ namespace Common.Xamarin.Device.Model
             {
                 Id = deviceModel.Id,
                 Model = deviceModel.Model,
-                Alias = deviceModel.Alias,
-                Name = deviceModel.Name,
-                DeviceType = deviceModel.DeviceType,
-                MaxBattery = deviceModel.MaxBattery,
-                MinBattery = deviceModel.MinBattery,
-                LowBattery = deviceModel.LowBattery,
                 ChannelSpecifications = deviceModel.ChannelSpecifications?
                     .Select(specification => specification.ToViewModel())
                     .ToArray() ?? new ChannelSpecificationViewModel[0]
