@@ -18,7 +18,7 @@ namespace Common.DeviceCloud.APIClient
         private DeviceCloudClient(string baseAddress)
         {
             BaseAddress = new Uri(baseAddress);
-            Api = RestService.For<IDataAPI>(new HttpClient { BaseAddress = BaseAddress },
+            Api = Refit.Implementation.GeneratedCommon_DeviceCloud_APIClient.CreateDataApi(new HttpClient { BaseAddress = BaseAddress },
                 new RefitSettings { ContentSerializer = new NewtonsoftJsonContentSerializer() });
         }
 

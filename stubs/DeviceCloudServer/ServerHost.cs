@@ -17,6 +17,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace DeviceCloudServer
@@ -36,6 +37,7 @@ namespace DeviceCloudServer
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = baseDir });
             builder.WebHost.UseUrls(url);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
+            builder.Services.AddSingleton(state);
             var app = builder.Build();
             // DataService posts trips to BaseAddress + "/api/Trips", and a host-only Uri prints with a
             // trailing slash, so "//api/Trips" arrives: collapse repeated slashes before routing.
@@ -93,9 +95,9 @@ namespace DeviceCloudServer
         private static double Out(UserRecord user, string dataType, double value) =>
             Fahrenheit(user, dataType) ? Math.Round(value * 9 / 5 + 32, 1) : value;
 
-        /// <summary>A value in the user's unit back to the stored unit.</summary>
-        private static double In(UserRecord user, string dataType, double value) =>
-            Fahrenheit(user, dataType) ? Math.Round((value - 32) * 5 / 9, 2) : value;
+        /// <summary>A value back to the stored unit: in the unit unitLabel names ("F"/"C") when given, else in the user's unit.</summary>
+        private static double In(UserRecord user, string dataType, double value, string unitLabel = null) =>
+            dataType == "Temperature" && (unitLabel == "F" || (unitLabel != "C" && Fahrenheit(user, dataType))) ? Math.Round((value - 32) * 5 / 9, 2) : value;
 
         private static string Label(UserRecord user, string dataType) => Preference(user, dataType)?.UnitLabel ?? "";
 
@@ -357,7 +359,7 @@ namespace DeviceCloudServer
                 stored.CreatedAt = DateTime.Now;
                 stored.CreatedBy = user.User.UserName;
                 stored.DeviceSettings = null; stored.DeviceSummary = null; stored.DeviceDetail = null; stored.DeviceModel = null;
-                var record = new DeviceRecord { Device = stored, ReadingsFrom = DateTime.Now };
+                var record = new DeviceRecord { Device = stored, ReadingsFrom = CloudState.Align(DateTime.Now, stored.LoggingInterval.Value) };
                 for (var i = 0; i < model.ChannelSpecifications.Count; i++)
                 {
                     var spec = model.ChannelSpecifications[i];
@@ -366,8 +368,8 @@ namespace DeviceCloudServer
                     {
                         Id = state.NextId(), SerialNumber = stored.SerialNumber, AccountId = stored.AccountId, Channel = i,
                         ChannelName = spec.ChannelName, DataType = spec.DataType, Alias = sent?.Alias,
-                        Min = sent != null ? In(user, spec.DataType, sent.Min) : spec.Min,
-                        Max = sent != null ? In(user, spec.DataType, sent.Max) : spec.Max
+                        Min = sent != null ? In(user, spec.DataType, sent.Min, sent.UnitLabel) : spec.Min,
+                        Max = sent != null ? In(user, spec.DataType, sent.Max, sent.UnitLabel) : spec.Max
                     });
                 }
                 state.Devices.Add(record);
@@ -385,8 +387,8 @@ namespace DeviceCloudServer
                 {
                     var setting = record.Settings.FirstOrDefault(s => s.ChannelName == sent.ChannelName) ?? record.Settings.FirstOrDefault(s => s.Channel == sent.Channel);
                     if (setting == null) continue;
-                    var min = In(user, setting.DataType, sent.Min);
-                    var max = In(user, setting.DataType, sent.Max);
+                    var min = In(user, setting.DataType, sent.Min, sent.UnitLabel);
+                    var max = In(user, setting.DataType, sent.Max, sent.UnitLabel);
                     var spec = model?.ChannelSpecifications.FirstOrDefault(s => s.ChannelName == setting.ChannelName);
                     if (min >= max) return Error(400, $"{setting.ChannelName}: the minimum must be below the maximum.");
                     if (spec != null && (min < spec.Min || max > spec.Max)) return Error(400, $"{setting.ChannelName}: limits must lie within {spec.Min} and {spec.Max}.");

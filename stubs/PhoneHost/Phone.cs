@@ -121,7 +121,9 @@ namespace PhoneHost
             }
             catch (Exception e)
             {
-                result = "error: the app threw " + e;
+                var cause = e.GetBaseException();
+                var frames = (cause.StackTrace ?? "").Split('\n').Take(3).Select(f => f.TrimEnd());
+                result = $"error: the app threw {cause.GetType().FullName}: {cause.Message}{Environment.NewLine}{string.Join(Environment.NewLine, frames)}";
             }
 
             if (!WaitForIdle())

@@ -126,13 +126,13 @@ namespace PhoneHost
             return string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title;
         }
 
-        private ScreenItem Add(string kind, Element element, string text, int depth, bool shown = true, ScreenItem row = null)
+        private ScreenItem Add(string kind, Element element, string text, int depth, bool shown = true, ScreenItem row = null, bool ownLine = true)
         {
-            var item = new ScreenItem(kind, element, text, depth, shown) { Row = row };
+            var item = new ScreenItem(kind, element, WithoutIcons(text), depth, shown) { Row = row };
             var name = item.Name.Length > 0 ? " " + item.Name : "";
             item.Line = $"{new string(' ', depth * 2)}{kind}{name}: {item.Text}";
             _items.Add(item);
-            if (shown)
+            if (shown && ownLine)
                 _text.AppendLine(item.Line);
             return item;
         }
@@ -183,7 +183,7 @@ namespace PhoneHost
                     foreach (var child in tabbed.Children)
                     {
                         var selected = child == tabbed.CurrentPage;
-                        Add("tab", child, Title(child), depth + 1, false);
+                        Add("tab", child, Title(child), depth + 1, ownLine: false);
                         tabs.Append(selected ? $"[{Title(child)}] " : $" {Title(child)}  ");
                     }
                     _text.AppendLine(Indent(depth + 1) + "tabs: " + tabs.ToString().TrimEnd());
@@ -254,10 +254,10 @@ namespace PhoneHost
                     WalkListView(listView, depth, row);
                     return;
                 case Label label:
-                    var text = label.FormattedText != null ? label.FormattedText.ToString() : label.Text;
+                    var text = WithoutIcons(label.FormattedText != null ? label.FormattedText.ToString() : label.Text);
                     if (IsTappable(label))
                         Add("link", label, text, depth, shown, row);
-                    else if (!string.IsNullOrWhiteSpace(text) || label.StyleId != null || label.AutomationId != null)
+                    else if (!string.IsNullOrWhiteSpace(text) || NameOf(label).Length > 0)
                         Add("label", label, text, depth, shown, row);
                     return;
                 case Button button:
@@ -305,7 +305,7 @@ namespace PhoneHost
                         Add("busy", indicator, "...", depth, shown, row);
                     return;
                 case Slider slider:
-                    Add("value", slider, slider.Value.ToString(), depth, shown, row);
+                    Add("value", slider, $"{slider.Value:0.##}", depth, shown, row);
                     return;
                 case Stepper stepper:
                     Add("value", stepper, stepper.Value.ToString(), depth, shown, row);
@@ -344,9 +344,16 @@ namespace PhoneHost
                 return;
             }
 
+            if (element is View && Property(element, "Checked") is bool isOn && !(element is Layout))
+            {
+                // A custom check box (its renderer toggles Checked when touched).
+                Add("check", element, isOn ? "[x]" : "[ ]", depth, shown, row);
+                return;
+            }
+
             if (element is View && HasProperty(element, "Progress") && !(element is Layout))
             {
-                Add("value", element, $"{Property(element, "Progress")}", depth, shown, row);
+                Add("value", element, $"{Property(element, "Progress"):0.##}", depth, shown, row);
                 return;
             }
 
@@ -381,6 +388,14 @@ namespace PhoneHost
                 WalkView(child, depth, row);
             if (_items.Count == before && element is View && !(element is Layout) && NameOf(element).Length > 0 && !(element is ContentView) && !(element is ScrollView))
                 Add("view", element, element.GetType().Name, depth, shown, row);
+        }
+
+        // Icon-font glyphs (Unicode private use area) show as nothing on a text screen.
+        private static string WithoutIcons(string text)
+        {
+            if (text == null || !text.Any(c => c >= '\uE000' && c <= '\uF8FF'))
+                return text;
+            return new string(text.Where(c => c < '\uE000' || c > '\uF8FF').ToArray()).Trim();
         }
 
         private static string Placeholder(string placeholder)

@@ -21,7 +21,8 @@ namespace PhoneHost
     {
         /// <summary>
         /// Carries out one command on the main thread: `tap NAME|TEXT`, `type NAME TEXT` (a TEXT ending in \n
-        /// also presses the return key), `pick NAME INDEX`, `row LIST INDEX`, `back`. Returns what was done;
+        /// also presses the return key), `pick NAME INDEX`, `row LIST INDEX` (or `row INDEX`: the first list
+        /// shown), `back`. Returns what was done;
         /// throws CommandException when the screen has no such thing.
         /// </summary>
         public static string Execute(Application application, string command)
@@ -78,12 +79,18 @@ namespace PhoneHost
             }
         }
 
-        // By name first, then by the text it shows; what is shown comes before what only commands reach.
+        // What is shown before what only commands reach (a closed menu, a row's inner parts); by name, then by text.
         private static ScreenItem Find(IReadOnlyList<ScreenItem> items, string target, Func<ScreenItem, bool> filter)
         {
-            var candidates = items.Where(filter).OrderBy(i => i.Shown ? 0 : 1).ToList();
-            return candidates.FirstOrDefault(i => i.HasName(target))
-                ?? candidates.FirstOrDefault(i => string.Equals(ShownText(i).Trim(), target, StringComparison.OrdinalIgnoreCase));
+            foreach (var shown in new[] { true, false })
+            {
+                var candidates = items.Where(i => i.Shown == shown && filter(i)).ToList();
+                var found = candidates.FirstOrDefault(i => i.HasName(target))
+                    ?? candidates.FirstOrDefault(i => string.Equals(ShownText(i).Trim(), target, StringComparison.OrdinalIgnoreCase));
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         private static string ShownText(ScreenItem item)
@@ -139,6 +146,14 @@ namespace PhoneHost
 
             if (item.Kind == "row")
                 return TapRow(item);
+
+            var checkedProperty = item.Element?.GetType().GetProperty("Checked", BindingFlags.Public | BindingFlags.Instance);
+            if (item.Kind == "check" && checkedProperty != null && checkedProperty.CanWrite && checkedProperty.PropertyType == typeof(bool))
+            {
+                var isChecked = !(bool)checkedProperty.GetValue(item.Element);
+                checkedProperty.SetValue(item.Element, isChecked);
+                return $"{Describe(item)} {(isChecked ? "checked" : "unchecked")}";
+            }
 
             // A label, image or area: the nearest tap gesture up to its row, else the row itself.
             for (var element = item.Element; element != null && !(element is Page) && !(element is Cell); element = element.Parent)
@@ -284,11 +299,23 @@ namespace PhoneHost
         private static string Row(Screen screen, string rest)
         {
             var parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            if (parts.Length != 2 || !int.TryParse(parts[1], out var index))
-                throw new CommandException("row LIST INDEX (INDEX from 0)");
-            var list = screen.Items.OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.Kind == "list" && i.HasName(parts[0]));
-            if (list == null)
-                throw new CommandException($"no list named \"{parts[0]}\" on the screen");
+            int index;
+            ScreenItem list;
+            if (parts.Length == 1 && int.TryParse(parts[0], out index))
+            {
+                // No name: the first list shown.
+                list = screen.Items.FirstOrDefault(i => i.Kind == "list" && i.Shown);
+                if (list == null)
+                    throw new CommandException("no list on the screen");
+            }
+            else
+            {
+                if (parts.Length != 2 || !int.TryParse(parts[1], out index))
+                    throw new CommandException("row LIST INDEX or row INDEX (the first list; INDEX from 0)");
+                list = screen.Items.OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.Kind == "list" && i.HasName(parts[0]));
+                if (list == null)
+                    throw new CommandException($"no list named \"{parts[0]}\" on the screen");
+            }
             var row = screen.Items.FirstOrDefault(i => i.Kind == "row" && i.List == list.Element && i.Index == index);
             if (row == null)
                 throw new CommandException($"list {list.Name} has no row {index} ({list.Text})");

@@ -67,8 +67,8 @@ namespace BridaRa.ViewModels
             get => SelectedUser?.CountryCode;
             set
             {
+                SelectedUser.CountryCode = value;
                 SetProperty(ref _dialCode, value);
-                SelectedUser.CountryCode = _dialCode;
             }
         }
 
@@ -111,8 +111,8 @@ namespace BridaRa.ViewModels
                 // Whatever the view holds, masked or not, is written back to
                 // SelectedUser.PhoneNumber. SetFields later copies the formatted getter value, so
                 // the saved number may carry mask characters.
+                SelectedUser.PhoneNumber = value;
                 SetProperty(ref phoneNumber, value);
-                SelectedUser.PhoneNumber = phoneNumber;
             }
         }
 

@@ -60,6 +60,8 @@ namespace Common.Xamarin.Device.Channel
             return new ChannelStateViewModel
             {
                 Name = channelState.Name,
+                // Shown until the device's settings give the channel an alias (the graph binds it through SensorToChannelNamingConverter, which needs a value).
+                Alias = channelState.Name,
                 Reading = channelState.Reading,
                 Timestamp = channelState.Timestamp,
                 AlarmState = channelState.AlarmState,
