@@ -211,7 +211,7 @@ namespace DeviceCloudServer
         /// <summary>Readings of one channel between two times, one every step minutes (at least the logging interval).</summary>
         public List<(DateTime Time, double Value)> Readings(DeviceRecord device, DeviceSettingVm setting, DateTime from, DateTime to, int stepMinutes)
         {
-            var interval = device.Device.LoggingInterval ?? 15;
+            var interval = Math.Max(1, device.Device.LoggingInterval ?? 15);
             stepMinutes = Math.Max(interval, stepMinutes / interval * interval);
             if (from < device.ReadingsFrom) from = device.ReadingsFrom;
             var to2 = to > DateTime.Now ? DateTime.Now : to;

@@ -191,9 +191,8 @@ namespace DeviceCloudServer
             view.Devices = details
                 ? AccountDevices(state, user).Where(d => d.Device.LocationId == location.Id && d.Device.IsActive != false).Select(d => Clone(d.Device)).ToList()
                 : null;
-            view.LocationUsers = details
-                ? state.Users.Where(u => InAccount(u, location.AccountId) && !u.User.IsDeactivated && u.LocationIds.Contains(location.Id)).Select(u => UserView(state, u, false)).ToList()
-                : null;
+            view.LocationUsers = state.Users.Where(u => InAccount(u, location.AccountId) && !u.User.IsDeactivated && u.LocationIds.Contains(location.Id))
+                .Select(u => UserView(state, u, false)).ToList();
             return view;
         }
 
@@ -277,7 +276,10 @@ namespace DeviceCloudServer
                 var form = await context.Request.ReadFormAsync();
                 lock (state.Lock)
                 {
-                    var user = state.Users.FirstOrDefault(u => string.Equals(u.User.UserName, form["username"].ToString(), StringComparison.OrdinalIgnoreCase));
+                    // The login page asks for an e-mail; a user name signs in as well.
+                    var name = form["username"].ToString().Trim();
+                    var user = state.Users.FirstOrDefault(u => !u.User.IsDeactivated && (string.Equals(u.User.UserName, name, StringComparison.OrdinalIgnoreCase)
+                        || string.Equals(u.User.Email, name, StringComparison.OrdinalIgnoreCase)));
                     if (form["grant_type"] != "password" || user == null || user.User.IsDeactivated || user.Password != form["password"].ToString())
                         return Results.Json(new { error = "invalid_grant", errorDescription = "The user name or password is incorrect." }, statusCode: 400);
                     var token = Convert.ToBase64String(Guid.NewGuid().ToByteArray().Concat(Guid.NewGuid().ToByteArray()).ToArray());
@@ -353,9 +355,10 @@ namespace DeviceCloudServer
                 stored.SerialNumber = entry.SerialNumber;
                 stored.DeviceModelId = model.Id;
                 stored.IsActive = true;
-                stored.Battery = (float)model.MaxBattery;
-                stored.Wifi = -60;
-                stored.LoggingInterval = device.LoggingInterval ?? 15;
+                stored.Battery = 100;
+                stored.Wifi = 75;
+                stored.LoggingInterval = device.LoggingInterval > 0 ? device.LoggingInterval : 15;
+                stored.PredecessorDate = string.IsNullOrEmpty(device.PredecessorSerialNumber) ? default : DateTime.Now;
                 stored.CreatedAt = DateTime.Now;
                 stored.CreatedBy = user.User.UserName;
                 stored.DeviceSettings = null; stored.DeviceSummary = null; stored.DeviceDetail = null; stored.DeviceModel = null;
@@ -404,10 +407,13 @@ namespace DeviceCloudServer
                 d.Description = device.Description;
                 d.LocationId = device.LocationId;
                 d.Timezone = device.Timezone;
-                d.LoggingInterval = device.LoggingInterval ?? d.LoggingInterval;
+                if (device.LoggingInterval > 0) d.LoggingInterval = device.LoggingInterval;
                 d.Altitude = device.Altitude;
-                d.PredecessorSerialNumber = device.PredecessorSerialNumber;
-                d.PredecessorDate = device.PredecessorDate;
+                if (device.PredecessorSerialNumber != d.PredecessorSerialNumber)
+                {
+                    d.PredecessorSerialNumber = device.PredecessorSerialNumber;
+                    d.PredecessorDate = string.IsNullOrEmpty(device.PredecessorSerialNumber) ? default : DateTime.Now;
+                }
                 d.ModifiedAt = DateTime.Now;
                 d.ModifiedBy = user.User.UserName;
                 return Results.Json(DeviceView(state, user, record), CloudState.Json);
@@ -719,9 +725,8 @@ namespace DeviceCloudServer
                 stored.Description = location.Description;
                 stored.Address1 = location.Address1; stored.Address2 = location.Address2;
                 stored.City = location.City; stored.State = location.State; stored.Zip = location.Zip; stored.Country = location.Country;
-                stored.Timezone = location.Timezone;
+                // Timezone and IsTransportLocation are kept: the app's location model does not carry them.
                 stored.ParentLocationId = location.ParentLocationId;
-                stored.IsTransportLocation = location.IsTransportLocation;
                 stored.ModifiedAt = DateTime.Now;
                 stored.ModifiedBy = user.User.UserName;
                 if (location.LocationUsers != null)
@@ -758,12 +763,12 @@ namespace DeviceCloudServer
                     return Error(400, "A custom period needs a start before its end.");
                 if (report.ReportType == ReportType.EncryptedPdf && string.IsNullOrEmpty(report.Password))
                     return Error(400, "A secured PDF needs a password.");
-                var unknown = (report.SerialNumber ?? new List<string>()).Where(s => FindDevice(state, user, s) == null && !VisibleTrips(state, user).Any(t => t.Trip.SerialNumber == s)).ToList();
-                if (unknown.Count > 0) return Error(400, "Unknown device: " + string.Join(", ", unknown));
+                var unknown = (report.SerialNumber ?? new List<string>()).Where(s => FindDevice(state, user, s) == null && !VisibleTrips(state, user).Any(t => t.Trip.Id == s)).ToList();
+                if (unknown.Count > 0) return Error(400, "Unknown device or trip: " + string.Join(", ", unknown));
                 var stored = Clone(report);
                 stored.Id = state.NextId();
                 stored.UserId = user.User.Id;
-                stored.Requestor = user.User.Email;
+                stored.Requestor = string.IsNullOrEmpty(report.Requestor) ? user.User.UserName : report.Requestor;
                 stored.RequestCreated = DateTime.Now;
                 stored.Password = string.IsNullOrEmpty(report.Password) ? null : "***";
                 state.Reports.Add(stored);
@@ -779,7 +784,8 @@ namespace DeviceCloudServer
 
             app.MapGet("/api/Users/ByUsername", (HttpContext c, string username) => Guard(state, c, user =>
             {
-                var found = state.Users.FirstOrDefault(u => InAccount(user, u.User.AccountId) && string.Equals(u.User.UserName, username, StringComparison.OrdinalIgnoreCase));
+                var found = state.Users.FirstOrDefault(u => InAccount(user, u.User.AccountId) && !u.User.IsDeactivated
+                    && (string.Equals(u.User.UserName, username?.Trim(), StringComparison.OrdinalIgnoreCase) || string.Equals(u.User.Email, username?.Trim(), StringComparison.OrdinalIgnoreCase)));
                 return found == null ? Error(404, "No such user.") : Results.Json(UserView(state, found, true), CloudState.Json);
             }));
 
@@ -791,10 +797,11 @@ namespace DeviceCloudServer
 
             app.MapPost("/api/Users", (HttpContext c, [FromBody] UserVm body) => Guard(state, c, user =>
             {
-                if (string.IsNullOrWhiteSpace(body.UserName)) return Error(400, "A user needs a user name.");
                 if (string.IsNullOrWhiteSpace(body.Email)) return Error(400, "A user needs an e-mail address.");
+                // The app's user form has no user-name field: the e-mail is the user name then.
+                if (string.IsNullOrWhiteSpace(body.UserName)) body.UserName = body.Email;
                 if (string.IsNullOrEmpty(body.Password) || body.Password.Length < 6) return Error(400, "The password must be at least 6 characters long.");
-                if (state.Users.Any(u => string.Equals(u.User.UserName, body.UserName.Trim(), StringComparison.OrdinalIgnoreCase)))
+                if (state.Users.Any(u => !u.User.IsDeactivated && string.Equals(u.User.UserName, body.UserName.Trim(), StringComparison.OrdinalIgnoreCase)))
                     return Error(400, "This user name is taken.");
                 if (state.Users.Any(u => !u.User.IsDeactivated && string.Equals(u.User.Email, body.Email.Trim(), StringComparison.OrdinalIgnoreCase)))
                     return Error(400, "This e-mail address is already in use.");
@@ -834,7 +841,7 @@ namespace DeviceCloudServer
                 u2.LastName = body.LastName;
                 u2.CountryCode = body.CountryCode;
                 u2.PhoneNumber = body.PhoneNumber;
-                u2.Country = body.Country;
+                u2.Country = body.Country ?? u2.Country;
                 u2.IsSMSEnabled = body.IsSMSEnabled;
                 u2.IsEmailEnabled = body.IsEmailEnabled;
                 u2.IsPushEnabled = body.IsPushEnabled;

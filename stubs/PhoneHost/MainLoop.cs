@@ -18,6 +18,7 @@ namespace PhoneHost
         private bool _busy;
         private DateTime _lastActivity = DateTime.UtcNow;
         private long _timersAtStart;
+        private int _busyWorkersAtStart;
         private DateTime _workStart = DateTime.MinValue;
 
         public MainLoop()
@@ -102,16 +103,21 @@ namespace PhoneHost
             }
         }
 
-        /// <summary>How long background work started since MarkWorkStart (busy thread-pool threads, new timers such as Task.Delay) is waited for (default 5 s).</summary>
-        public TimeSpan BackgroundWorkLimit { get; set; } = TimeSpan.FromSeconds(5);
+        /// <summary>
+        /// How long after the last sign of work (main-thread work, an HTTP request) background work that
+        /// shows no other sign (busy thread-pool threads, new timers such as Task.Delay) is waited for (default 2 s).
+        /// </summary>
+        public TimeSpan BackgroundWorkLimit { get; set; } = TimeSpan.FromSeconds(2);
 
         /// <summary>
-        /// Call before a step (a command): from then on, for BackgroundWorkLimit, thread-pool threads at work
-        /// and timers beyond those running now (Task.Delay) also keep the app from counting as idle.
+        /// Call before a step (a command): from then on thread-pool threads at work and timers beyond those
+        /// there now (Task.Delay) also keep the app from counting as idle, for BackgroundWorkLimit after the
+        /// last other sign of work (a timer that stays, such as HttpClient's pool cleaner, costs that once).
         /// </summary>
         public void MarkWorkStart()
         {
             Interlocked.Exchange(ref _timersAtStart, Timer.ActiveCount);
+            Interlocked.Exchange(ref _busyWorkersAtStart, BusyWorkers());
             lock (_lock)
                 _workStart = DateTime.UtcNow;
         }
@@ -158,18 +164,25 @@ namespace PhoneHost
                 return false;
             if (ThreadPool.PendingWorkItemCount > 0)
                 return false;
-            DateTime workStart;
+            DateTime lastActivity;
             lock (_lock)
-                workStart = _workStart;
-            if (now - workStart < BackgroundWorkLimit)
+                lastActivity = _lastActivity > _workStart ? _lastActivity : _workStart;
+            if (HttpActivity.LastChange > lastActivity)
+                lastActivity = HttpActivity.LastChange;
+            if (now - lastActivity < BackgroundWorkLimit)
             {
-                ThreadPool.GetMaxThreads(out var maxWorkers, out _);
-                ThreadPool.GetAvailableThreads(out var availableWorkers, out _);
-                var busyWorkers = maxWorkers - availableWorkers - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
-                if (busyWorkers > 0 || Timer.ActiveCount > Interlocked.Read(ref _timersAtStart))
+                if (BusyWorkers() > Volatile.Read(ref _busyWorkersAtStart) || Timer.ActiveCount > Interlocked.Read(ref _timersAtStart))
                     return false;
             }
             return true;
+        }
+
+        // Thread-pool threads running work now (a test runner keeps some of its own busy).
+        private static int BusyWorkers()
+        {
+            ThreadPool.GetMaxThreads(out var maxWorkers, out _);
+            ThreadPool.GetAvailableThreads(out var availableWorkers, out _);
+            return maxWorkers - availableWorkers;
         }
 
         private void Run()

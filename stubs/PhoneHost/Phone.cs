@@ -58,10 +58,18 @@ namespace PhoneHost
         /// <summary>What the notification hubs hold.</summary>
         public IReadOnlyList<Registration> HubRegistrations => NotificationHub.Registrations;
 
-        /// <summary>Runs func on the main thread and returns its result.</summary>
-        public T Invoke<T>(Func<T> func) => Loop.Invoke(func);
+        /// <summary>Runs func on the main thread and returns its result (a step: WaitForIdle then waits for what it started).</summary>
+        public T Invoke<T>(Func<T> func)
+        {
+            Loop.MarkWorkStart();
+            return Loop.Invoke(func);
+        }
 
-        public void Invoke(Action action) => Loop.Invoke(action);
+        public void Invoke(Action action)
+        {
+            Loop.MarkWorkStart();
+            Loop.Invoke(action);
+        }
 
         /// <summary>The screen now (captured on the main thread).</summary>
         public Screen Capture() => Loop.Invoke(() => Screen.Capture(Application));

@@ -155,7 +155,6 @@ namespace PhoneHost
                         }
                         else
                         {
-                            var start = _items.Count;
                             var menu = new Screen();
                             menu.WalkPage(flyout.Flyout, depth + 1);
                             var entries = menu._items.Where(i => i.Kind == "tap" || i.Kind == "button" || i.Kind == "toolbar" || i.Kind == "link").ToList();
@@ -200,6 +199,8 @@ namespace PhoneHost
                     else
                         foreach (var toolbarItem in content.ToolbarItems)
                             Add("toolbar", toolbarItem, toolbarItem.Text, depth + 1);
+                    if (Property(content, "IsScanning") is bool scanning && scanning)
+                        _text.AppendLine(Indent(depth + 1) + "camera: scanning (type camera TEXT: the camera reads TEXT)");
                     if (content.Content != null)
                         WalkView(content.Content, depth + 1, null);
                     break;

@@ -20,8 +20,9 @@ namespace PhoneHost
     public static class ScreenCommands
     {
         /// <summary>
-        /// Carries out one command on the main thread: `tap NAME|TEXT`, `type NAME TEXT` (a TEXT ending in \n
-        /// also presses the return key), `pick NAME INDEX`, `row LIST INDEX` (or `row INDEX`: the first list
+        /// Carries out one command on the main thread: `tap NAME|TEXT`, `type NAME TEXT` (entries, search
+        /// bars, date/time pickers, sliders; a TEXT ending in \n also presses the return key; on a scanner
+        /// page the camera reads TEXT), `pick NAME INDEX`, `row LIST INDEX` (or `row INDEX`: the first list
         /// shown), `back`. Returns what was done;
         /// throws CommandException when the screen has no such thing.
         /// </summary>
@@ -214,7 +215,7 @@ namespace PhoneHost
             if (name.Length == 0)
                 throw new CommandException("type into what? (type NAME TEXT)");
 
-            Func<ScreenItem, bool> isInput = i => i.Kind == "entry" || i.Kind == "search" || i.Kind == "date" || i.Kind == "time";
+            Func<ScreenItem, bool> isInput = i => i.Kind == "entry" || i.Kind == "search" || i.Kind == "date" || i.Kind == "time" || i.Element is Slider || i.Element is Stepper;
             var item = screen.Items.Where(isInput).OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.HasName(name))
                 ?? screen.Items.Where(isInput).FirstOrDefault(i => i.Element is InputView input && string.Equals(input.Placeholder, name, StringComparison.OrdinalIgnoreCase));
 
@@ -228,9 +229,10 @@ namespace PhoneHost
                     var formatType = resultType.Assembly.GetType("ZXing.BarcodeFormat");
                     var pointsType = resultType.Assembly.GetType("ZXing.ResultPoint").MakeArrayType();
                     var constructor = resultType.GetConstructor(new[] { typeof(string), typeof(byte[]), pointsType, formatType });
-                    var result = constructor.Invoke(new object[] { space < 0 ? name : rest, null, null, Enum.Parse(formatType, "QR_CODE") });
+                    var scanned = space < 0 ? name : text;
+                    var result = constructor.Invoke(new object[] { scanned, null, null, Enum.Parse(formatType, "QR_CODE") });
                     scan.Invoke(screen.Page, new[] { result });
-                    return "scanned " + (space < 0 ? name : rest);
+                    return "the camera read " + scanned;
                 }
                 throw new CommandException($"no entry named \"{name}\" on the screen");
             }
@@ -247,6 +249,16 @@ namespace PhoneHost
                         throw new CommandException($"\"{text}\" is not a time (hh:mm)");
                     timePicker.Time = time;
                     return $"{Describe(item)} = {time:hh\\:mm}";
+                case Slider slider:
+                    if (!double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var sliderValue))
+                        throw new CommandException($"\"{text}\" is not a number");
+                    slider.Value = sliderValue;
+                    return $"{Describe(item)} = {slider.Value:0.##}";
+                case Stepper stepper:
+                    if (!double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var stepperValue))
+                        throw new CommandException($"\"{text}\" is not a number");
+                    stepper.Value = stepperValue;
+                    return $"{Describe(item)} = {stepper.Value:0.##}";
                 case SearchBar searchBar:
                     searchBar.Text = text;
                     if (pressReturn)

@@ -63,27 +63,32 @@ namespace BridaRa.Tests
         /// <summary>A new start of the app (as after closing it), with the same HOME and server.</summary>
         public string Restart()
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetIn(new StringReader(""));
-            Console.SetOut(output);
-            try
+            var result = Capture(() =>
             {
                 Phone = Phone.Start(TextWriter.Null);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            User = Phone.Capture().Page is Views.LoginPageXaml ? null : User;
-            return output.ToString();
+                return "";
+            }, new string[0]);
+            if (Page is Views.LoginPageXaml)
+                User = null;
+            return result;
         }
 
         /// <summary>
         /// Runs one phone command; dialogs read the given answers (then end of input = cancel).
         /// Returns the command's result, the device events and what dialogs printed.
         /// </summary>
-        public string Try(string command, params string[] answers)
+        public string Try(string command, params string[] answers) => Capture(() => Phone.Execute(command), answers);
+
+        /// <summary>Runs action on the phone's main thread (e.g. a view model's command), waits for the app, returns what dialogs printed.</summary>
+        public string Act(Action action, params string[] answers) => Capture(() =>
+        {
+            Phone.Loop.MarkWorkStart();
+            Phone.Invoke(action);
+            Phone.WaitForIdle();
+            return "";
+        }, answers);
+
+        private string Capture(Func<string> run, string[] answers)
         {
             var output = new StringWriter();
             var console = Console.Out;
@@ -91,7 +96,7 @@ namespace BridaRa.Tests
             Console.SetOut(output);
             try
             {
-                var result = Phone.Execute(command);
+                var result = run();
                 return result + Environment.NewLine + output;
             }
             finally
@@ -109,34 +114,78 @@ namespace BridaRa.Tests
             return result;
         }
 
-        /// <summary>Signs in through the login page (logging out first if someone else is signed in).</summary>
+        /// <summary>Signs in through the login page with the seeded password (logging out first if someone else is signed in).</summary>
         public string SignIn(string user = "admin", string password = null)
         {
-            if (User == user)
+            if (User == user && !(Page is Views.LoginPageXaml))
                 return "";
-            if (User != null)
-                Logout();
+            SignOut();
             Do("type EmailEntry " + user);
-            Do("type PasswordEntry " + (password ?? (user == "admin" ? "Admin123!" : user == "user" ? "User123!" : "Other123!")));
+            Do("type PasswordEntry " + (password ?? Cloud.Users.First(u => u.User.UserName == user).Password));
             var result = Do("tap SignInButton");
-            if (!(Phone.Capture().Page is Views.LoginPageXaml))
-                User = user;
+            Assert.False(Page is Views.LoginPageXaml, "sign-in as " + user + " failed: " + result);
+            User = user;
             return result;
         }
 
         /// <summary>Logout from the menu.</summary>
         public string Logout()
         {
-            var result = Do("tap Logout");
+            var result = Do("tap Button_GoToLogout");
             User = null;
             return result;
         }
 
-        /// <summary>Signs in (if needed) and opens a menu entry by its x:Name (Devices, Users, Reports, ...).</summary>
-        public string Open(string menu, string user = "admin")
+        /// <summary>Back on the login page with no saved credentials.</summary>
+        public void SignOut()
+        {
+            if (!(Page is Views.LoginPageXaml))
+                Logout();
+        }
+
+        /// <summary>The rows a list on screen shows (Item = the row's object).</summary>
+        public System.Collections.Generic.List<ScreenItem> Rows(string list) =>
+            Phone.Capture().Items.Where(i => i.Kind == "row" && i.List != null && (i.List.StyleId == list || i.List.AutomationId == list)).ToList();
+
+        /// <summary>The index of the first row of list whose text contains text.</summary>
+        public int RowOf(string list, string text) => Rows(list).First(r => r.Text.Contains(text)).Index;
+
+        /// <summary>A private field of one of the app's objects (services the pages hold).</summary>
+        public static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+
+        /// <summary>The cloud API as the app calls it, with a token of the given seeded user.</summary>
+        public Common.DeviceCloud.APIClient.IDataAPI Api => Common.DeviceCloud.APIClient.DeviceCloudClient.CreateLocalhost().Api;
+
+        public string Token(string user = "admin") => Api.GetToken(new System.Collections.Generic.Dictionary<string, string>
+        {
+            { "grant_type", "password" }, { "username", user }, { "password", Cloud.Users.First(u => u.User.UserName == user).Password }
+        }).GetAwaiter().GetResult().AccessToken;
+
+        /// <summary>A deep copy of a cloud record.</summary>
+        public static T Copy<T>(T record) =>
+            System.Text.Json.JsonSerializer.Deserialize<T>(System.Text.Json.JsonSerializer.Serialize(record, CloudState.Json), CloudState.Json);
+
+        /// <summary>Puts a cloud record back as it was when the returned object is disposed (tests share the server).</summary>
+        public IDisposable Keep<T>(T record, Action<T, T> restore) where T : class
+        {
+            var copy = Copy(record);
+            return new Undo(() => { lock (Cloud.Lock) restore(record, copy); });
+        }
+
+        private sealed class Undo : IDisposable
+        {
+            private readonly Action _undo;
+            public Undo(Action undo) { _undo = undo; }
+            public void Dispose() => _undo();
+        }
+
+        /// <summary>Signs in (if needed) and opens a menu entry by its x:Name (Devices, InactiveDevices, TripsGo, Locations, Users, Reports, About, ...).</summary>
+        public string Open(string menu, string user = "admin", params string[] answers)
         {
             SignIn(user);
-            return Do("tap " + menu);
+            var menuPage = (Xamarin.Forms.MasterDetailPage)Phone.Application.MainPage;
+            return Do("tap " + Phone.Invoke(() => menuPage.FindByName<Xamarin.Forms.View>(menu).AutomationId), answers);
         }
 
         /// <summary>The page on screen.</summary>

@@ -22,7 +22,7 @@ namespace BridaRa.Services
         /// pageSize and pageIndex page the device list; isActive selects active or inactive
         /// devices.
         /// </summary>
-        Task<ObservableCollection<DeviceViewModel>> GetDevices(int pageSize = 0, int pageIndex = 1, bool isActive = true);
+        Task<ObservableCollection<DeviceViewModel>> GetDevices(int pageSize, int pageIndex, bool isActive);
         Task<List<DeviceViewModel>> GetDevicesInUserLocations(int pageSize, int pageIndex, bool isActive);
         Task<ObservableCollection<DeviceViewModel>> GetDevicesForLocationPaginated(int locId , int pagesize, int index);
         /// <summary>

@@ -381,6 +381,8 @@ namespace BridaRa.ViewModels
 
                 SelectedUser.Password = StringResources.CensoredPassword;
                 SelectedUser.ConfirmPassword = StringResources.CensoredPassword;
+
+                DialCode = SelectedUser.CountryCode;
             }
 
             // Delete is offered only for an existing user, and only when either the admin is not

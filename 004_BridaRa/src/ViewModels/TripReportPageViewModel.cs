@@ -231,7 +231,8 @@ namespace BridaRa.ViewModels
                 CustomEndDate = Trip.EndDate,
                 CustomStartDate = Trip.StartDate,
                 Recipients = _commaSeparatedEmailList,
-                ReportType = SelectedReportFormat
+                ReportType = SelectedReportFormat,
+                Password = SecuredPDFSelected ? ReportPassword : null
             };
             
             try
