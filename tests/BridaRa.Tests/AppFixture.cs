@@ -162,6 +162,15 @@ namespace BridaRa.Tests
             { "grant_type", "password" }, { "username", user }, { "password", Cloud.Users.First(u => u.User.UserName == user).Password }
         }).GetAwaiter().GetResult().AccessToken;
 
+        /// <summary>A factory serial/key pair of the model not yet registered; AddDeviceViewModel verifies only 9-character serials and keys.</summary>
+        public static FactoryEntry FreeFactoryPair(CloudState cloud, long modelId)
+        {
+            var free = cloud.Factory.Where(e => e.DeviceModelId == modelId && cloud.Devices.All(d => d.Device.SerialNumber != e.SerialNumber)).ToList();
+            Assert.True(free.Any(e => e.SerialNumber.Length == 9 && e.DeviceKey.Length == 9),
+                "the server has no free 9-character serial/key pair of model " + modelId + ": " + string.Join(", ", free.Select(e => e.SerialNumber + "/" + e.DeviceKey)));
+            return free.First(e => e.SerialNumber.Length == 9 && e.DeviceKey.Length == 9);
+        }
+
         /// <summary>A deep copy of a cloud record.</summary>
         public static T Copy<T>(T record) =>
             System.Text.Json.JsonSerializer.Deserialize<T>(System.Text.Json.JsonSerializer.Serialize(record, CloudState.Json), CloudState.Json);
@@ -185,7 +194,7 @@ namespace BridaRa.Tests
         {
             SignIn(user);
             var menuPage = (Xamarin.Forms.MasterDetailPage)Phone.Application.MainPage;
-            return Do("tap " + Phone.Invoke(() => menuPage.FindByName<Xamarin.Forms.View>(menu).AutomationId), answers);
+            return Do("tap " + Phone.Invoke(() => ((Xamarin.Forms.View)menuPage.FindByName(menu)).AutomationId), answers);
         }
 
         /// <summary>The page on screen.</summary>

@@ -69,7 +69,7 @@ namespace BridaRa.Tests
         {
             f.SignIn("user");
 
-            var page = Assert.IsType<DevicesPage>(f.Page);
+            Assert.IsType<DevicesPage>(f.Page);
             Assert.IsType<TLMasterDetailPage>(f.Phone.Application.MainPage);
             var data = AppFixture.Field<IDataService>(f.ViewModel<DevicesPageViewModel>(), "_dataService");
             Assert.Equal(Cloud.Models.Select(m => m.Model), data.DeviceModels.Select(m => m.Model));
@@ -103,6 +103,7 @@ namespace BridaRa.Tests
             f.Do("tap Button_GoToUsers");
             Assert.IsType<UsersPage>(f.Page);
             Assert.Equal(5, new LocalSettingsService().SelectedTabIndex);
+            Assert.Equal(9, f.Phone.Capture().Items.Count(i => i.Kind == "menu"));
             Assert.Equal((Color)Application.Current.Resources["HamburgerMenuSelectedItemColor"],
                 f.Phone.Invoke(() => menu.FindByName<StackLayout>("Users").BackgroundColor));
 
@@ -272,7 +273,7 @@ namespace BridaRa.Tests
         [Fact]
         public void AddDevice_ScannedQrCodeVerifiedAndCreated()
         {
-            var factory = Cloud.Factory.First(e => e.DeviceModelId == 21 && Cloud.Devices.All(d => d.Device.SerialNumber != e.SerialNumber));
+            var factory = AppFixture.FreeFactoryPair(Cloud, 21);
             f.Open("Devices");
             f.Do("tap Button_GoToAddDevice");
             f.Do("tap Button_GoToDeviceQRPage");

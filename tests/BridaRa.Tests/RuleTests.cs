@@ -109,7 +109,7 @@ namespace BridaRa.Tests
         [Fact]
         public void AddDevice_WrongKey_IsRefused()
         {
-            var factory = f.Cloud.Factory.First(e => f.Cloud.Devices.All(d => d.Device.SerialNumber != e.SerialNumber));
+            var factory = AppFixture.FreeFactoryPair(f.Cloud, 22);
             f.Open("Devices");
             f.Do("tap Button_GoToAddDevice");
             f.Do("type Entry_DeviceSerialNumber " + factory.SerialNumber);
