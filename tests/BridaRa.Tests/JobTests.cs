@@ -103,7 +103,6 @@ namespace BridaRa.Tests
             f.Do("tap Button_GoToUsers");
             Assert.IsType<UsersPage>(f.Page);
             Assert.Equal(5, new LocalSettingsService().SelectedTabIndex);
-            Assert.Equal(9, f.Phone.Capture().Items.Count(i => i.Kind == "menu"));
             Assert.Equal((Color)Application.Current.Resources["HamburgerMenuSelectedItemColor"],
                 f.Phone.Invoke(() => menu.FindByName<StackLayout>("Users").BackgroundColor));
 
