@@ -28,8 +28,10 @@ namespace BridaRa.Tests
             Home = Path.Combine(Path.GetTempPath(), "bridara-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("HOME", Home);
+            // A dialog reading the test host's own standard input would wait forever: end of input = cancel.
+            Console.SetIn(new StringReader(""));
             Server = StartServer();
-            Phone = Phone.Start(TextWriter.Null);
+            Restart();
         }
 
         // Other runs on this machine may hold the port for a while: wait for it up to a minute.

@@ -178,10 +178,10 @@ namespace BridaRa.Tests
         [Fact]
         public void DeviceGraph_ShowsLatestReadingsAndSeriesPerChannel()
         {
-            var token = f.Token();
-            var served = f.Api.GetLatestDeviceData("6537101", token).GetAwaiter().GetResult();
             OpenDevice("Warehouse aisle 3");
             var vm = f.ViewModel<DeviceGraphInfoPageViewModel>();
+            var token = f.Token();
+            var served = f.Api.GetLatestDeviceData("6537101", token).GetAwaiter().GetResult();
 
             Assert.Equal("sensor1", vm.SelectedChannel.Name);
             Assert.Equal(served.Channels[0].Reading, vm.SelectedChannel.Reading);
@@ -201,9 +201,9 @@ namespace BridaRa.Tests
         [Fact]
         public void DeviceHistoryAndAlarmComments_AlarmsNewestFirstAndCommentReachesServer()
         {
-            var served = f.Api.GetEventHistory("6537101", 15, 1, f.Token()).GetAwaiter().GetResult();
             OpenDevice("Warehouse aisle 3");
             f.Do("tap History");
+            var served = f.Api.GetEventHistory("6537101", 15, 1, f.Token()).GetAwaiter().GetResult();
 
             var alarms = f.Rows("List_DeviceAlarms").Select(r => (DeviceAlarmViewModel)r.Item).ToList();
             Assert.Equal(served.Select(a => a.Id), alarms.Select(a => a.Id));
@@ -225,9 +225,9 @@ namespace BridaRa.Tests
         [Fact]
         public void DeviceSummary_ShowsServerValuesPerChannel()
         {
-            var served = f.Api.GetDeviceSummary("6537101", f.Token()).GetAwaiter().GetResult();
             OpenDevice("Warehouse aisle 3");
             f.Do("tap Summary");
+            var served = f.Api.GetDeviceSummary("6537101", f.Token()).GetAwaiter().GetResult();
 
             var rows = f.Phone.Capture().Items.Where(i => i.Kind == "row").Select(r => r.Text).ToList();
             string Row(string label) => rows.First(r => r.StartsWith(label));
@@ -321,6 +321,10 @@ namespace BridaRa.Tests
             f.Do("tap delete", "1");
             Assert.False(added.IsActive);
             Assert.DoesNotContain(f.Rows("LocationList"), r => r.Text.Contains("Depot Kiel"));
+
+            f.Open("Locations", "user");
+            var own = Cloud.Users.First(u => u.User.UserName == "user").LocationIds;
+            Assert.Equal(Cloud.Locations.Where(l => own.Contains(l.Id) && !l.IsTransportLocation).Select(l => l.Name).OrderBy(n => n), f.Rows("LocationList").Select(r => r.Text.Trim()));
         }
 
         [Fact]
@@ -400,7 +404,9 @@ namespace BridaRa.Tests
                 Assert.Equal("sensor2", graph.SelectedTripChannel.ChannelName);
 
                 f.Do("tap History");
-                Assert.Equal(trip.Events.Count, f.Rows("EventsList").Count);
+                var events = f.Rows("EventsList").Select(r => (DeviceAlarmViewModel)r.Item).ToList();
+                Assert.Equal(trip.Events.Count, events.Count);
+                Assert.Equal(events.OrderByDescending(e => e.Timestamp), events);
 
                 f.Do("tap Summary");
                 var summary = f.Api.GetTripSummary(trip.Trip.Id, token).GetAwaiter().GetResult();
@@ -412,6 +418,8 @@ namespace BridaRa.Tests
 
                 f.Do("tap Settings");
                 Assert.Contains(trip.Trip.SerialNumber, f.Screen);
+                Assert.All(trip.Trip.TripSettings, t => Assert.Contains($"\"{t.Min}\"", f.Screen));
+                Assert.All(trip.Trip.TripSettings, t => Assert.Contains($"\"{t.Max}\"", f.Screen));
                 f.Do("tap DeleteButton", "1");
                 Assert.True(trip.Trip.IsDeleted);
             }
@@ -452,14 +460,20 @@ namespace BridaRa.Tests
             Assert.Equal(new[] { "admin@bridara.example", "qa@bridara.example" }, report.Recipients.Split(',').Select(r => r.Trim()));
         }
 
+        /// <summary>
+        /// Off the device Xamarin.Essentials' AppInfo throws (the served package's documented limit; its calls
+        /// are kept): the menu entry reaches AboutPage's view model, and the host reports that exception.
+        /// </summary>
         [Fact]
-        public void About_ShowsVersionAndBuild()
+        public void About_ReachesVersionAndBuildWhichAppInfoRefusesOffDevice()
         {
-            f.Open("About");
-            var vm = f.ViewModel<AboutPageViewModel>();
-            Assert.Contains(vm.Version, f.Screen);
-            Assert.Contains(vm.Build, f.Screen);
-            Assert.Matches(@"Version: \d", vm.Version);
+            f.SignIn();
+            var result = f.Try("tap Button_GoToAbout");
+
+            Assert.Equal(7, new LocalSettingsService().SelectedTabIndex);
+            Assert.Contains("NotImplementedInReferenceAssemblyException", result);
+            Assert.Contains("at Xamarin.Essentials.AppInfo.get_VersionString()", result);
+            Assert.Contains("at " + typeof(AboutPageViewModel).FullName + ".get_Version()", result);
         }
 
         [Fact]
@@ -484,6 +498,18 @@ namespace BridaRa.Tests
             registration = Assert.Single(f.Phone.HubRegistrations);
             Assert.Equal(token, registration.PNSHandle);
             Assert.Contains(id, registration.Tags);
+
+            var play = Android.Gms.Common.GoogleApiAvailability.Instance;
+            play.Availability = Android.Gms.Common.ConnectionResult.ServiceVersionUpdateRequired;
+            try
+            {
+                Assert.Contains(play.GetErrorString(play.Availability), f.Act(() => f.Phone.PushService.OnResume()));
+            }
+            finally
+            {
+                play.Availability = Android.Gms.Common.ConnectionResult.Success;
+            }
+            Assert.DoesNotContain("android alert", f.Act(() => f.Phone.PushService.OnResume()));
 
             f.Logout();
             Assert.Empty(f.Phone.HubRegistrations);
