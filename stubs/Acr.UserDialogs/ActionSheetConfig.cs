@@ -12,8 +12,8 @@ namespace Acr.UserDialogs
             Action = action;
         }
 
-        public string Text { get; set; }
-        public Action Action { get; set; }
+        public string Text { get; }
+        public Action Action { get; }
     }
 
     public class ActionSheetConfig
@@ -22,15 +22,15 @@ namespace Acr.UserDialogs
         public IList<ActionSheetOption> Options { get; set; } = new List<ActionSheetOption>();
         public ActionSheetOption Cancel { get; set; }
 
-        public ActionSheetConfig Add(string text, Action action = null, string icon = null)
+        public ActionSheetConfig Add(string text, Action action, string icon = null)
         {
             Options.Add(new ActionSheetOption(text, action));
             return this;
         }
 
-        public ActionSheetConfig SetCancel(string text = null, Action action = null)
+        public ActionSheetConfig SetCancel(string text)
         {
-            Cancel = new ActionSheetOption(text ?? "Cancel", action);
+            Cancel = new ActionSheetOption(text, null);
             return this;
         }
     }

@@ -11,56 +11,47 @@ namespace Acr.UserDialogs
 {
     public static class UserDialogs
     {
-        public static IUserDialogs Instance { get; set; } = new ConsoleUserDialogs();
+        public static IUserDialogs Instance { get; } = new ConsoleUserDialogs();
     }
 
     public class ConsoleUserDialogs : IUserDialogs
     {
-        public void Alert(string message, string title = null, string okText = null)
+        public void Alert(string message, string title = null)
         {
-            Console.WriteLine($"[alert] {Heading(title)}{message} [{okText ?? "OK"}]");
+            AlertAsync(message, title);
         }
 
-        public Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null)
+        public Task AlertAsync(string message, string title = null, string okText = null)
         {
-            Alert(message, title, okText);
+            Console.WriteLine($"[alert] {Heading(title)}{message} [{okText ?? "OK"}]");
             return Task.CompletedTask;
         }
 
-        public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null)
+        public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null)
         {
-            okText = okText ?? "OK";
-            cancelText = cancelText ?? "Cancel";
             Console.WriteLine($"[confirm] {Heading(title)}{message}");
-            var index = Choose(new[] { okText }, cancelText);
-            return Task.FromResult(index == 0);
+            return Task.FromResult(Choose(new[] { okText ?? "OK" }, cancelText ?? "Cancel") == 0);
         }
 
         public void ActionSheet(ActionSheetConfig config)
         {
-            var options = config.Options.ToList();
             Console.WriteLine($"[action sheet] {config.Title}");
-            var index = Choose(options.Select(o => o.Text).ToList(), config.Cancel?.Text);
-            var chosen = index >= 0 ? options[index] : config.Cancel;
+            var index = Choose(config.Options.Select(o => o.Text).ToList(), config.Cancel?.Text);
+            var chosen = index >= 0 ? config.Options[index] : config.Cancel;
             chosen?.Action?.Invoke();
         }
 
         public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
         {
-            var choices = buttons.ToList();
-            if (destructive != null)
-                choices.Add(destructive);
             Console.WriteLine($"[action sheet] {title}");
-            var index = Choose(choices, cancel);
-            return Task.FromResult(index >= 0 ? choices[index] : cancel);
+            var index = Choose(buttons, cancel);
+            return Task.FromResult(index >= 0 ? buttons[index] : cancel);
         }
 
         public IDisposable Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, bool showMask = false)
         {
-            if (!show)
-                return new Done(null);
             Console.WriteLine($"[loading] {title ?? "Loading..."}");
-            return new Done(() => Console.WriteLine("[loading done]"));
+            return new Done();
         }
 
         public void Toast(string message)
@@ -71,10 +62,9 @@ namespace Acr.UserDialogs
         public void Prompt(PromptConfig config)
         {
             Console.WriteLine($"[prompt] {Heading(config.Title)}{config.Message}");
-            Console.WriteLine(config.IsCancellable ? "  type the value, or Cancel" : "  type the value");
+            Console.WriteLine("  type the value, or Cancel");
             var line = Console.In.ReadLine();
-            var cancelled = line == null
-                || (config.IsCancellable && string.Equals(line.Trim(), "Cancel", StringComparison.OrdinalIgnoreCase));
+            var cancelled = line == null || string.Equals(line.Trim(), "Cancel", StringComparison.OrdinalIgnoreCase);
             config.OnAction?.Invoke(new PromptResult(!cancelled, cancelled ? null : line));
         }
 
@@ -101,14 +91,7 @@ namespace Acr.UserDialogs
 
         class Done : IDisposable
         {
-            Action _onDispose;
-            public Done(Action onDispose) { _onDispose = onDispose; }
-
-            public void Dispose()
-            {
-                _onDispose?.Invoke();
-                _onDispose = null;
-            }
+            public void Dispose() => Console.WriteLine("[loading done]");
         }
     }
 }

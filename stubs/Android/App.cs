@@ -23,10 +23,7 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions)
         {
-            Actions = actions;
         }
-
-        public string[] Actions { get; }
     }
 
     public enum NotificationImportance
@@ -57,32 +54,20 @@ namespace Android.App
         public NotificationChannel(string id, string name, NotificationImportance importance)
         {
             Id = id;
-            Name = name;
-            Importance = importance;
         }
 
         public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
         public string Description { get; set; }
     }
 
+    /// <summary>A posted notification: what the phone shows of it.</summary>
     public class Notification
     {
         public const string CategoryAlarm = "alarm";
 
         public string ChannelId { get; internal set; }
-        public int SmallIcon { get; internal set; }
-        public int Visibility { get; internal set; }
-        public string Category { get; internal set; }
-        public string TickerText { get; internal set; }
         public string Title { get; internal set; }
         public string Text { get; internal set; }
-        public string BigText { get; internal set; }
-        public int Defaults { get; internal set; }
-        public Uri Sound { get; internal set; }
-        public bool AutoCancel { get; internal set; }
-        public PendingIntent ContentIntent { get; internal set; }
     }
 
     /// <summary>The system's notification service: one per process, reached through GetSystemService.</summary>
@@ -120,24 +105,12 @@ namespace Android.App
         }
     }
 
+    /// <summary>The intent a notification opens; nothing on the stand-in phone taps it.</summary>
     public class PendingIntent
     {
-        private PendingIntent(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-        {
-            Context = context;
-            RequestCode = requestCode;
-            Intent = intent;
-            Flags = flags;
-        }
-
-        public Context Context { get; }
-        public int RequestCode { get; }
-        public Intent Intent { get; }
-        public PendingIntentFlags Flags { get; }
-
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent(context, requestCode, intent, flags);
+            return new PendingIntent();
         }
     }
 

@@ -32,7 +32,8 @@ namespace Android.Content
                 {
                     var result = new Dictionary<string, IReadOnlyDictionary<string, int>>();
                     foreach (var pair in Preferences)
-                        result[pair.Key] = pair.Value.Snapshot();
+                        lock (pair.Value.Values)
+                            result[pair.Key] = new Dictionary<string, int>(pair.Value.Values);
                     return result;
                 }
             }
@@ -66,76 +67,38 @@ namespace Android.Content
         bool Commit();
     }
 
-    internal class SharedPreferences : ISharedPreferences
+    /// <summary>A preferences file; its editor writes straight into it (Commit has nothing left to do).</summary>
+    internal class SharedPreferences : ISharedPreferences, ISharedPreferencesEditor
     {
-        private readonly Dictionary<string, int> _values = new Dictionary<string, int>();
+        internal readonly Dictionary<string, int> Values = new Dictionary<string, int>();
 
         public int GetInt(string key, int defValue)
         {
-            lock (_values)
-                return _values.TryGetValue(key, out var value) ? value : defValue;
+            lock (Values)
+                return Values.TryGetValue(key, out var value) ? value : defValue;
         }
 
-        public ISharedPreferencesEditor Edit()
+        public ISharedPreferencesEditor Edit() => this;
+
+        public ISharedPreferencesEditor PutInt(string key, int value)
         {
-            return new Editor(this);
+            lock (Values)
+                Values[key] = value;
+            return this;
         }
 
-        internal IReadOnlyDictionary<string, int> Snapshot()
-        {
-            lock (_values)
-                return new Dictionary<string, int>(_values);
-        }
-
-        private class Editor : ISharedPreferencesEditor
-        {
-            private readonly SharedPreferences _preferences;
-            private readonly Dictionary<string, int> _changes = new Dictionary<string, int>();
-
-            public Editor(SharedPreferences preferences)
-            {
-                _preferences = preferences;
-            }
-
-            public ISharedPreferencesEditor PutInt(string key, int value)
-            {
-                _changes[key] = value;
-                return this;
-            }
-
-            public bool Commit()
-            {
-                lock (_preferences._values)
-                    foreach (var change in _changes)
-                        _preferences._values[change.Key] = change.Value;
-                return true;
-            }
-        }
+        public bool Commit() => true;
     }
 
+    /// <summary>The intent a notification would open; nothing on the stand-in phone starts it.</summary>
     public class Intent
     {
-        private readonly Dictionary<string, string> _extras = new Dictionary<string, string>();
-
         public Intent(Context packageContext, Type type)
         {
-            Component = type;
         }
 
-        public Type Component { get; }
-        public ActivityFlags Flags { get; private set; }
-        public IReadOnlyDictionary<string, string> Extras => _extras;
+        public Intent AddFlags(ActivityFlags flags) => this;
 
-        public Intent AddFlags(ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
-
-        public Intent PutExtra(string name, string value)
-        {
-            _extras[name] = value;
-            return this;
-        }
+        public Intent PutExtra(string name, string value) => this;
     }
 }

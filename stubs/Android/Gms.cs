@@ -8,9 +8,7 @@ namespace Android.Gms.Common
     public static class ConnectionResult
     {
         public const int Success = 0;
-        public const int ServiceMissing = 1;
         public const int ServiceVersionUpdateRequired = 2;
-        public const int ServiceDisabled = 3;
     }
 
     public class GoogleApiAvailability
@@ -25,23 +23,16 @@ namespace Android.Gms.Common
             return Availability;
         }
 
+        /// <summary>An out-of-date Play services is one the user can resolve (by updating).</summary>
         public bool IsUserResolvableError(int errorCode)
         {
-            return errorCode == ConnectionResult.ServiceMissing
-                || errorCode == ConnectionResult.ServiceVersionUpdateRequired
-                || errorCode == ConnectionResult.ServiceDisabled;
+            return errorCode == ConnectionResult.ServiceVersionUpdateRequired;
         }
 
         public string GetErrorString(int errorCode)
         {
-            switch (errorCode)
-            {
-                case ConnectionResult.Success: return "SUCCESS";
-                case ConnectionResult.ServiceMissing: return "SERVICE_MISSING";
-                case ConnectionResult.ServiceVersionUpdateRequired: return "SERVICE_VERSION_UPDATE_REQUIRED";
-                case ConnectionResult.ServiceDisabled: return "SERVICE_DISABLED";
-                default: return "UNKNOWN_ERROR_CODE(" + errorCode + ")";
-            }
+            return errorCode == ConnectionResult.ServiceVersionUpdateRequired
+                ? "SERVICE_VERSION_UPDATE_REQUIRED" : "UNKNOWN_ERROR_CODE(" + errorCode + ")";
         }
     }
 }

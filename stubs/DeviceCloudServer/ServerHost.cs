@@ -9,7 +9,6 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using Common.DeviceCloud.APIClient.Models;
 using DeviceCloud.Domain;
 using Microsoft.AspNetCore.Builder;
@@ -187,7 +186,7 @@ namespace DeviceCloudServer
         {
             var view = Clone(location);
             view.ChildLocations = AccountLocations(state, user).Where(l => l.ParentLocationId == location.Id)
-                .Select(l => { var c = Clone(l); c.ChildLocations = null; c.Devices = null; c.LocationUsers = null; return c; }).ToList();
+                .Select(l => Clone(l)).ToList();
             view.Devices = details
                 ? AccountDevices(state, user).Where(d => d.Device.LocationId == location.Id && d.Device.IsActive != false).Select(d => Clone(d.Device)).ToList()
                 : null;
@@ -205,7 +204,7 @@ namespace DeviceCloudServer
             view.UserRoles = new List<string> { record.User.IsAdmin ? "Admin" : "User" };
             view.Account = details ? state.Accounts.FirstOrDefault(a => a.Id == record.User.AccountId) : null;
             view.UserLocations = details
-                ? state.Locations.Where(l => record.LocationIds.Contains(l.Id) && l.IsActive != false).Select(l => { var c = Clone(l); c.ChildLocations = null; c.Devices = null; c.LocationUsers = null; return c; }).ToList()
+                ? state.Locations.Where(l => record.LocationIds.Contains(l.Id) && l.IsActive != false).Select(l => Clone(l)).ToList()
                 : null;
             return view;
         }
@@ -261,10 +260,13 @@ namespace DeviceCloudServer
                 && (user.User.IsAdmin || user.LocationIds.Contains(t.Trip.LocationId)
                     || state.Locations.Any(l => l.Id == t.Trip.LocationId && l.IsTransportLocation)));
 
-        private static string Validate(LocationVm location)
+        /// <summary>The factory entry of a serial number and device key not registered yet; else the error to answer.</summary>
+        private static IResult Unregistered(CloudState state, string serialNumber, string deviceKey, out FactoryEntry entry)
         {
-            if (string.IsNullOrWhiteSpace(location.Name)) return "A location needs a name.";
-            return null;
+            entry = state.Factory.FirstOrDefault(f => f.SerialNumber == serialNumber?.Trim() && f.DeviceKey == deviceKey?.Trim());
+            if (entry == null) return Error(400, "The serial number or device key is not valid.");
+            var serial = entry.SerialNumber;
+            return state.Devices.Any(d => d.Device.SerialNumber == serial) ? Error(400, "This device is already registered.") : null;
         }
         #endregion
 
@@ -334,18 +336,16 @@ namespace DeviceCloudServer
 
             app.MapPost("/api/Devices/Verify", (HttpContext c, [FromBody] AddDeviceWizardViewModel device) => Guard(state, c, user =>
             {
-                var entry = state.Factory.FirstOrDefault(f => f.SerialNumber == device.SerialNumber?.Trim() && f.DeviceKey == device.DeviceKey?.Trim());
-                if (entry == null) return Error(400, "The serial number or device key is not valid.");
-                if (state.Devices.Any(d => d.Device.SerialNumber == entry.SerialNumber)) return Error(400, "This device is already registered.");
+                var problem = Unregistered(state, device.SerialNumber, device.DeviceKey, out var entry);
+                if (problem != null) return problem;
                 var model = state.Models.First(m => m.Id == entry.DeviceModelId);
                 return Results.Json(new VerifyDeviceVm { Model = Newtonsoft.Json.JsonConvert.SerializeObject(model) });
             }));
 
             app.MapPost("/api/Devices", (HttpContext c, [FromBody] DeviceVm device) => Guard(state, c, user =>
             {
-                var entry = state.Factory.FirstOrDefault(f => f.SerialNumber == device.SerialNumber?.Trim() && f.DeviceKey == device.DeviceKey?.Trim());
-                if (entry == null) return Error(400, "The serial number or device key is not valid.");
-                if (state.Devices.Any(d => d.Device.SerialNumber == entry.SerialNumber)) return Error(400, "This device is already registered.");
+                var problem = Unregistered(state, device.SerialNumber, device.DeviceKey, out var entry);
+                if (problem != null) return problem;
                 if (string.IsNullOrWhiteSpace(device.Name)) return Error(400, "A device needs a name.");
                 if (device.LocationId.HasValue && !AccountLocations(state, user).Any(l => l.Id == device.LocationId)) return Error(400, "Unknown location.");
                 var model = state.Models.First(m => m.Id == entry.DeviceModelId);
@@ -539,10 +539,9 @@ namespace DeviceCloudServer
             #endregion
 
             #region Trips
-            app.MapGet("/api/Trips", (HttpContext c) => Guard(state, c, user =>
-                Results.Json(VisibleTrips(state, user).OrderByDescending(t => t.Trip.StartTime).Select(t => TripView(c, t)).ToList(), CloudState.Json)));
-            app.MapGet("/api/Trips/Lite", (HttpContext c) => Guard(state, c, user =>
-                Results.Json(VisibleTrips(state, user).OrderByDescending(t => t.Trip.StartTime).Select(t => TripView(c, t)).ToList(), CloudState.Json)));
+            foreach (var path in new[] { "/api/Trips", "/api/Trips/Lite" })
+                app.MapGet(path, (HttpContext c) => Guard(state, c, user =>
+                    Results.Json(VisibleTrips(state, user).OrderByDescending(t => t.Trip.StartTime).Select(t => TripView(c, t)).ToList(), CloudState.Json)));
 
             app.MapGet("/api/Trips/{id}/Curve", (HttpContext c, string id, string sensor) => Guard(state, c, user =>
             {
@@ -612,6 +611,9 @@ namespace DeviceCloudServer
                     fields[name] = text;
                 }
                 string Field(string key) => fields.TryGetValue(key, out var v) ? v : null;
+                // The JSON parts are written by Json.NET from the app's models (TripSettingVm, DeviceDataVm, DeviceAlarmVm fields).
+                List<T> Parts<T>(string key) =>
+                    (string.IsNullOrWhiteSpace(Field(key)) ? null : JsonSerializer.Deserialize<List<T>>(Field(key), CloudState.Json)) ?? new List<T>();
                 DateTime? Time(string key) =>
                     DateTime.TryParse(Field(key), CultureInfo.CurrentCulture, DateTimeStyles.None, out var t) ? t
                     : DateTime.TryParse(Field(key), Inv, DateTimeStyles.None, out t) ? t : null;
@@ -634,31 +636,26 @@ namespace DeviceCloudServer
                         LocationId = locationId,
                         LoggingInterval = interval,
                         IsAlarmEnabled = alarmEnabled,
-                        TripSettings = ParseList(Field("TripSettings"), e => new TripSettingVm
-                        {
-                            ChannelName = Str(e, "ChannelName"), DataType = Str(e, "DataType"), Alias = Str(e, "Alias"),
-                            Min = Num(e, "Min") ?? 0, Max = Num(e, "Max") ?? 0
-                        })
+                        TripSettings = Parts<TripSettingVm>("TripSettings")
                     };
-                    var record = new TripRecord { Trip = trip };
-                    record.Data = ParseList(Field("TripUploadData"), e => new DeviceDataVm
-                    {
-                        AccountId = trip.AccountId, SerialNumber = trip.SerialNumber, Channel = Str(e, "Channel"),
-                        Timestamp = Date(e, "Timestamp") ?? DateTime.MinValue, Data = Num(e, "Data") ?? 0
-                    });
-                    record.Events = ParseList(Field("TripUploadEvents"), e => new DeviceAlarmVm
-                    {
-                        AccountId = trip.AccountId, SerialNumber = trip.SerialNumber, Channel = Str(e, "Channel"),
-                        EventType = (int)(Num(e, "EventType") ?? Num(e, "AlarmState") ?? 0), Timestamp = Date(e, "Timestamp") ?? DateTime.MinValue,
-                        AlarmData = Str(e, "AlarmData"), DataType = Str(e, "DataType"), UnitLabel = Str(e, "UnitLabel"), Comments = Str(e, "Comments"),
-                        UiType = UiType.BridaRa
-                    });
+                    var record = new TripRecord { Trip = trip, Data = Parts<DeviceDataVm>("TripUploadData"), Events = Parts<DeviceAlarmVm>("TripUploadEvents") };
                     foreach (var s in trip.TripSettings)
                     {
                         s.AccountId = trip.AccountId;
                         s.TripId = trip.Id;
                     }
-                    foreach (var e in record.Events) e.Id = CloudState.AlarmId(trip.Id, e.Channel ?? "", e.Timestamp);
+                    foreach (var d in record.Data)
+                    {
+                        d.AccountId = trip.AccountId;
+                        d.SerialNumber = trip.SerialNumber;
+                    }
+                    foreach (var e in record.Events)
+                    {
+                        e.Id = CloudState.AlarmId(trip.Id, e.Channel ?? "", e.Timestamp);
+                        e.AccountId = trip.AccountId;
+                        e.SerialNumber = trip.SerialNumber;
+                        e.UiType = UiType.BridaRa;
+                    }
                     trip.StartTime = Time("StartTime") ?? (record.Data.Count > 0 ? record.Data.Min(d => d.Timestamp) : DateTime.Now);
                     trip.EndTime = Time("EndTime") ?? (record.Data.Count > 0 ? record.Data.Max(d => d.Timestamp) : DateTime.Now);
                     state.Trips.Add(record);
@@ -692,8 +689,7 @@ namespace DeviceCloudServer
 
             app.MapPost("/api/Locations", (HttpContext c, [FromBody] LocationVm location) => Guard(state, c, user =>
             {
-                var problem = Validate(location);
-                if (problem != null) return Error(400, problem);
+                if (string.IsNullOrWhiteSpace(location.Name)) return Error(400, "A location needs a name.");
                 if (AccountLocations(state, user).Any(l => string.Equals(l.Name, location.Name.Trim(), StringComparison.OrdinalIgnoreCase)))
                     return Error(400, "A location with this name already exists.");
                 if (location.ParentLocationId != 0 && !AccountLocations(state, user).Any(l => l.Id == location.ParentLocationId))
@@ -716,8 +712,7 @@ namespace DeviceCloudServer
             {
                 var stored = AccountLocations(state, user).FirstOrDefault(l => l.Id == location.Id);
                 if (stored == null) return Error(404, "No such location.");
-                var problem = Validate(location);
-                if (problem != null) return Error(400, problem);
+                if (string.IsNullOrWhiteSpace(location.Name)) return Error(400, "A location needs a name.");
                 if (AccountLocations(state, user).Any(l => l.Id != location.Id && string.Equals(l.Name, location.Name.Trim(), StringComparison.OrdinalIgnoreCase)))
                     return Error(400, "A location with this name already exists.");
                 if (location.ParentLocationId == location.Id) return Error(400, "A location cannot be its own parent.");
@@ -867,45 +862,5 @@ namespace DeviceCloudServer
             }, adminOnly: true));
             #endregion
         }
-
-        #region Tolerant JSON reading of the uploaded trip parts (written by Json.NET from the app's view models)
-        private static List<T> ParseList<T>(string json, Func<JsonElement, T> map)
-        {
-            if (string.IsNullOrWhiteSpace(json)) return new List<T>();
-            using (var document = JsonDocument.Parse(json))
-                return document.RootElement.ValueKind == JsonValueKind.Array
-                    ? document.RootElement.EnumerateArray().Select(map).ToList()
-                    : new List<T>();
-        }
-
-        private static JsonElement? Prop(JsonElement e, string name)
-        {
-            if (e.ValueKind != JsonValueKind.Object) return null;
-            foreach (var p in e.EnumerateObject())
-                if (string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)) return p.Value;
-            return null;
-        }
-
-        private static string Str(JsonElement e, string name)
-        {
-            var v = Prop(e, name);
-            return v == null || v.Value.ValueKind == JsonValueKind.Null ? null
-                : v.Value.ValueKind == JsonValueKind.String ? v.Value.GetString() : v.Value.GetRawText();
-        }
-
-        private static double? Num(JsonElement e, string name)
-        {
-            var v = Prop(e, name);
-            if (v == null) return null;
-            if (v.Value.ValueKind == JsonValueKind.Number) return v.Value.GetDouble();
-            return v.Value.ValueKind == JsonValueKind.String && double.TryParse(v.Value.GetString(), NumberStyles.Float, Inv, out var d) ? d : (double?)null;
-        }
-
-        private static DateTime? Date(JsonElement e, string name)
-        {
-            var s = Str(e, name);
-            return DateTime.TryParse(s, Inv, DateTimeStyles.RoundtripKind, out var t) ? t : (DateTime?)null;
-        }
-        #endregion
     }
 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -82,7 +81,6 @@ namespace PhoneHost
 
     public sealed class HostPlatformServices : IPlatformServices
     {
-        private static readonly HttpClient Http = new HttpClient();
         private readonly MainLoop _loop;
 
         public HostPlatformServices(MainLoop loop)
@@ -115,27 +113,12 @@ namespace PhoneHost
             }
         }
 
-        // Android's named font sizes (sp).
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
-        {
-            switch (size)
-            {
-                case NamedSize.Micro: return 10;
-                case NamedSize.Small: return 14;
-                case NamedSize.Medium: return 17;
-                case NamedSize.Large: return 22;
-                case NamedSize.Body: return 16;
-                case NamedSize.Header: return 14;
-                case NamedSize.Title: return 24;
-                case NamedSize.Subtitle: return 16;
-                case NamedSize.Caption: return 12;
-                default: return 14;
-            }
-        }
+        // Nothing is drawn, so every named font size is one size.
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
 
         public Color GetNamedColor(string name) => Color.Default;
 
-        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Http.GetStreamAsync(uri, cancellationToken);
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException("The host loads no images from the web.");
 
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the host.");
 
@@ -164,17 +147,8 @@ namespace PhoneHost
 
     public sealed class HostSystemResourcesProvider : ISystemResourcesProvider
     {
-        public IResourceDictionary GetSystemResources()
-        {
-            var resources = new ResourceDictionary();
-            resources[Device.Styles.TitleStyleKey] = new Style(typeof(Label));
-            resources[Device.Styles.SubtitleStyleKey] = new Style(typeof(Label));
-            resources[Device.Styles.BodyStyleKey] = new Style(typeof(Label));
-            resources[Device.Styles.CaptionStyleKey] = new Style(typeof(Label));
-            resources[Device.Styles.ListItemTextStyleKey] = new Style(typeof(Label));
-            resources[Device.Styles.ListItemDetailTextStyleKey] = new Style(typeof(Label));
-            return resources;
-        }
+        // The app uses none of the platform's styles (Device.Styles).
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
     }
 
     /// <summary>Animations are switched off (as in the phone's settings), so they jump to their end.</summary>

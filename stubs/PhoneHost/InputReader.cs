@@ -29,12 +29,5 @@ namespace PhoneHost
                 finally { Volatile.Write(ref _readingThread, null); }
             }
         }
-
-        public override int Peek() => _inner.Peek();
-
-        public override int Read()
-        {
-            lock (_lock) return _inner.Read();
-        }
     }
 }

@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using Ble;
 using BridaRa;
-using Common.Push;
 using Common.Push.Droid;
 using Xamarin.Forms.Platform.Android;
 
@@ -52,29 +51,27 @@ namespace PhoneHost
 
     public sealed partial class Phone
     {
-        public MainActivity Activity { get; private set; }
+        private MainActivity _activity;
 
-        public App App => Activity.App;
+        public AndroidPushService PushService => _activity.PushService;
 
-        public AndroidPushService PushService => Activity.PushService;
-
-        public SimulatedBluetoothLowEnergyAdapter Adapter => Activity.Adapter;
+        public SimulatedBluetoothLowEnergyAdapter Adapter => _activity.Adapter;
 
         /// <summary>
         /// Boots the phone: main loop, Forms platform, MainActivity (push service, adapter, App), start;
-        /// waits for the app's first work. Output is where Run prints (Console.Out when null).
+        /// waits for the app's first work. output is where Run prints (Console.Out when null).
         /// </summary>
         public static Phone Start(TextWriter output = null)
         {
             var phone = new Phone(output);
             phone._messagingService = new AppFirebaseMessagingService();
-            phone.Activity = new MainActivity();
+            phone._activity = new MainActivity();
             phone.Loop.MarkWorkStart();
             phone.Loop.Invoke(() =>
             {
-                phone.Activity.OnCreate(phone.Loop);
-                phone.Application = phone.Activity.App;
-                phone.Activity.OnStartAndResume();
+                phone._activity.OnCreate(phone.Loop);
+                phone.Application = phone._activity.App;
+                phone._activity.OnStartAndResume();
             });
             phone.WaitForIdle();
             return phone;

@@ -14,7 +14,6 @@ namespace PhoneHost
         private readonly Queue<(SendOrPostCallback Callback, object State)> _queue = new Queue<(SendOrPostCallback, object)>();
         private readonly List<(DateTime Due, TimeSpan Interval, Func<bool> Callback)> _timers = new List<(DateTime, TimeSpan, Func<bool>)>();
         private readonly Thread _thread;
-        private readonly List<Exception> _errors = new List<Exception>();
         private bool _busy;
         private DateTime _lastActivity = DateTime.UtcNow;
         private long _timersAtStart;
@@ -28,21 +27,12 @@ namespace PhoneHost
             _thread.Start();
         }
 
-        /// <summary>The main thread.</summary>
-        public Thread Thread => _thread;
-
         public bool IsMainThread => Thread.CurrentThread == _thread;
-
-        /// <summary>Exceptions that escaped work on the main thread (a real app would crash; here they are printed and kept).</summary>
-        public IReadOnlyList<Exception> Errors
-        {
-            get { lock (_lock) return _errors.ToArray(); }
-        }
 
         /// <summary>Runs on the main thread after each piece of work (the platform catching up with what the app changed).</summary>
         public Action AfterEachItem { get; set; }
 
-        /// <summary>Where escaped exceptions are printed.</summary>
+        /// <summary>Where exceptions that escape work on the main thread are printed (a real app would crash).</summary>
         public System.IO.TextWriter ErrorOutput { get; set; } = Console.Out;
 
         public override void Post(SendOrPostCallback d, object state)
@@ -105,9 +95,9 @@ namespace PhoneHost
 
         /// <summary>
         /// How long after the last sign of work (main-thread work, an HTTP request) background work that
-        /// shows no other sign (busy thread-pool threads, new timers such as Task.Delay) is waited for (default 2 s).
+        /// shows no other sign (busy thread-pool threads, new timers such as Task.Delay) is waited for.
         /// </summary>
-        public TimeSpan BackgroundWorkLimit { get; set; } = TimeSpan.FromSeconds(2);
+        private static readonly TimeSpan BackgroundWorkLimit = TimeSpan.FromSeconds(2);
 
         /// <summary>
         /// Call before a step (a command): from then on thread-pool threads at work and timers beyond those
@@ -141,8 +131,6 @@ namespace PhoneHost
             }
             return false;
         }
-
-        public bool WaitForIdle() => WaitForIdle(TimeSpan.FromSeconds(30), TimeSpan.FromMilliseconds(250));
 
         /// <summary>True while the main thread is blocked reading a line from an InputReader.</summary>
         public bool IsWaitingForInput => InputReader.ReadingThread == _thread;
@@ -245,8 +233,6 @@ namespace PhoneHost
                 }
                 catch (Exception e)
                 {
-                    lock (_lock)
-                        _errors.Add(e);
                     ErrorOutput.WriteLine("[unhandled exception on the main thread] " + e);
                 }
                 finally

@@ -20,33 +20,28 @@ namespace PhoneHost
     {
         private readonly List<string> _lastRegistrations = new List<string>();
         private readonly Dictionary<string, int> _lastPreferences = new Dictionary<string, int>();
+        // How long a step waits at most for the app to finish its work, and how long nothing must happen before it counts as idle.
+        private static readonly TimeSpan IdleTimeout = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan QuietPeriod = TimeSpan.FromMilliseconds(250);
+
+        private readonly TextWriter _output;
         private int _notificationsSeen;
         private BaseAppFirebaseMessagingService _messagingService;
 
         private Phone(TextWriter output)
         {
-            Output = output ?? Console.Out;
-            Loop = new MainLoop { ErrorOutput = Output };
+            _output = output ?? Console.Out;
+            Loop = new MainLoop { ErrorOutput = _output };
             var lifecycle = new PageLifecycle();
             Loop.AfterEachItem = () => lifecycle.Update(Application);
-            _notificationsSeen = NotificationManager.Posted.Count;
             DeviceEvents();
         }
 
         /// <summary>The phone's main (UI) thread.</summary>
         public MainLoop Loop { get; }
 
-        /// <summary>Where Run prints screens and results.</summary>
-        public TextWriter Output { get; }
-
         /// <summary>The running Xamarin.Forms application.</summary>
         public Application Application { get; private set; }
-
-        /// <summary>How long Execute waits at most for the app to finish its work (default 30 s).</summary>
-        public TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(30);
-
-        /// <summary>How long nothing must happen before the app counts as idle (default 250 ms).</summary>
-        public TimeSpan QuietPeriod { get; set; } = TimeSpan.FromMilliseconds(250);
 
         /// <summary>The notification service of the Android stand-in (channels, posted notifications).</summary>
         public static NotificationManager NotificationManager =>
@@ -106,16 +101,13 @@ namespace PhoneHost
         public string Execute(string command)
         {
             var line = (command ?? "").Trim();
-            var space = line.IndexOf(' ');
-            var verb = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
-            var rest = space < 0 ? "" : line.Substring(space + 1);
             string result;
             Loop.MarkWorkStart();
             try
             {
-                if (verb == "push")
+                if (line.Split(' ')[0].Equals("push", StringComparison.OrdinalIgnoreCase))
                 {
-                    ReceivePush(rest);
+                    ReceivePush(line.Substring(4).Trim());
                     result = "push message received";
                 }
                 else
@@ -144,7 +136,7 @@ namespace PhoneHost
         /// A push message as the phone receives it from Firebase: data {"message": message}, delivered to
         /// the app's messaging service (which posts a notification).
         /// </summary>
-        public void ReceivePush(string message)
+        private void ReceivePush(string message)
         {
             _messagingService.OnMessageReceived(new RemoteMessage(new Dictionary<string, string> { { "message", message } }));
         }
@@ -198,17 +190,16 @@ namespace PhoneHost
         /// end of the input. Dialogs read their answers from the same input: pass the InputReader that
         /// Console.In reads from (Console.SetIn), as Program does.
         /// </summary>
-        public void Run(TextReader input)
+        public void Run(InputReader reader)
         {
-            var reader = input as InputReader ?? new InputReader(input);
             var echo = Console.IsInputRedirected;
 
-            Output.WriteLine(Render());
+            _output.WriteLine(Render());
             while (true)
             {
                 WaitForIdle();
                 if (!echo)
-                    Output.Write("> ");
+                    _output.Write("> ");
                 var line = reader.ReadLine();
                 if (line == null)
                     break;
@@ -216,12 +207,12 @@ namespace PhoneHost
                 if (line.Length == 0 || line.StartsWith("#"))
                     continue;
                 if (echo)
-                    Output.WriteLine("> " + line);
+                    _output.WriteLine("> " + line);
                 if (line.Equals("quit", StringComparison.OrdinalIgnoreCase))
                     break;
-                Output.WriteLine(Execute(line));
-                Output.WriteLine();
-                Output.WriteLine(Render());
+                _output.WriteLine(Execute(line));
+                _output.WriteLine();
+                _output.WriteLine(Render());
             }
         }
     }

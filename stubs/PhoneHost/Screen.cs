@@ -2,29 +2,33 @@
 // the Xamarin.Forms visual tree as lines of text (pages, labels, entries, buttons, list rows with their
 // x:Name/AutomationId), and the elements a typed command can reach.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text;
+using Melvavel.Renderers;
+using Syncfusion.ListView.XForms;
+using Syncfusion.SfBusyIndicator.XForms;
+using Syncfusion.SfChart.XForms;
+using Syncfusion.XForms.Buttons;
+using Syncfusion.XForms.ProgressBar;
 using Xamarin.Forms;
+using ZXing.Net.Mobile.Forms;
 
 namespace PhoneHost
 {
     /// <summary>One thing on the screen: a page title, a label, an entry, a button, a list row, a tab...</summary>
     public sealed class ScreenItem
     {
-        internal ScreenItem(string kind, Element element, string text, int depth, bool shown)
+        internal ScreenItem(string kind, Element element, string text, bool shown)
         {
             Kind = kind;
             Element = element;
             Text = text ?? "";
-            Depth = depth;
             Shown = shown;
             Name = Screen.NameOf(element);
         }
 
-        /// <summary>page, tabs, tab, toolbar, menu, label, link, button, check, switch, entry, search, picker, date, time, list, row, busy, value, chart, view.</summary>
+        /// <summary>page, tab, toolbar, menu, label, link, button, check, switch, entry, search, picker, date, list, row, busy, value, chart, tap, view.</summary>
         public string Kind { get; }
 
         /// <summary>x:Name (StyleId) and/or AutomationId, "x:Name/AutomationId" when both differ; "" when none.</summary>
@@ -43,13 +47,8 @@ namespace PhoneHost
         /// <summary>The row's item (rows only).</summary>
         public object Item { get; internal set; }
 
-        internal int Group { get; set; } = -1;
-        internal int InGroup { get; set; } = -1;
-
         /// <summary>The row (or tappable area) this item is inside, if any.</summary>
         public ScreenItem Row { get; internal set; }
-
-        public int Depth { get; }
 
         /// <summary>False for items only reachable by commands (inside a row's line, or the closed menu).</summary>
         public bool Shown { get; }
@@ -128,7 +127,7 @@ namespace PhoneHost
 
         private ScreenItem Add(string kind, Element element, string text, int depth, bool shown = true, ScreenItem row = null, bool ownLine = true)
         {
-            var item = new ScreenItem(kind, element, WithoutIcons(text), depth, shown) { Row = row };
+            var item = new ScreenItem(kind, element, WithoutIcons(text), shown) { Row = row };
             var name = item.Name.Length > 0 ? " " + item.Name : "";
             item.Line = $"{new string(' ', depth * 2)}{kind}{name}: {item.Text}";
             _items.Add(item);
@@ -159,7 +158,7 @@ namespace PhoneHost
                             menu.WalkPage(flyout.Flyout, depth + 1);
                             var entries = menu._items.Where(i => i.Kind == "tap" || i.Kind == "button" || i.Kind == "toolbar" || i.Kind == "link").ToList();
                             foreach (var entry in menu._items)
-                                _items.Add(new ScreenItem(entry.Kind, entry.Element, entry.Text, entry.Depth, false) { Line = entry.Line });
+                                _items.Add(new ScreenItem(entry.Kind, entry.Element, entry.Text, false) { Line = entry.Line });
                             _text.AppendLine(Indent(depth) + "menu: " + string.Join(" | ", entries.Select(e => e.Name.Length > 0 ? $"{e.Text} ({e.Name})" : e.Text)));
                         }
                     }
@@ -191,15 +190,11 @@ namespace PhoneHost
                     break;
 
                 case ContentPage content:
-                    if (Page == null || Page is FlyoutPage)
+                    if (Page == null)
                         Page = content;
                     Add("page", content, $"{Title(content)} ({content.GetType().Name})" + (content.IsBusy ? " [busy]" : ""), depth);
-                    if (!(content.Parent is TabbedPage))
-                        AddToolbar(content, depth);
-                    else
-                        foreach (var toolbarItem in content.ToolbarItems)
-                            Add("toolbar", toolbarItem, toolbarItem.Text, depth + 1);
-                    if (Property(content, "IsScanning") is bool scanning && scanning)
+                    AddToolbar(content, depth);
+                    if (content is ZXingScannerPage scanner && scanner.IsScanning)
                         _text.AppendLine(Indent(depth + 1) + "camera: scanning (type camera TEXT: the camera reads TEXT)");
                     if (content.Content != null)
                         WalkView(content.Content, depth + 1, null);
@@ -226,17 +221,6 @@ namespace PhoneHost
             return view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
         }
 
-        private static object Property(object target, string name)
-        {
-            var property = target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
-            return property?.GetIndexParameters().Length == 0 ? property.GetValue(target) : null;
-        }
-
-        private static bool HasProperty(object target, string name)
-        {
-            return target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance) != null;
-        }
-
         private static IEnumerable<Element> Children(Element element)
         {
             return ((IElementController)element).LogicalChildren;
@@ -255,21 +239,17 @@ namespace PhoneHost
                     WalkListView(listView, depth, row);
                     return;
                 case Label label:
-                    var text = WithoutIcons(label.FormattedText != null ? label.FormattedText.ToString() : label.Text);
+                    var text = WithoutIcons(label.Text);
                     if (IsTappable(label))
                         Add("link", label, text, depth, shown, row);
                     else if (!string.IsNullOrWhiteSpace(text) || NameOf(label).Length > 0)
                         Add("label", label, text, depth, shown, row);
                     return;
                 case Button button:
-                    var isChecked = HasProperty(button, "IsChecked") ? Property(button, "IsChecked") as bool? : null;
-                    if (HasProperty(button, "IsChecked"))
-                        Add("check", button, $"[{(isChecked == true ? "x" : " ")}] {button.Text}", depth, shown, row);
+                    if (button is SfCheckBox checkBox)
+                        Add("check", button, $"[{(checkBox.IsChecked == true ? "x" : " ")}] {button.Text}", depth, shown, row);
                     else
                         Add("button", button, button.Text + (button.IsEnabled ? "" : " (disabled)"), depth, shown, row);
-                    return;
-                case ImageButton imageButton:
-                    Add("button", imageButton, imageButton.Source?.ToString() ?? "", depth, shown, row);
                     return;
                 case SearchBar searchBar:
                     Add("search", searchBar, $"\"{searchBar.Text}\"" + Placeholder(searchBar.Placeholder), depth, shown, row);
@@ -277,9 +257,6 @@ namespace PhoneHost
                 case Entry entry:
                     var value = entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text;
                     Add("entry", entry, $"\"{value}\"" + Placeholder(entry.Placeholder) + (entry.IsEnabled ? "" : " (disabled)"), depth, shown, row);
-                    return;
-                case Editor editor:
-                    Add("entry", editor, $"\"{editor.Text}\"" + Placeholder(editor.Placeholder), depth, shown, row);
                     return;
                 case Picker picker:
                     var choices = string.Join(" ", picker.Items.Select((choice, index) => $"{index}) {choice}"));
@@ -289,17 +266,8 @@ namespace PhoneHost
                 case DatePicker datePicker:
                     Add("date", datePicker, datePicker.Date.ToString("yyyy-MM-dd"), depth, shown, row);
                     return;
-                case TimePicker timePicker:
-                    Add("time", timePicker, timePicker.Time.ToString(@"hh\:mm"), depth, shown, row);
-                    return;
                 case Switch toggle:
                     Add("switch", toggle, toggle.IsToggled ? "on" : "off", depth, shown, row);
-                    return;
-                case CheckBox checkBox:
-                    Add("check", checkBox, checkBox.IsChecked ? "[x]" : "[ ]", depth, shown, row);
-                    return;
-                case RadioButton radio:
-                    Add("check", radio, $"({(radio.IsChecked ? "o" : " ")}) {radio.Content}", depth, shown, row);
                     return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
@@ -307,12 +275,6 @@ namespace PhoneHost
                     return;
                 case Slider slider:
                     Add("value", slider, $"{slider.Value:0.##}", depth, shown, row);
-                    return;
-                case Stepper stepper:
-                    Add("value", stepper, stepper.Value.ToString(), depth, shown, row);
-                    return;
-                case ProgressBar progressBar:
-                    Add("value", progressBar, $"{progressBar.Progress:P0}", depth, shown, row);
                     return;
                 case Image image:
                     if (IsTappable(image))
@@ -322,52 +284,29 @@ namespace PhoneHost
                     return;
             }
 
-            if (element is Layout && HasProperty(element, "ItemsSource"))
+            switch (element)
             {
-                // A list made of its children (the SfListView stand-in): one row a child.
-                var rows = Children(element).ToList();
-                var list = Add("list", element, $"{rows.Count} rows", depth, shown, row);
-                for (int i = 0; i < rows.Count; i++)
-                    AddRow(element, i, rows[i].BindingContext, rows[i], depth + 1, row);
-                return;
-            }
-
-            if (element is View && HasProperty(element, "ItemsSource") && Property(element, "ItemTemplate") is DataTemplate)
-            {
-                WalkTemplatedItems((View)element, depth, row);
-                return;
-            }
-
-            if (element is View someView && HasProperty(element, "IsBusy") && !(element is Layout))
-            {
-                if (Property(element, "IsBusy") is bool busy && busy)
-                    Add("busy", element, Property(element, "Title") as string ?? "...", depth, shown, row);
-                return;
-            }
-
-            if (element is View && Property(element, "Checked") is bool isOn && !(element is Layout))
-            {
-                // A custom check box (its renderer toggles Checked when touched).
-                Add("check", element, isOn ? "[x]" : "[ ]", depth, shown, row);
-                return;
-            }
-
-            if (element is View && HasProperty(element, "Progress") && !(element is Layout))
-            {
-                Add("value", element, $"{Property(element, "Progress"):0.##}", depth, shown, row);
-                return;
-            }
-
-            if (element is View && Property(element, "Series") is IEnumerable series && !(element is Layout))
-            {
-                var parts = new List<string>();
-                foreach (var part in series)
-                {
-                    var points = (Property(part, "ItemsSource") as IEnumerable)?.Cast<object>().Count() ?? 0;
-                    parts.Add($"{Property(part, "Label") ?? part.GetType().Name} ({points} points)");
-                }
-                Add("chart", element, string.Join(", ", parts), depth, shown, row);
-                return;
+                case SfListView listView:
+                    // Its rows are its children.
+                    var rows = Children(listView).ToList();
+                    Add("list", listView, $"{rows.Count} rows", depth, shown, row);
+                    for (int i = 0; i < rows.Count; i++)
+                        AddRow(listView, i, rows[i].BindingContext, rows[i], depth + 1, row);
+                    return;
+                case SfBusyIndicator busy:
+                    if (busy.IsBusy)
+                        Add("busy", busy, busy.Title ?? "...", depth, shown, row);
+                    return;
+                case Checkbox box:
+                    Add("check", box, box.Checked ? "[x]" : "[ ]", depth, shown, row);
+                    return;
+                case ProgressBarBase progress:
+                    Add("value", progress, $"{progress.Progress:0.##}", depth, shown, row);
+                    return;
+                case SfChart chart:
+                    Add("chart", chart, string.Join(", ", chart.Series.Select(series =>
+                        $"{series.Label ?? series.GetType().Name} ({series.ItemsSource?.Cast<object>().Count() ?? 0} points)")), depth, shown, row);
+                    return;
             }
 
             if (element is View view && IsTappable(view))
@@ -406,92 +345,25 @@ namespace PhoneHost
 
         private void WalkListView(ListView listView, int depth, ScreenItem outerRow)
         {
-            var shown = outerRow == null;
             ITemplatedItemsList<Cell> templated = listView.TemplatedItems;
-            var list = Add("list", listView, (listView.IsRefreshing ? "refreshing, " : "") + $"{CountRows(listView)} rows", depth, shown, outerRow);
-            if (listView.Header is View header)
-                WalkView(header, depth + 1, outerRow);
-            else if (listView.Header is string headerText)
-                Add("label", null, headerText, depth + 1, shown, outerRow);
-
-            int index = 0;
-            if (listView.IsGroupingEnabled)
-            {
-                for (int g = 0; g < templated.Count; g++)
-                {
-                    var group = templated.GetGroup(g);
-                    var headerCell = group.HeaderContent;
-                    var groupText = headerCell != null ? CellText(headerCell) : group.Name ?? group.BindingContext?.ToString();
-                    if (shown)
-                        _text.AppendLine($"{Indent(depth + 1)}group: {groupText}");
-                    for (int i = 0; i < group.Count; i++)
-                        AddRow(listView, index++, group[i].BindingContext, group[i], depth + 2, outerRow, g, i);
-                }
-            }
-            else
-            {
-                for (int i = 0; i < templated.Count; i++)
-                    AddRow(listView, index++, templated[i].BindingContext, templated[i], depth + 1, outerRow);
-            }
-
-            if (listView.Footer is View footer)
-                WalkView(footer, depth + 1, outerRow);
-        }
-
-        private static int CountRows(ListView listView)
-        {
-            ITemplatedItemsList<Cell> templated = listView.TemplatedItems;
-            if (!listView.IsGroupingEnabled)
-                return templated.Count;
-            int count = 0;
-            for (int g = 0; g < templated.Count; g++)
-                count += templated.GetGroup(g).Count;
-            return count;
-        }
-
-        private void WalkTemplatedItems(View view, int depth, ScreenItem outerRow)
-        {
-            var items = (Property(view, "ItemsSource") as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
-            var template = (DataTemplate)Property(view, "ItemTemplate");
-            Add("list", view, $"{items.Count} rows", depth, outerRow == null, outerRow);
-            for (int i = 0; i < items.Count; i++)
-            {
-                var rowTemplate = template is DataTemplateSelector selector ? selector.SelectTemplate(items[i], view) : template;
-                var content = rowTemplate.CreateContent();
-                if (content is BindableObject bindable)
-                    bindable.BindingContext = items[i];
-                if (content is Element contentElement)
-                    contentElement.Parent = view;
-                AddRow(view, i, items[i], content as Element, depth + 1, outerRow);
-            }
-        }
-
-        private static string CellText(Cell cell)
-        {
-            switch (cell)
-            {
-                case TextCell textCell:
-                    return string.IsNullOrEmpty(textCell.Detail) ? textCell.Text : textCell.Text + " | " + textCell.Detail;
-                case SwitchCell switchCell:
-                    return switchCell.Text + (switchCell.On ? " [on]" : " [off]");
-                case EntryCell entryCell:
-                    return entryCell.Label + " \"" + entryCell.Text + "\"";
-                default:
-                    return "";
-            }
+            Add("list", listView, (listView.IsRefreshing ? "refreshing, " : "") + $"{templated.Count} rows", depth, outerRow == null, outerRow);
+            if (listView.Header is string headerText)
+                Add("label", null, headerText, depth + 1, outerRow == null, outerRow);
+            for (int i = 0; i < templated.Count; i++)
+                AddRow(listView, i, templated[i].BindingContext, templated[i], depth + 1, outerRow);
         }
 
         // One row: a line with the texts of its view; its controls stay reachable by name or text.
-        private void AddRow(Element list, int index, object item, Element content, int depth, ScreenItem outerRow, int group = -1, int inGroup = -1)
+        private void AddRow(Element list, int index, object item, Element content, int depth, ScreenItem outerRow)
         {
             var shown = outerRow == null;
-            var row = new ScreenItem("row", content, "", depth, shown) { List = list, Index = index, Item = item, Row = outerRow, Group = group, InGroup = inGroup };
+            var row = new ScreenItem("row", content, "", shown) { List = list, Index = index, Item = item, Row = outerRow };
             _items.Add(row);
             var rowStart = _items.Count;
 
             var texts = new List<string>();
-            if (content is Cell cell && !(cell is ViewCell))
-                texts.Add(CellText(cell));
+            if (content is TextCell textCell)
+                texts.Add(textCell.Text);
             var view = content is ViewCell viewCell ? viewCell.View : content as View;
             if (view != null)
                 WalkView(view, depth + 1, row);
@@ -509,7 +381,7 @@ namespace PhoneHost
             if (content is Cell withActions && withActions.ContextActions.Count > 0)
             {
                 foreach (var action in withActions.ContextActions)
-                    _items.Add(new ScreenItem("menu", action, action.Text, depth + 1, false) { Row = row, Line = "menu: " + action.Text });
+                    _items.Add(new ScreenItem("menu", action, action.Text, false) { Row = row, Line = "menu: " + action.Text });
                 line += "   (actions: " + string.Join(", ", withActions.ContextActions.Select(a => a.Text)) + ")";
             }
             row.Text = line;

@@ -4,8 +4,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using Melvavel.Renderers;
 using Xamarin.Forms;
+using ZXing.Net.Mobile.Forms;
 
 namespace PhoneHost
 {
@@ -21,7 +22,7 @@ namespace PhoneHost
     {
         /// <summary>
         /// Carries out one command on the main thread: `tap NAME|TEXT`, `type NAME TEXT` (entries, search
-        /// bars, date/time pickers, sliders; a TEXT ending in \n also presses the return key; on a scanner
+        /// bars, date pickers, sliders; a TEXT ending in \n also presses the return key; on a scanner
         /// page the camera reads TEXT), `pick NAME INDEX`, `row LIST INDEX` (or `row INDEX`: the first list
         /// shown), `back`. Returns what was done;
         /// throws CommandException when the screen has no such thing.
@@ -67,7 +68,6 @@ namespace PhoneHost
             {
                 case "button":
                 case "check":
-                case "switch":
                 case "toolbar":
                 case "menu":
                 case "tab":
@@ -96,17 +96,7 @@ namespace PhoneHost
 
         private static string ShownText(ScreenItem item)
         {
-            switch (item.Element)
-            {
-                case Button button:
-                    return button.Text ?? "";
-                case MenuItem menuItem:
-                    return menuItem.Text ?? "";
-                case Page page:
-                    return page.Title ?? "";
-                default:
-                    return item.Text;
-            }
+            return item.Element is Button button ? button.Text ?? "" : item.Text;
         }
 
         private static string Describe(ScreenItem item)
@@ -131,29 +121,15 @@ namespace PhoneHost
                         throw new CommandException($"{Describe(item)} is disabled");
                     button.SendClicked();
                     return "tapped " + Describe(item);
-                case ImageButton imageButton:
-                    imageButton.SendClicked();
-                    return "tapped " + Describe(item);
-                case Switch toggle:
-                    toggle.IsToggled = !toggle.IsToggled;
-                    return $"{Describe(item)} {(toggle.IsToggled ? "on" : "off")}";
-                case CheckBox checkBox:
-                    checkBox.IsChecked = !checkBox.IsChecked;
-                    return $"{Describe(item)} {(checkBox.IsChecked ? "checked" : "unchecked")}";
-                case RadioButton radio:
-                    radio.IsChecked = true;
-                    return $"{Describe(item)} checked";
             }
 
             if (item.Kind == "row")
                 return TapRow(item);
 
-            var checkedProperty = item.Element?.GetType().GetProperty("Checked", BindingFlags.Public | BindingFlags.Instance);
-            if (item.Kind == "check" && checkedProperty != null && checkedProperty.CanWrite && checkedProperty.PropertyType == typeof(bool))
+            if (item.Element is Checkbox box)
             {
-                var isChecked = !(bool)checkedProperty.GetValue(item.Element);
-                checkedProperty.SetValue(item.Element, isChecked);
-                return $"{Describe(item)} {(isChecked ? "checked" : "unchecked")}";
+                box.Checked = !box.Checked;
+                return $"{Describe(item)} {(box.Checked ? "checked" : "unchecked")}";
             }
 
             // A label, image or area: the nearest tap gesture up to its row, else the row itself.
@@ -184,22 +160,15 @@ namespace PhoneHost
             switch (row.List)
             {
                 case ListView listView:
-                    var cell = (Cell)row.Element;
-                    if (listView.IsGroupingEnabled)
-                        listView.NotifyRowTapped(row.Group, row.InGroup, cell);
-                    else
-                        listView.NotifyRowTapped(row.Index, cell);
+                    listView.NotifyRowTapped(row.Index, (Cell)row.Element);
                     return $"row {row.Index} of list {Screen.NameOf(listView)}: {row.Text}";
                 default:
                     var view = row.Element is ViewCell viewCell ? viewCell.View : row.Element as View;
                     var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>();
+                    if (taps.Count == 0)
+                        throw new CommandException($"row {row.Index} does nothing when tapped");
                     foreach (var tap in taps)
                         tap.SendTapped(view);
-                    var selectedItem = row.List?.GetType().GetProperty("SelectedItem", BindingFlags.Public | BindingFlags.Instance);
-                    if (selectedItem != null && selectedItem.CanWrite)
-                        selectedItem.SetValue(row.List, row.Item);
-                    else if (taps.Count == 0)
-                        throw new CommandException($"row {row.Index} does nothing when tapped");
                     return $"row {row.Index} of list {Screen.NameOf(row.List)}: {row.Text}";
             }
         }
@@ -215,23 +184,17 @@ namespace PhoneHost
             if (name.Length == 0)
                 throw new CommandException("type into what? (type NAME TEXT)");
 
-            Func<ScreenItem, bool> isInput = i => i.Kind == "entry" || i.Kind == "search" || i.Kind == "date" || i.Kind == "time" || i.Element is Slider || i.Element is Stepper;
+            Func<ScreenItem, bool> isInput = i => i.Kind == "entry" || i.Kind == "search" || i.Kind == "date" || i.Element is Slider;
             var item = screen.Items.Where(isInput).OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.HasName(name))
                 ?? screen.Items.Where(isInput).FirstOrDefault(i => i.Element is InputView input && string.Equals(input.Placeholder, name, StringComparison.OrdinalIgnoreCase));
 
             if (item == null)
             {
                 // A scanner page: its camera reads the text.
-                var scan = screen.Page?.GetType().GetMethod("RaiseScanResult", BindingFlags.Public | BindingFlags.Instance);
-                if (scan != null)
+                if (screen.Page is ZXingScannerPage scanner)
                 {
-                    var resultType = scan.GetParameters()[0].ParameterType;
-                    var formatType = resultType.Assembly.GetType("ZXing.BarcodeFormat");
-                    var pointsType = resultType.Assembly.GetType("ZXing.ResultPoint").MakeArrayType();
-                    var constructor = resultType.GetConstructor(new[] { typeof(string), typeof(byte[]), pointsType, formatType });
                     var scanned = space < 0 ? name : text;
-                    var result = constructor.Invoke(new object[] { scanned, null, null, Enum.Parse(formatType, "QR_CODE") });
-                    scan.Invoke(screen.Page, new[] { result });
+                    scanner.RaiseScanResult(new ZXing.Result(scanned, null, null, ZXing.BarcodeFormat.QR_CODE));
                     return "the camera read " + scanned;
                 }
                 throw new CommandException($"no entry named \"{name}\" on the screen");
@@ -244,21 +207,11 @@ namespace PhoneHost
                         throw new CommandException($"\"{text}\" is not a date (yyyy-MM-dd)");
                     datePicker.Date = date.Date;
                     return $"{Describe(item)} = {datePicker.Date:yyyy-MM-dd}";
-                case TimePicker timePicker:
-                    if (!TimeSpan.TryParse(text, out var time))
-                        throw new CommandException($"\"{text}\" is not a time (hh:mm)");
-                    timePicker.Time = time;
-                    return $"{Describe(item)} = {time:hh\\:mm}";
                 case Slider slider:
                     if (!double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var sliderValue))
                         throw new CommandException($"\"{text}\" is not a number");
                     slider.Value = sliderValue;
                     return $"{Describe(item)} = {slider.Value:0.##}";
-                case Stepper stepper:
-                    if (!double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var stepperValue))
-                        throw new CommandException($"\"{text}\" is not a number");
-                    stepper.Value = stepperValue;
-                    return $"{Describe(item)} = {stepper.Value:0.##}";
                 case SearchBar searchBar:
                     searchBar.Text = text;
                     if (pressReturn)
@@ -271,11 +224,6 @@ namespace PhoneHost
                     if (pressReturn)
                         entry.SendCompleted();
                     return $"typed \"{(entry.IsPassword ? new string('*', text.Length) : text)}\" into {Describe(item)}";
-                case Editor editor:
-                    editor.Text = text;
-                    if (pressReturn)
-                        editor.SendCompleted();
-                    return $"typed \"{text}\" into {Describe(item)}";
                 default:
                     throw new CommandException($"{Describe(item)} takes no text");
             }
@@ -286,26 +234,14 @@ namespace PhoneHost
             var parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length != 2 || !int.TryParse(parts[1], out var index))
                 throw new CommandException("pick NAME INDEX (INDEX from 0)");
-            var item = screen.Items.OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.HasName(parts[0]) && HasSelectedIndex(i.Element));
+            var item = screen.Items.OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.HasName(parts[0]) && i.Element is Picker);
             if (item == null)
                 throw new CommandException($"no picker named \"{parts[0]}\" on the screen");
-
-            if (item.Element is Picker picker)
-            {
-                if (index < -1 || index >= picker.Items.Count)
-                    throw new CommandException($"{Describe(item)} has {picker.Items.Count} items (0..{picker.Items.Count - 1})");
-                picker.SelectedIndex = index;
-                return $"{Describe(item)} = {(index >= 0 ? picker.Items[index] : "(none)")}";
-            }
-
-            item.Element.GetType().GetProperty("SelectedIndex").SetValue(item.Element, index);
-            return $"{Describe(item)} = {index}";
-        }
-
-        private static bool HasSelectedIndex(Element element)
-        {
-            var property = element?.GetType().GetProperty("SelectedIndex", BindingFlags.Public | BindingFlags.Instance);
-            return property != null && property.CanWrite && property.PropertyType == typeof(int);
+            var picker = (Picker)item.Element;
+            if (index < -1 || index >= picker.Items.Count)
+                throw new CommandException($"{Describe(item)} has {picker.Items.Count} items (0..{picker.Items.Count - 1})");
+            picker.SelectedIndex = index;
+            return $"{Describe(item)} = {(index >= 0 ? picker.Items[index] : "(none)")}";
         }
 
         private static string Row(Screen screen, string rest)

@@ -1,5 +1,5 @@
 // Stand-in for Plugin.Permissions (not served here): CrossPermissions.Current asks for a permission on the
-// console like a dialog (prints the question, reads one line from Console.In: 1/allow/yes grants, anything
+// console like a dialog (prints the question, reads one line from Console.In: 1 or allow grants, anything
 // else denies) and remembers the answer for the rest of the run. Statuses are Xamarin.Essentials'
 // PermissionStatus, so code importing both namespaces names one type.
 using System;
@@ -12,7 +12,6 @@ namespace Plugin.Permissions.Abstractions
 {
     public enum Permission
     {
-        Unknown,
         Location
     }
 
@@ -53,8 +52,7 @@ namespace Plugin.Permissions
                         Console.WriteLine("  1) Allow");
                         Console.WriteLine("  0) Deny");
                         var answer = Console.In.ReadLine()?.Trim().ToLowerInvariant();
-                        status = answer == "1" || answer == "allow" || answer == "yes" || answer == "y"
-                            ? PermissionStatus.Granted : PermissionStatus.Denied;
+                        status = answer == "1" || answer == "allow" ? PermissionStatus.Granted : PermissionStatus.Denied;
                         _answers[permission] = status;
                     }
                     result[permission] = status;

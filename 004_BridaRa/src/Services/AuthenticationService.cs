@@ -58,7 +58,7 @@ namespace BridaRa.Services
 
             _userName = username;
             await UpdateLoggedInUserAsync();
-            await (DataService?.UpdateDeviceModelsAsync() ?? Task.CompletedTask);
+            await DataService.UpdateDeviceModelsAsync();
             await (PushService.Current?.NotificationHubService.UpdateLoggedInUser(LoggedInUser.Id) ?? Task.CompletedTask);
             return true;
         }

@@ -20,7 +20,7 @@ namespace BridaRa.Services
         private const int CONNECTION_TIMEOUT_SECONDS = 15;
 
         private readonly IBluetoothLowEnergyAdapter _adapter;
-        private readonly Dictionary<Guid, IDisposable> _notifications = new Dictionary<Guid, IDisposable>();
+        private IDisposable _notification;
 
         /// <summary>
         /// The open connection; after CloseConnection it stays set with its State Disconnected.
@@ -37,15 +37,12 @@ namespace BridaRa.Services
             return _adapter.CurrentState.Value == EnabledDisabledState.Enabled;
         }
 
+        /// <summary>Switches the adapter on; the app never switches it off.</summary>
         public async Task ToggleBluetoothAdapter(bool enable)
         {
             if (enable && _adapter.AdapterCanBeEnabled)
             {
                 await _adapter.EnableAdapter();
-            }
-            else if (!enable && _adapter.AdapterCanBeDisabled)
-            {
-                await _adapter.DisableAdapter();
             }
         }
 
@@ -89,7 +86,6 @@ namespace BridaRa.Services
                 throw new GattException("Could not connect to " + peripheral.AddressAndName + ": " + connection.ConnectionResult);
             }
             m_gattServer = connection.GattServer;
-            _notifications.Clear();
 
             var services = new List<BleGattServiceViewModel>();
             foreach (var serviceGuid in await m_gattServer.ListAllServices())
@@ -107,11 +103,8 @@ namespace BridaRa.Services
 
         public async Task CloseConnection()
         {
-            foreach (var notification in _notifications.Values)
-            {
-                notification.Dispose();
-            }
-            _notifications.Clear();
+            _notification?.Dispose();
+            _notification = null;
             if (m_gattServer != null && m_gattServer.State != ConnectionState.Disconnected)
             {
                 await m_gattServer.Disconnect();
@@ -137,18 +130,15 @@ namespace BridaRa.Services
 
         /// <summary>
         /// Forwards every notification of the characteristic as MessagingCenter message
-        /// <paramref name="message"/> from <paramref name="sender"/>; a later call for the same
-        /// characteristic replaces the earlier one. Failures are sent as "Error".
+        /// <paramref name="message"/> from <paramref name="sender"/>; a later call replaces the
+        /// earlier one. Failures are sent as "Error".
         /// </summary>
         public void Notify(Guid service, Guid characteristic, string message, string sender)
         {
             try
             {
-                if (_notifications.TryGetValue(characteristic, out var previous))
-                {
-                    previous.Dispose();
-                }
-                _notifications[characteristic] = m_gattServer.NotifyCharacteristicValue(service, characteristic,
+                _notification?.Dispose();
+                _notification = m_gattServer.NotifyCharacteristicValue(service, characteristic,
                     bytes => MessagingCenter.Send<string, byte[]>(sender, message, bytes),
                     e => MessagingCenter.Send<string, string>("Bluetooth Error", "Error", e.Message));
             }

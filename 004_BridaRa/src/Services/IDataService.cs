@@ -81,9 +81,6 @@ namespace BridaRa.Services
         Task<List<LocationViewModel>> GetCurrentUserLocationsWithTransport();
         Task UpdateDeviceModelsAsync();
         Task<ObservableCollection<DeviceAlarmViewModel>> GetEventHistory(string serialNumber, int pagesize, int index);
-        /// <summary>
-        /// id is the trip's absolute events address (TripUploadEventsUrl).
-        /// </summary>
         Task<List<DeviceAlarmViewModel>> GetTripEventHistory(string id);
         Task UpdateDeviceAlarm(DeviceAlarmViewModel item);
     }

@@ -1,7 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using Common.Xamarin.User.Preferences;
+using Common.Xamarin.Utils;
 using BridaRa.Models;
 
 namespace BridaRa.ViewModels
@@ -11,14 +10,11 @@ namespace BridaRa.ViewModels
     /// carries the decoded configuration: the modes, the radio-button flags ConfigurationView shows and
     /// edits, the start delay, the logging interval and the four alarm limits.
     /// </summary>
-    public class BleGattCharacteristicViewModel : BindableModel
+    public class BleGattCharacteristicViewModel : BindableBase
     {
-        private bool _isUploading;
         private StartMode _startModeValue;
         private StopMode _stopModeValue;
         private MemoryMode _memoryModeValue;
-        private UnitOfMeasure _unitPreferenceValue;
-        private bool _alarmEnabled;
         private bool _alarmEnabledSelected;
         private bool _alarmDisabledSelected;
         private bool _immediateSelected;
@@ -51,13 +47,13 @@ namespace BridaRa.ViewModels
         /// Whether a trip dump is being read from this characteristic. BleDeviceDetailPage hides its
         /// ConfigurationView while it is set; the configuration page reads no dump, so there it stays false.
         /// </summary>
-        public bool IsUploading { get => _isUploading; set => SetProperty(ref _isUploading, value); }
+        public bool IsUploading { get; }
 
         public StartMode StartModeValue { get => _startModeValue; set => SetProperty(ref _startModeValue, value); }
         public StopMode StopModeValue { get => _stopModeValue; set => SetProperty(ref _stopModeValue, value); }
         public MemoryMode MemoryModeValue { get => _memoryModeValue; set => SetProperty(ref _memoryModeValue, value); }
-        public UnitOfMeasure UnitPreferenceValue { get => _unitPreferenceValue; set => SetProperty(ref _unitPreferenceValue, value); }
-        public bool AlarmEnabled { get => _alarmEnabled; set => SetProperty(ref _alarmEnabled, value); }
+        public UnitOfMeasure UnitPreferenceValue { get; set; }
+        public bool AlarmEnabled { get; set; }
 
         public bool AlarmEnabledSelected { get => _alarmEnabledSelected; set => SetProperty(ref _alarmEnabledSelected, value); }
         public bool AlarmDisabledSelected { get => _alarmDisabledSelected; set => SetProperty(ref _alarmDisabledSelected, value); }
@@ -86,16 +82,6 @@ namespace BridaRa.ViewModels
         /// <summary>Temperature limits, shown with a "°C" or "°F" suffix.</summary>
         public ChannelLimit CH2Low { get; }
         public ChannelLimit CH2High { get; }
-
-        private void SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(field, value))
-            {
-                return;
-            }
-            field = value;
-            RaisePropertyChanged(propertyName);
-        }
     }
 
     /// <summary>
@@ -104,7 +90,6 @@ namespace BridaRa.ViewModels
     public class ChannelLimit : BindableModel
     {
         private string _value;
-        private bool _selected;
 
         public string Value
         {
@@ -116,14 +101,6 @@ namespace BridaRa.ViewModels
             }
         }
 
-        public bool Selected
-        {
-            get { return _selected; }
-            set
-            {
-                _selected = value;
-                RaisePropertyChanged(() => Selected);
-            }
-        }
+        public bool Selected { get; set; }
     }
 }

@@ -1,33 +1,12 @@
-using BridaRa.Models;
-
 namespace BridaRa.ViewModels
 {
     /// <summary>
     /// The logger's live readings as shown, with their units, for example "45.2%" and "21.3°C".
     /// </summary>
-    public class CurrentReading : BindableModel
+    public class CurrentReading
     {
-        private string _humidity;
-        private string _temperature;
+        public string Humidity { get; set; }
 
-        public string Humidity
-        {
-            get { return _humidity; }
-            set
-            {
-                _humidity = value;
-                RaisePropertyChanged(() => Humidity);
-            }
-        }
-
-        public string Temperature
-        {
-            get { return _temperature; }
-            set
-            {
-                _temperature = value;
-                RaisePropertyChanged(() => Temperature);
-            }
-        }
+        public string Temperature { get; set; }
     }
 }

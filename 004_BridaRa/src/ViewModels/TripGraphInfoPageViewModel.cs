@@ -83,8 +83,6 @@ namespace BridaRa.ViewModels
 
         public Command PreviousChannelCommand { get; }
 
-        public Command NextChannelCommand { get; }
-
         #endregion
 
         public TripGraphInfoPageViewModel(TripViewModel trip, IAuthenticationService authenticationService, IDataService dataService, IUserDialogs userDialogs)
@@ -95,7 +93,6 @@ namespace BridaRa.ViewModels
             this._userDialogs = userDialogs;
             this.RefreshCommand = new Command(this.DoRefresh);
             this.PreviousChannelCommand = new Command(this.DoPreviousChannel);
-            this.NextChannelCommand = new Command(this.DoNextChannel);
         }
 
         private async void DoRefresh()
@@ -171,18 +168,6 @@ namespace BridaRa.ViewModels
             this.SelectedTripChannel = SelectedTripChannel.ChannelName == Sensors.Sensor1
                 ? this.SelectedTrip.Settings[1]
                 : this.SelectedTrip.Settings[0];
-            this.DoRefresh();
-        }
-
-        /// <summary>
-        /// Moves to the next setting, wrapping from the last to the first; skipped when the trip
-        /// has only one setting.
-        /// </summary>
-        private void DoNextChannel()
-        {
-            if (this.SelectedTrip.Settings.Count < 2) return;
-            var index = this.SelectedTrip.Settings.IndexOf(SelectedTripChannel) + 1;
-            this.SelectedTripChannel = this.SelectedTrip.Settings[index < this.SelectedTrip.Settings.Count ? index : 0];
             this.DoRefresh();
         }
 

@@ -103,7 +103,5 @@ namespace BridaRa.ViewModels
 
             return result;
         }
-
-        bool IRefreshData.IsBusy { get => IsBusy; set => IsBusy = value; }
     }
 }

@@ -16,7 +16,6 @@ namespace BridaRa.ViewModels
 	{
 		private readonly IAuthenticationService _authenticationService;
 		private readonly NavigationService _navigationService;
-		private readonly IDataService _dataService;
 		private readonly IUserService _userService;
 		private readonly IUserDialogs _dialogService;
 		private List<UserViewModel> _allUsers = new List<UserViewModel>();
@@ -32,7 +31,6 @@ namespace BridaRa.ViewModels
 		{
 			_authenticationService = authenticationService;
 			_navigationService = navigationService;
-			_dataService = dataService;
 			_userService = userService;
 			_dialogService = dialogService;
 
@@ -88,7 +86,7 @@ namespace BridaRa.ViewModels
 				IsBusy = true;
 				using (_dialogService.Loading())
 				{
-					_allUsers = await _userService.GetAllUsers() ?? new List<UserViewModel>();
+					_allUsers = await _userService.GetAllUsers();
 				}
 				FilterUsers();
 			}
@@ -111,12 +109,6 @@ namespace BridaRa.ViewModels
 		private void DoRefresh()
 		{
 			GetUsers();
-		}
-
-		bool IRefreshData.IsBusy
-		{
-			get => IsBusy;
-			set => IsBusy = value;
 		}
 	}
 }

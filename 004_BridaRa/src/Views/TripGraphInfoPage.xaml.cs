@@ -34,7 +34,7 @@ namespace BridaRa .Views
 
             rightArrow.GestureRecognizers.Add(new TapGestureRecognizer
             {
-                Command = new Command(() => ViewModel.NextChannelCommand.Execute(null)),
+                Command = new Command(() => ViewModel.PreviousChannelCommand.Execute(null)),
                 NumberOfTapsRequired = 1
             });
         }

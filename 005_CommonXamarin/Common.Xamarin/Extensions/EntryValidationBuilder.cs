@@ -17,16 +17,15 @@ namespace Common.Xamarin.Extensions
     }
 
     /// <summary>
-    /// Collects checks (IsNumber) and corrections (RoundToNearest, RangeClamp, applied in the order
+    /// Collects a check (IsNumber) and corrections (RoundToNearest, RangeClamp, applied in the order
     /// given) for one entry.
     /// </summary>
     public class EntryValidationBuilder
     {
         private readonly Entry _entry;
-        private readonly List<Func<string, bool>> _checks = new List<Func<string, bool>>();
         private readonly List<Func<double, double>> _corrections = new List<Func<double, double>>();
         private EntryValidationMode _mode = EntryValidationMode.Always;
-        private string _lastAccepted;
+        private bool _isNumber;
 
         public EntryValidationBuilder(Entry entry)
         {
@@ -45,7 +44,7 @@ namespace Common.Xamarin.Extensions
         /// </summary>
         public EntryValidationBuilder IsNumber()
         {
-            _checks.Add(text => TryParse(text, out _));
+            _isNumber = true;
             return this;
         }
 
@@ -77,21 +76,25 @@ namespace Common.Xamarin.Extensions
         /// </summary>
         public void Save()
         {
-            _lastAccepted = _entry.Text;
             _entry.TextChanged += OnTextChanged;
             _entry.Completed += OnEditingEnded;
             _entry.Unfocused += OnEditingEnded;
         }
 
-        /// <summary>
-        /// Applies the corrections to a number given as text; text that is no number comes back as
-        /// it is.
-        /// </summary>
-        private string Correct(string text)
+        private void OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            if (!TryParse(text, out var value))
+            var text = e.NewTextValue;
+            if (_mode == EntryValidationMode.HardValidation && _isNumber && !IsPartial(text) && !TryParse(text, out _))
             {
-                return text;
+                _entry.Text = e.OldTextValue;
+            }
+        }
+
+        private void OnEditingEnded(object sender, EventArgs e)
+        {
+            if (_corrections.Count == 0 || !TryParse(_entry.Text, out var value))
+            {
+                return;
             }
 
             foreach (var correction in _corrections)
@@ -99,50 +102,7 @@ namespace Common.Xamarin.Extensions
                 value = correction(value);
             }
 
-            return value.ToString(CultureInfo.CurrentCulture);
-        }
-
-        private bool Passes(string text)
-        {
-            foreach (var check in _checks)
-            {
-                if (!check(text))
-                {
-                    return false;
-                }
-            }
-
-            return true;
-        }
-
-        private void OnTextChanged(object sender, TextChangedEventArgs e)
-        {
-            var text = e.NewTextValue;
-            if (_mode == EntryValidationMode.HardValidation && !IsPartial(text) && !Passes(text))
-            {
-                _entry.Text = e.OldTextValue;
-                return;
-            }
-
-            if (Passes(text))
-            {
-                _lastAccepted = text;
-            }
-        }
-
-        private void OnEditingEnded(object sender, EventArgs e)
-        {
-            var text = _entry.Text;
-            if (string.IsNullOrEmpty(text))
-            {
-                return;
-            }
-
-            var corrected = Passes(text) ? Correct(text) : _lastAccepted;
-            if (corrected != text)
-            {
-                _entry.Text = corrected;
-            }
+            _entry.Text = value.ToString(CultureInfo.CurrentCulture);
         }
 
         private static bool IsPartial(string text)

@@ -1,11 +1,9 @@
 namespace Common.Xamarin.Extensions
 {
     /// <summary>
-    /// When an entry's rules act. HardValidation refuses, as it is typed, any text a check rejects
-    /// (the entry keeps its previous text). Always lets the text be typed and puts it right when
-    /// editing ends (Completed or Unfocused): the corrections (rounding, clamping) are applied and
-    /// text a check rejects is put back to the last accepted text. In both modes the corrections run
-    /// when editing ends.
+    /// When an entry's check acts. HardValidation refuses, as it is typed, any text the check rejects
+    /// (the entry keeps its previous text); Always leaves the typing alone. In both modes the
+    /// corrections (rounding, clamping) are applied when editing ends (Completed or Unfocused).
     /// </summary>
     public enum EntryValidationMode
     {

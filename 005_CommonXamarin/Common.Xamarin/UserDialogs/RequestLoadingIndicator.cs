@@ -1,8 +1,8 @@
 namespace Common.Xamarin.UserDialogs
 {
     /// <summary>
-    /// How HandleRequestsAsync shows that a request is running. None shows nothing; Block and
-    /// Fullscreen also mask the screen; the rest show the loading indicator alone.
+    /// How HandleRequestsAsync shows that a request is running: None shows nothing, the others the
+    /// loading indicator.
     /// </summary>
     public enum RequestLoadingIndicator
     {

@@ -26,11 +26,7 @@ namespace Common.Xamarin.UserDialogs
             string errorTitle = null;
             string errorMessage = null;
 
-            var loading = loadingIndicator == RequestLoadingIndicator.None
-                ? null
-                : userDialogs.Loading(loadingIndicator == RequestLoadingIndicator.Process ? "Processing..." : "Loading...",
-                    showMask: loadingIndicator == RequestLoadingIndicator.Block ||
-                              loadingIndicator == RequestLoadingIndicator.Fullscreen);
+            var loading = loadingIndicator == RequestLoadingIndicator.None ? null : userDialogs.Loading();
             try
             {
                 await request();

@@ -11,14 +11,9 @@ namespace Common.Xamarin.Utils
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
-
         public void RaisePropertyChanged(string whichProperty)
         {
-            OnPropertyChanged(whichProperty);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(whichProperty));
         }
 
         /// <summary>
@@ -32,7 +27,7 @@ namespace Common.Xamarin.Utils
             }
 
             backingStore = value;
-            OnPropertyChanged(propertyName);
+            RaisePropertyChanged(propertyName);
             return true;
         }
     }

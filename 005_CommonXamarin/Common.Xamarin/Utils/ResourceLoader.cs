@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -11,19 +10,12 @@ namespace Common.Xamarin.Utils
     public static class ResourceLoader
     {
         /// <summary>
-        /// Returns the whole text of the resource of <paramref name="assembly"/> whose name is
-        /// <paramref name="resourceFileName"/> or ends with "." + it.
+        /// Returns the whole text of the resource of <paramref name="assembly"/> whose name ends with
+        /// "." + <paramref name="resourceFileName"/>.
         /// </summary>
         public static string GetEmbeddedResourceString(Assembly assembly, string resourceFileName)
         {
-            var resourceName = assembly.GetManifestResourceNames()
-                .FirstOrDefault(name => name == resourceFileName ||
-                                        name.EndsWith("." + resourceFileName, StringComparison.OrdinalIgnoreCase));
-
-            if (resourceName == null)
-            {
-                throw new FileNotFoundException($"No embedded resource named {resourceFileName} in {assembly.GetName().Name}.");
-            }
+            var resourceName = assembly.GetManifestResourceNames().First(name => name.EndsWith("." + resourceFileName));
 
             using (var stream = assembly.GetManifestResourceStream(resourceName))
             using (var reader = new StreamReader(stream))

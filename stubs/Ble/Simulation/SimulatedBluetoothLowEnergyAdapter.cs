@@ -10,19 +10,14 @@ namespace Ble
 {
     public class SimulatedBluetoothLowEnergyAdapter : IBluetoothLowEnergyAdapter, IAdapterState
     {
-        private EnabledDisabledState _state = EnabledDisabledState.Disabled;
+        /// <summary>How long a scan listens after the logger is heard, unless it is cancelled first.</summary>
+        private static readonly TimeSpan ScanDuration = TimeSpan.FromSeconds(1);
 
         /// <summary>The adapter starts switched off, as a phone with Bluetooth off; the app switches it on.</summary>
-        public SimulatedBluetoothLowEnergyAdapter(SimulatedDataLogger logger = null)
-        {
-            Logger = logger ?? new SimulatedDataLogger();
-        }
+        private EnabledDisabledState _state = EnabledDisabledState.Disabled;
 
         /// <summary>The logger in range.</summary>
-        public SimulatedDataLogger Logger { get; }
-
-        /// <summary>How long a scan listens after the logger is heard, unless it is cancelled first.</summary>
-        public TimeSpan ScanDuration { get; set; } = TimeSpan.FromSeconds(1);
+        public SimulatedDataLogger Logger { get; } = new SimulatedDataLogger();
 
         public bool AdapterCanBeEnabled => true;
 
@@ -85,8 +80,6 @@ namespace Ble
         public Guid DeviceId => _logger.DeviceId;
 
         public IBleAdvertisement Advertisement => this;
-
-        public int Rssi => -62;
 
         public string DeviceName => _logger.Name;
 

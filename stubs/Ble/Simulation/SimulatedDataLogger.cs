@@ -17,15 +17,20 @@ namespace Ble
     /// </summary>
     public class SimulatedDataLogger
     {
-        public static readonly Guid DataServiceId = new Guid("4aeab230-9aa6-4ca8-9329-1154c1d88d51");
-        public static readonly Guid DataCharacteristicId = new Guid("4aeab231-9aa6-4ca8-9329-1154c1d88d51");
-        public static readonly Guid CommandCharacteristicId = new Guid("4aeab232-9aa6-4ca8-9329-1154c1d88d51");
-        public static readonly Guid InfoServiceId = new Guid("4aeab240-9aa6-4ca8-9329-1154c1d88d51");
-        public static readonly Guid InfoCharacteristicId = new Guid("4aeab241-9aa6-4ca8-9329-1154c1d88d51");
+        internal static readonly Guid DataServiceId = new Guid("4aeab230-9aa6-4ca8-9329-1154c1d88d51");
+        internal static readonly Guid DataCharacteristicId = new Guid("4aeab231-9aa6-4ca8-9329-1154c1d88d51");
+        internal static readonly Guid CommandCharacteristicId = new Guid("4aeab232-9aa6-4ca8-9329-1154c1d88d51");
+        internal static readonly Guid InfoServiceId = new Guid("4aeab240-9aa6-4ca8-9329-1154c1d88d51");
+        internal static readonly Guid InfoCharacteristicId = new Guid("4aeab241-9aa6-4ca8-9329-1154c1d88d51");
+
+        /// <summary>A CC6537 logger: two channels, humidity (first) and temperature (second).</summary>
+        private const int SerialNumber = 6537001;
+        private const int ChannelCount = 2;
+        private const byte Battery = 87;
 
         /// <summary>Readings the memory holds; alarm events are counted in one byte.</summary>
-        public const int Capacity = 16000;
-        public const int AlarmCapacity = 255;
+        private const int Capacity = 16000;
+        private const int AlarmCapacity = 255;
 
         private readonly object _lock = new object();
         private readonly List<LoggedReading> _readings = new List<LoggedReading>();
@@ -45,14 +50,11 @@ namespace Ble
         /// A logger that was configured (immediate start, wrap when full, Celsius, alarms on, never stop,
         /// 15 minute interval, humidity 30-55 %, temperature 15-25 °C) and has logged 49 readings up to now.
         /// </summary>
-        public SimulatedDataLogger(int serialNumber = 6537001, int channelCount = 2, string name = null)
+        public SimulatedDataLogger()
         {
-            SerialNumber = serialNumber;
-            ChannelCount = channelCount;
-            Name = name ?? "Logger " + serialNumber;
-            var serial = BitConverter.GetBytes(serialNumber);
+            var serial = BitConverter.GetBytes(SerialNumber);
             Address = new byte[] { 0xC0, 0x65, serial[3], serial[2], serial[1], serial[0] };
-            DeviceId = new Guid(serialNumber, 0x6537, 0, Address.Concat(new byte[] { 0, 0 }).ToArray());
+            DeviceId = new Guid(SerialNumber, 0x6537, 0, new byte[8]);
 
             _config = new byte[15];
             _config[0] = 0x18;
@@ -67,24 +69,14 @@ namespace Ble
             StartTrip(Minute(_clockSetTo).AddMinutes(-48 * 15));
         }
 
-        public string Name { get; }
+        internal string Name => "Logger " + SerialNumber;
 
-        public int SerialNumber { get; }
+        internal byte[] Address { get; }
 
-        /// <summary>2: humidity and temperature; 1: temperature only.</summary>
-        public int ChannelCount { get; }
-
-        public byte Battery { get; set; } = 87;
-
-        public byte[] Address { get; }
-
-        public Guid DeviceId { get; }
+        internal Guid DeviceId { get; }
 
         /// <summary>The logger's own clock: the time last written to it, running on since.</summary>
-        public DateTime Clock
-        {
-            get { lock (_lock) return _clockSetTo + (DateTime.Now - _clockSetAt); }
-        }
+        private DateTime Clock => _clockSetTo + (DateTime.Now - _clockSetAt);
 
         /// <summary>The 15-byte configuration block as last written.</summary>
         public byte[] Configuration
@@ -102,25 +94,6 @@ namespace Ble
             get { lock (_lock) { CatchUp(); return _alarms.ToList(); } }
         }
 
-        /// <summary>The button on the case: starts a push-button start trip, stops a push-button stop trip.</summary>
-        public void PressButton()
-        {
-            lock (_lock)
-            {
-                CatchUp();
-                if (_startAt == null && !_stopped)
-                {
-                    _startAt = Minute(Clock);
-                    _nextReading = _startAt.Value;
-                    CatchUp();
-                }
-                else if (_startAt != null && PushButtonStop)
-                {
-                    _stopped = true;
-                }
-            }
-        }
-
         /// <summary>Raised with the characteristic and value the logger notifies.</summary>
         internal event Action<Guid, byte[]> Notified;
 
@@ -132,7 +105,7 @@ namespace Ble
                 {
                     var now = Clock;
                     var info = new byte[10];
-                    PutShort(info, 0, ChannelCount == 2 ? Humidity(now) : (short)0);
+                    PutShort(info, 0, Humidity(now));
                     PutShort(info, 2, Temperature(now));
                     info[4] = Battery;
                     var serial = BitConverter.GetBytes(SerialNumber);
@@ -164,7 +137,7 @@ namespace Ble
                 {
                     CatchUp();
                     _config = data.Take(15).ToArray();
-                    StartTrip(Minute(_clockSetTo + (DateTime.Now - _clockSetAt)));
+                    StartTrip(Minute(Clock));
                 }
             }
             else if (data.Length == 9 && data[0] == 0x40 && data[8] == 0xCC)
@@ -191,7 +164,7 @@ namespace Ble
                         break;
                     case 0x0A:
                         _stopDump = false;
-                        Send(DataCharacteristicId, BuildDump());
+                        Send(BuildDump());
                         break;
                     case 0x0C:
                         _stopDump = true;
@@ -200,17 +173,20 @@ namespace Ble
             }
         }
 
-        /// <summary>Notifies the packets one after another, yielding in between as a radio would.</summary>
-        private async void Send(Guid characteristic, IList<byte[]> packets)
+        /// <summary>
+        /// Notifies the dump's packets one after another, yielding in between as a radio would; after a
+        /// stop request only the end packet still goes out.
+        /// </summary>
+        private async void Send(IList<byte[]> packets)
         {
             foreach (var packet in packets)
             {
                 await Task.Yield();
-                if (_stopDump && packet[0] != 0x04 && characteristic == DataCharacteristicId)
+                if (_stopDump && packet[0] != 0x04)
                 {
                     continue;
                 }
-                Notified?.Invoke(characteristic, packet);
+                Notified?.Invoke(DataCharacteristicId, packet);
             }
         }
 
@@ -279,7 +255,6 @@ namespace Ble
         private int StartBits => _config[0] & 0x03;
         private bool StopWhenMemoryFull => (_config[0] & 0x04) != 0;
         private bool AlarmEnabled => (_config[0] & 0x10) != 0;
-        private bool PushButtonStop => (_config[0] & 0x20) != 0;
         private int IntervalMinutes => _config[5] * 60 + _config[6];
 
         /// <summary>Writing a configuration clears the memory and begins a new trip by its start mode.</summary>
@@ -289,7 +264,7 @@ namespace Ble
             _alarms.Clear();
             _alarmsWrapped = false;
             _stopped = false;
-            for (var ch = 0; ch < 2; ch++)
+            for (var ch = 0; ch < ChannelCount; ch++)
             {
                 _inAlarm[ch] = false;
                 _minutesInAlarm[ch] = 0;
@@ -320,7 +295,7 @@ namespace Ble
             {
                 return;
             }
-            var now = _clockSetTo + (DateTime.Now - _clockSetAt);
+            var now = Clock;
             while (_nextReading <= now)
             {
                 if (_readings.Count >= Capacity)
@@ -349,39 +324,35 @@ namespace Ble
 
         private void LogReading(DateTime time)
         {
-            var reading = new LoggedReading(time, ChannelCount == 2 ? Humidity(time) : (short)0, Temperature(time));
+            var reading = new LoggedReading(time, Humidity(time), Temperature(time));
             _readings.Add(reading);
             if (!AlarmEnabled)
             {
                 return;
             }
-            if (ChannelCount == 2)
-            {
-                CheckLimit(0, 0x00, reading.Humidity, GetShort(_config, 7), GetShort(_config, 9), 0x06, 0x09, time);
-            }
-            CheckLimit(1, (byte)(ChannelCount == 2 ? 0x01 : 0x00), reading.Temperature, GetShort(_config, 11),
-                GetShort(_config, 13), 0x02, 0x08, time);
+            CheckLimit(0, reading.Humidity, GetShort(_config, 7), GetShort(_config, 9), 0x06, 0x09, time);
+            CheckLimit(1, reading.Temperature, GetShort(_config, 11), GetShort(_config, 13), 0x02, 0x08, time);
         }
 
         /// <summary>One alarm event each time a channel leaves its limits; time in alarm counts every reading outside.</summary>
-        private void CheckLimit(int slot, byte channel, short value, short low, short high, byte belowCode,
-            byte aboveCode, DateTime time)
+        private void CheckLimit(int channel, short value, short low, short high, byte belowCode, byte aboveCode,
+            DateTime time)
         {
             var outside = value < low || value > high;
             if (outside)
             {
-                _minutesInAlarm[slot] += IntervalMinutes;
-                if (!_inAlarm[slot])
+                _minutesInAlarm[channel] += IntervalMinutes;
+                if (!_inAlarm[channel])
                 {
                     if (_alarms.Count >= AlarmCapacity)
                     {
                         _alarms.RemoveAt(0);
                         _alarmsWrapped = true;
                     }
-                    _alarms.Add(new LoggedAlarm(channel, value < low ? belowCode : aboveCode, value, time));
+                    _alarms.Add(new LoggedAlarm((byte)channel, value < low ? belowCode : aboveCode, value, time));
                 }
             }
-            _inAlarm[slot] = outside;
+            _inAlarm[channel] = outside;
         }
 
         /// <summary>The sensed relative humidity in tenths of a percent: 33.0 to 57.0 % over six hours.</summary>
@@ -444,7 +415,7 @@ namespace Ble
 
         public DateTime Time { get; }
 
-        /// <summary>Tenths of a percent relative humidity (0 on a temperature-only logger).</summary>
+        /// <summary>Tenths of a percent relative humidity.</summary>
         public short Humidity { get; }
 
         /// <summary>Tenths of a degree Celsius.</summary>

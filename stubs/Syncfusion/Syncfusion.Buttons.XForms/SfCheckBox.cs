@@ -9,12 +9,6 @@ namespace Syncfusion.XForms.Buttons
 {
     public class StateChangedEventArgs : EventArgs
     {
-        public StateChangedEventArgs(bool? isChecked)
-        {
-            IsChecked = isChecked;
-        }
-
-        public bool? IsChecked { get; }
     }
 
     public class SfCheckBox : Button
@@ -47,7 +41,7 @@ namespace Syncfusion.XForms.Buttons
         protected virtual void OnIsCheckedChanged()
         {
             if (Parent != null)
-                StateChanged?.Invoke(this, new StateChangedEventArgs(IsChecked));
+                StateChanged?.Invoke(this, new StateChangedEventArgs());
         }
     }
 

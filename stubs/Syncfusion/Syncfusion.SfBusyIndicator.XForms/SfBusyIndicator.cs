@@ -4,24 +4,10 @@ using Xamarin.Forms;
 
 namespace Syncfusion.SfBusyIndicator.XForms
 {
-    // In Syncfusion's order, so a number in XAML (AnimationType="14") names the same animation.
+    // Box keeps Syncfusion's number, so AnimationType="14" in XAML names it too.
     public enum AnimationTypes
     {
-        Ball,
-        Battery,
-        DoubleCircle,
-        ECG,
-        Globe,
-        HorizontalPulsingBox,
-        MovieTimer,
-        Print,
-        Rectangle,
-        RollingBall,
-        SingleCircle,
-        SlicedCircle,
-        ZoomingTarget,
-        Gear,
-        Box
+        Box = 14
     }
 
     public class SfBusyIndicator : View

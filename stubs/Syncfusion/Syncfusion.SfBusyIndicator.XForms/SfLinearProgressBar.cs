@@ -11,18 +11,12 @@ namespace Syncfusion.XForms.ProgressBar
             BindableProperty.Create(nameof(Progress), typeof(double), typeof(ProgressBarBase), 0d);
 
         public static readonly BindableProperty ProgressColorProperty =
-            BindableProperty.Create(nameof(ProgressColor), typeof(Color), typeof(ProgressBarBase), Color.Default);
+            BindableProperty.Create("ProgressColor", typeof(Color), typeof(ProgressBarBase), Color.Default);
 
         public double Progress
         {
             get => (double)GetValue(ProgressProperty);
             set => SetValue(ProgressProperty, value);
-        }
-
-        public Color ProgressColor
-        {
-            get => (Color)GetValue(ProgressColorProperty);
-            set => SetValue(ProgressColorProperty, value);
         }
 
         public Color TrackColor { get; set; }

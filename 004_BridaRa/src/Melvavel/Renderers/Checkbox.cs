@@ -7,13 +7,6 @@ namespace Melvavel.Renderers
     /// </summary>
     public class Checkbox : View
     {
-        public static readonly BindableProperty CheckedProperty =
-            BindableProperty.Create(nameof(Checked), typeof(bool), typeof(Checkbox), false, BindingMode.TwoWay);
-
-        public bool Checked
-        {
-            get => (bool)GetValue(CheckedProperty);
-            set => SetValue(CheckedProperty, value);
-        }
+        public bool Checked { get; set; }
     }
 }

@@ -8,13 +8,6 @@ namespace Melvavel.Renderers
     /// </summary>
     public class EntryExt : Entry
     {
-        public static readonly BindableProperty ReturnKeyTypeProperty =
-            BindableProperty.Create(nameof(ReturnKeyType), typeof(ReturnKeyTypes), typeof(EntryExt), ReturnKeyTypes.Default);
-
-        public ReturnKeyTypes ReturnKeyType
-        {
-            get => (ReturnKeyTypes)GetValue(ReturnKeyTypeProperty);
-            set => SetValue(ReturnKeyTypeProperty, value);
-        }
+        public ReturnKeyTypes ReturnKeyType { get; set; }
     }
 }

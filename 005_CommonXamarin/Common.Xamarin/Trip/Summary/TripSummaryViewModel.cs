@@ -19,20 +19,18 @@ namespace Common.Xamarin.Trip.Summary
 
     /// <summary>
     /// One channel's statistics as text (LoggerChannelDetailVm), with the colours a summary shows
-    /// its maximum, minimum and kinetic mean in (the app's active grey until set).
+    /// its maximum, minimum and kinetic mean in.
     /// </summary>
     public class TripChannelSummaryViewModel
     {
-        private static readonly Color DefaultColor = Color.FromHex("#787878");
-
         public string Name { get; set; }
         public string Min { get; set; }
         public string Max { get; set; }
         public string Kmt { get; set; }
         public string TimeInAlarm { get; set; }
-        public Color MinReadingColor { get; set; } = DefaultColor;
-        public Color MaxReadingColor { get; set; } = DefaultColor;
-        public Color KmtReadingColor { get; set; } = DefaultColor;
+        public Color MinReadingColor { get; set; }
+        public Color MaxReadingColor { get; set; }
+        public Color KmtReadingColor { get; set; }
     }
 
     public static class TripSummaryExtensions

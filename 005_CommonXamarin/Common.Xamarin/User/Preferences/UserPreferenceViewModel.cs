@@ -48,11 +48,11 @@ namespace Common.Xamarin.User.Preferences
         }
 
         /// <summary>
-        /// Sets the temperature unit: Fahrenheit (or Imperial) gives unit 7, anything else unit 6.
+        /// Sets the temperature unit: Fahrenheit gives unit 7, anything else unit 6.
         /// </summary>
         public void UpdateUom(UnitOfMeasure unitOfMeasure)
         {
-            if (unitOfMeasure == UnitOfMeasure.Fahrenheit || unitOfMeasure == UnitOfMeasure.Imperial)
+            if (unitOfMeasure == UnitOfMeasure.Fahrenheit)
             {
                 SetUnit(FahrenheitUomId, "Fahrenheit", "F");
             }

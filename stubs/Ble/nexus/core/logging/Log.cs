@@ -5,9 +5,9 @@ namespace nexus.core.logging
 {
     public static class Log
     {
-        public static void Trace(string message, params object[] args)
+        public static void Trace(string message)
         {
-            Debug.WriteLine(args == null || args.Length == 0 ? message : string.Format(message, args));
+            Debug.WriteLine(message);
         }
     }
 }

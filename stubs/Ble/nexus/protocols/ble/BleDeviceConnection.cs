@@ -17,9 +17,8 @@ namespace nexus.protocols.ble
 
     public enum ConnectionResult
     {
-        Success = 0,
-        ConnectionAttemptCancelled = 1,
-        DeviceNotFound = 2
+        Success,
+        DeviceNotFound
     }
 
     public static class BleDeviceConnectionExtensions

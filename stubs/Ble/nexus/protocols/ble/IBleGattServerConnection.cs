@@ -27,9 +27,7 @@ namespace nexus.protocols.ble
 
     public enum ConnectionState
     {
-        Disconnected = 0,
-        Disconnecting = 1,
-        Connecting = 2,
-        Connected = 3
+        Disconnected,
+        Connected
     }
 }

@@ -12,8 +12,6 @@ namespace nexus.protocols.ble
         Guid DeviceId { get; }
 
         IBleAdvertisement Advertisement { get; }
-
-        int Rssi { get; }
     }
 
     public interface IBleAdvertisement

@@ -31,10 +31,7 @@ namespace nexus.protocols.ble
 
     public enum EnabledDisabledState
     {
-        Unknown = 0,
-        Disabled = 1,
-        Disabling = 2,
-        Enabled = 3,
-        Enabling = 4
+        Disabled,
+        Enabled
     }
 }

@@ -5,8 +5,8 @@ namespace nexus.protocols.ble.gatt
 {
     public sealed class GattException : Exception
     {
-        public GattException(string message, Exception inner = null)
-            : base(message, inner)
+        public GattException(string message)
+            : base(message)
         {
         }
     }
