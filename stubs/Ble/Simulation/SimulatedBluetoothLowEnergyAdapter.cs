@@ -21,8 +21,6 @@ namespace Ble
 
         public bool AdapterCanBeEnabled => true;
 
-        public bool AdapterCanBeDisabled => true;
-
         public IAdapterState CurrentState => this;
 
         EnabledDisabledState IAdapterState.Value => _state;
@@ -30,12 +28,6 @@ namespace Ble
         public Task<bool> EnableAdapter()
         {
             _state = EnabledDisabledState.Enabled;
-            return Task.FromResult(true);
-        }
-
-        public Task<bool> DisableAdapter()
-        {
-            _state = EnabledDisabledState.Disabled;
             return Task.FromResult(true);
         }
 

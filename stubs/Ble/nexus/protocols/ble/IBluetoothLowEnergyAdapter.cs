@@ -10,13 +10,9 @@ namespace nexus.protocols.ble
     {
         bool AdapterCanBeEnabled { get; }
 
-        bool AdapterCanBeDisabled { get; }
-
         IAdapterState CurrentState { get; }
 
         Task<bool> EnableAdapter();
-
-        Task<bool> DisableAdapter();
 
         /// <summary>Reports each advertisement heard until <paramref name="ct"/> is cancelled.</summary>
         Task ScanForBroadcasts(Action<IBlePeripheral> advertisementDiscovered, CancellationToken ct);
