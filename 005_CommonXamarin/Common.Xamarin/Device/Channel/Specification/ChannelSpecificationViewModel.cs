@@ -5,12 +5,8 @@ namespace Common.Xamarin.Device.Channel.Specification
     /// <summary>
     /// The allowed range of one channel of a device model (ChannelSpecificationVm).
     /// </summary>
-    public class ChannelSpecificationViewModel
+    public class ChannelSpecificationViewModel : ChannelSpecificationVm
     {
-        public string ChannelName { get; set; }
-        public string DataType { get; set; }
-        public double Max { get; set; }
-        public double Min { get; set; }
     }
 
     public static class ChannelSpecificationExtensions
