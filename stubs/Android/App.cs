@@ -1,5 +1,5 @@
 // Stand-in for Android's Android.App types (Mono.Android) that Common.Push.Droid uses: the application
-// context, the notification manager with its channels and posted notifications (kept in memory),
+// context, the activity, the notification manager with its channels and posted notifications (kept in memory),
 // pending intents, alert dialogs (printed to the console) and the [Service]/[IntentFilter] attributes.
 using System;
 using System.Collections.Generic;
@@ -11,6 +11,10 @@ namespace Android.App
     {
         /// <summary>The one application context of the process.</summary>
         public static Context Context { get; } = new Application();
+    }
+
+    public class Activity : Context
+    {
     }
 
     [AttributeUsage(AttributeTargets.Class)]

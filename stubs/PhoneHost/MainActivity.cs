@@ -17,9 +17,10 @@ namespace PhoneHost
 
         public SimulatedBluetoothLowEnergyAdapter Adapter { get; private set; }
 
-        /// <summary>OnCreate: Forms.Init, push service, Bluetooth adapter, LoadApplication(new App(adapter)). On the main thread.</summary>
+        /// <summary>OnCreate: Essentials and Forms init, push service, Bluetooth adapter, LoadApplication(new App(adapter)). On the main thread.</summary>
         public void OnCreate(MainLoop loop)
         {
+            Xamarin.Essentials.Platform.Init(this, null);
             FormsPlatform.Install(loop);
 
             PushService = new AndroidPushService(this, AppEnvironment.Current.NotificationHubName, AppEnvironment.Current.NotificationHubConnectionString);

@@ -7,6 +7,7 @@ using BridaRa.Views;
 using Common.Xamarin.Device;
 using Common.Xamarin.Device.Alarm;
 using DeviceCloudServer;
+using PhoneHost;
 using Xamarin.Forms;
 using Xunit;
 
@@ -460,20 +461,16 @@ namespace BridaRa.Tests
             Assert.Equal(new[] { "admin@bridara.example", "qa@bridara.example" }, report.Recipients.Split(',').Select(r => r.Trim()));
         }
 
-        /// <summary>
-        /// Off the device Xamarin.Essentials' AppInfo throws (the served package's documented limit; its calls
-        /// are kept): the menu entry reaches AboutPage's view model, and the host reports that exception.
-        /// </summary>
         [Fact]
-        public void About_ReachesVersionAndBuildWhichAppInfoRefusesOffDevice()
+        public void About_ShowsTheInstalledVersionAndBuild()
         {
             f.SignIn();
-            var result = f.Try("tap Button_GoToAbout");
+            f.Try("tap Button_GoToAbout");
 
             Assert.Equal(7, new LocalSettingsService().SelectedTabIndex);
-            Assert.Contains("NotImplementedInReferenceAssemblyException", result);
-            Assert.Contains("at Xamarin.Essentials.AppInfo.get_VersionString()", result);
-            Assert.Contains("at " + typeof(AboutPageViewModel).FullName + ".get_Version()", result);
+            var version = typeof(Phone).Assembly.GetName().Version;
+            Assert.Contains("Label_AppVersion: Version: " + version.ToString(3), f.Screen);
+            Assert.Contains("Label_AppBuild: Build: " + version.Revision, f.Screen);
         }
 
         [Fact]
