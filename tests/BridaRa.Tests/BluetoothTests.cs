@@ -6,8 +6,8 @@ using Xunit;
 namespace BridaRa.Tests
 {
     /// <summary>
-    /// Jobs 18-20 with the phone's simulated logger in range: Bluetooth scan, logger configuration,
-    /// trip upload. The logger is shared by the run, so each test reads what it holds first.
+    /// One test a job of the app with the phone's simulated logger in range: Bluetooth scan, logger
+    /// configuration, trip upload. The logger is shared by the run, so each test reads what it holds first.
     /// </summary>
     [Collection("Phone")]
     public class BluetoothTests
@@ -60,6 +60,7 @@ namespace BridaRa.Tests
             var after = _f.ViewModel<BleDeviceDetailPageViewModel>().ConfigInfoCharacteristic;
             Assert.NotSame(before.ConfigInfoCharacteristic, after);
             Assert.Equal(("35%", StopMode.PushButtonStop), (after.CH1Low.Value, after.StopModeValue));
+            Assert.Equal(new[] { "Wrap when memory full" }, _f.Phone.Capture().Items.Where(i => i.Text.EndsWith("memory full")).Select(i => i.Text));
         }
 
         [Fact]

@@ -13,8 +13,8 @@ using Xunit;
 namespace BridaRa.Tests
 {
     /// <summary>
-    /// One test a job of JOBS.md (18-20 are in BluetoothTests), run on the phone stand-in as a user runs
-    /// it, against the server stand-in; expected values are read from the server.
+    /// One test a job of the app (the Bluetooth ones are in BluetoothTests), run on the phone stand-in as a
+    /// user runs it, against the server stand-in; expected values are read from the server.
     /// </summary>
     [Collection("Phone")]
     public class JobTests
@@ -445,7 +445,11 @@ namespace BridaRa.Tests
         public void Reports_RequestForSelectedDeviceReachesServer()
         {
             f.Open("Reports");
+            var location = Device("Warehouse aisle 3").Device.LocationId;
+            f.Do("tap DropDown_ReportLocation", Cloud.Locations.Single(l => l.Id == location).Name);
             f.Do("tap DropDown_ReportDevices");
+            Assert.Equal(Cloud.Devices.Where(d => d.Device.LocationId == location).Select(d => d.Device.Name).OrderBy(n => n),
+                f.Rows("DevicesList").Select(r => r.Text));
             f.Do("row DevicesList " + f.RowOf("DevicesList", "Warehouse aisle 3"));
             f.Do("tap MonthSelected");
             f.Do("tap CSVSelected");

@@ -107,7 +107,7 @@ namespace BridaRa.Services
 
         public void GoToUsers()
         {
-            UsersPage page = new UsersPage(new UsersPageViewModel(_authenticationService, this, _dataService, _userService, _userDialogs), _authenticationService);
+            UsersPage page = new UsersPage(new UsersPageViewModel(_authenticationService, this, _userService, _userDialogs), _authenticationService);
             ChangeMasterTab(page, 5);
         }
 

@@ -20,7 +20,6 @@ namespace BridaRa.ViewModels
         private BleGattServiceViewModel _services;
         private BleGattCharacteristicViewModel _deviceInfoCharacteristic;
         private BleGattCharacteristicViewModel _configInfoCharacteristic;
-        private BleGattCharacteristicViewModel _readingCharacteristic;
 
         private BluetoothService _bluetoothService;
         private IUserDialogs _acrDialog;
@@ -290,7 +289,6 @@ namespace BridaRa.ViewModels
                 // Bluetooth page.
                 Services = CurrentPeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab230-9aa6-4ca8-9329-1154c1d88d51");
             
-                ReadingCharacteristic = Services.Characteristic[0];
                 ConfigInfoCharacteristic = Services.Characteristic[1];
                 var deviceInfoService = CurrentPeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab240-9aa6-4ca8-9329-1154c1d88d51");
                 DeviceInfoCharacteristic = deviceInfoService.Characteristic[0];
@@ -883,15 +881,6 @@ namespace BridaRa.ViewModels
         {
             get => _configInfoCharacteristic;
             set => SetProperty(ref _configInfoCharacteristic, value);
-        }
-
-        /// <summary>
-        /// The data characteristic; BleDeviceDetailPage hides its ConfigurationView while it is uploading.
-        /// </summary>
-        public BleGattCharacteristicViewModel ReadingCharacteristic
-        {
-            get => _readingCharacteristic;
-            set => SetProperty(ref _readingCharacteristic, value);
         }
 
         private void UpdateMemoryModeForConfigurationMode()

@@ -43,12 +43,6 @@ namespace BridaRa.ViewModels
 
         public Guid Id { get; }
 
-        /// <summary>
-        /// Whether a trip dump is being read from this characteristic. BleDeviceDetailPage hides its
-        /// ConfigurationView while it is set; the configuration page reads no dump, so there it stays false.
-        /// </summary>
-        public bool IsUploading { get; }
-
         public StartMode StartModeValue { get => _startModeValue; set => SetProperty(ref _startModeValue, value); }
         public StopMode StopModeValue { get => _stopModeValue; set => SetProperty(ref _stopModeValue, value); }
         public MemoryMode MemoryModeValue { get => _memoryModeValue; set => SetProperty(ref _memoryModeValue, value); }

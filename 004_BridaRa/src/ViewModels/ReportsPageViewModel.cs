@@ -235,6 +235,7 @@ namespace BridaRa.ViewModels
                 SetProperty(ref _locations, value);
             }
         }
+        private List<DeviceItem> _allDevices;
         private List<DeviceItem> _devices;
         public List<DeviceItem> Devices
         {
@@ -340,7 +341,7 @@ namespace BridaRa.ViewModels
                 var activeDevices = await _dataService.GetDevices(0, 0, true);
                 var inactiveDevices = await _dataService.GetDevices(0, 0, false);
                 var locations = await _dataService.GetAllLocations();
-                Devices = activeDevices.Concat(inactiveDevices).Select(dev => new DeviceItem()
+                Devices = _allDevices = activeDevices.Concat(inactiveDevices).Select(dev => new DeviceItem()
                 {
                     Device = dev,
                     Name = string.IsNullOrEmpty(dev.Name) ? dev.SerialNumber : dev.Name,
@@ -392,6 +393,7 @@ namespace BridaRa.ViewModels
                         location.Selected = true;
                         location.TextColor = AppStyles.TextGreyActive;
                         SelectedLocation = location.Location;
+                        Devices = _allDevices.Where(d => location == Locations[0] || d.Device.LocationId == location.Location.Id).ToList();
                     });
                 }
             }

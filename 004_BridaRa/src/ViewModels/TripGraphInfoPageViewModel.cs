@@ -71,10 +71,6 @@ namespace BridaRa.ViewModels
             get => _yAxisTitle;
             set => SetProperty(ref _yAxisTitle, value);
         }
-
-        public DateTime PointTimestamp { get; set; }
-
-        public bool ShowPointData { get; set; }
         #endregion
 
         #region commands

@@ -25,7 +25,6 @@ namespace BridaRa.ViewModels
 
 		public UsersPageViewModel(IAuthenticationService authenticationService,
 			NavigationService navigationService,
-			IDataService dataService,
 			IUserService userService,
 			IUserDialogs dialogService)
 		{
