@@ -41,6 +41,8 @@ namespace DeviceCloudServer
         public List<ChannelProfile> Profiles { get; set; } = new List<ChannelProfile>();
         /// <summary>Readings exist from here on (a year before the server's start for seeded devices).</summary>
         public DateTime ReadingsFrom { get; set; }
+        /// <summary>Readings stop here (a device that no longer reports).</summary>
+        public DateTime ReadingsTo { get; set; } = DateTime.MaxValue;
     }
 
     public class TripRecord
@@ -57,6 +59,7 @@ namespace DeviceCloudServer
         {
             public List<DeviceSettingVm> Settings { get; set; }
             public List<ChannelProfile> Profiles { get; set; }
+            public int StoppedHoursBeforeStart { get; set; }
         }
         private class SeedTrip : TripVm
         {
@@ -124,6 +127,7 @@ namespace DeviceCloudServer
                 device.Id = state.NextId();
                 device.CreatedAt = state.Start.AddDays(-365);
                 var record = new DeviceRecord { Device = device, Profiles = d.Profiles, ReadingsFrom = state.Start.AddDays(-365) };
+                if (d.StoppedHoursBeforeStart > 0) record.ReadingsTo = state.Start.AddHours(-d.StoppedHoursBeforeStart);
                 foreach (var s in d.Settings)
                 {
                     s.Id = state.NextId();
@@ -214,7 +218,7 @@ namespace DeviceCloudServer
             var interval = Math.Max(1, device.Device.LoggingInterval ?? 15);
             stepMinutes = Math.Max(interval, stepMinutes / interval * interval);
             if (from < device.ReadingsFrom) from = device.ReadingsFrom;
-            var to2 = to > DateTime.Now ? DateTime.Now : to;
+            var to2 = new[] { to, DateTime.Now, device.ReadingsTo }.Min();
             var profile = Profile(device, setting);
             var list = new List<(DateTime, double)>();
             for (var time = Align(from, stepMinutes) < from ? Align(from, stepMinutes).AddMinutes(stepMinutes) : Align(from, stepMinutes); time <= to2; time = time.AddMinutes(stepMinutes))
@@ -225,7 +229,7 @@ namespace DeviceCloudServer
         public (DateTime Time, double Value)? Latest(DeviceRecord device, DeviceSettingVm setting)
         {
             if (device.Device.IsActive == false) return null;
-            var time = Align(DateTime.Now, device.Device.LoggingInterval ?? 15);
+            var time = Align(DateTime.Now < device.ReadingsTo ? DateTime.Now : device.ReadingsTo, device.Device.LoggingInterval ?? 15);
             if (time < device.ReadingsFrom) return null;
             return (time, Reading(device.Device.SerialNumber, Profile(device, setting), time));
         }

@@ -178,7 +178,8 @@ namespace DeviceCloudServer
             view.LocationName = view.DeviceSummary.LocationName;
             if (view.DeviceSummary.LastTimestamp > DateTime.MinValue) view.LastUpdated = view.DeviceSummary.LastTimestamp;
             view.Latest = string.Join(", ", view.DeviceSummary.Channels.Select(c => c.Reading + c.UnitLabel));
-            view.HasLostConnectivity = false;
+            view.HasLostConnectivity = record.Device.IsActive != false
+                && DateTime.Now - view.DeviceSummary.LastTimestamp > TimeSpan.FromMinutes(3 * (record.Device.LoggingInterval ?? 15));
             return view;
         }
 
@@ -248,10 +249,16 @@ namespace DeviceCloudServer
                 return view;
             }).ToList();
 
-        private static TripVm TripView(HttpContext context, TripRecord record)
+        /// <summary>The trip with its limits in the user's units; its events URL names the user, whose units the events come in.</summary>
+        private static TripVm TripView(HttpContext context, UserRecord user, TripRecord record)
         {
             var view = Clone(record.Trip);
-            view.TripUploadEventsUrl = $"{context.Request.Scheme}://{context.Request.Host}/api/Trips/{record.Trip.Id}/Events";
+            foreach (var s in view.TripSettings ?? new List<TripSettingVm>())
+            {
+                s.Min = Out(user, s.DataType, s.Min);
+                s.Max = Out(user, s.DataType, s.Max);
+            }
+            view.TripUploadEventsUrl = $"{context.Request.Scheme}://{context.Request.Host}/api/Trips/{record.Trip.Id}/Events?userId={user.User.Id}";
             return view;
         }
 
@@ -541,7 +548,7 @@ namespace DeviceCloudServer
             #region Trips
             foreach (var path in new[] { "/api/Trips", "/api/Trips/Lite" })
                 app.MapGet(path, (HttpContext c) => Guard(state, c, user =>
-                    Results.Json(VisibleTrips(state, user).OrderByDescending(t => t.Trip.StartTime).Select(t => TripView(c, t)).ToList(), CloudState.Json)));
+                    Results.Json(VisibleTrips(state, user).OrderByDescending(t => t.Trip.StartTime).Select(t => TripView(c, user, t)).ToList(), CloudState.Json)));
 
             app.MapGet("/api/Trips/{id}/Curve", (HttpContext c, string id, string sensor) => Guard(state, c, user =>
             {
@@ -580,13 +587,14 @@ namespace DeviceCloudServer
                 return Results.Ok();
             }));
 
-            // The trip's events, at the absolute address TripVm.TripUploadEventsUrl gives; read without a token.
-            app.MapGet("/api/Trips/{id}/Events", (string id) =>
+            // The trip's events, at the absolute address TripVm.TripUploadEventsUrl gives; read without a token, in the units of the user it names.
+            app.MapGet("/api/Trips/{id}/Events", (string id, long userId) =>
             {
                 lock (state.Lock)
                 {
                     var trip = state.Trips.FirstOrDefault(t => t.Trip.Id == id && !t.Trip.IsDeleted);
-                    return trip == null ? Error(404, "No such trip.") : Results.Json(trip.Events.OrderBy(e => e.Timestamp).ToList(), CloudState.Json);
+                    var user = state.Users.FirstOrDefault(u => u.User.Id == userId && trip != null && InAccount(u, trip.Trip.AccountId));
+                    return user == null ? Error(404, "No such trip.") : Results.Json(AlarmsView(user, trip.Events.OrderBy(e => e.Timestamp)), CloudState.Json);
                 }
             });
 
@@ -655,12 +663,13 @@ namespace DeviceCloudServer
                         e.AccountId = trip.AccountId;
                         e.SerialNumber = trip.SerialNumber;
                         e.UiType = UiType.BridaRa;
+                        e.DataType ??= trip.TripSettings.FirstOrDefault(s => s.ChannelName == e.Channel)?.DataType;
                     }
                     trip.StartTime = Time("StartTime") ?? (record.Data.Count > 0 ? record.Data.Min(d => d.Timestamp) : DateTime.Now);
                     trip.EndTime = Time("EndTime") ?? (record.Data.Count > 0 ? record.Data.Max(d => d.Timestamp) : DateTime.Now);
                     state.Trips.Add(record);
                     Console.WriteLine($"[cloud] trip '{trip.Name}' from {trip.SerialNumber}: {record.Data.Count} readings, {record.Events.Count} events");
-                    return Results.Json(TripView(c, record), CloudState.Json);
+                    return Results.Json(TripView(c, user, record), CloudState.Json);
                 });
             });
             #endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using BridaRa.Services;
 using BridaRa.ViewModels;
@@ -393,9 +394,16 @@ namespace BridaRa.Tests
         public void TripInfo_SummaryGraphHistoryAndDelete()
         {
             var trip = Cloud.Trips.First();
-            var token = f.Token();
+            var admin = Cloud.Users.First(u => u.User.UserName == "admin").User;
             using (f.Keep(trip.Trip, (t, copy) => t.IsDeleted = copy.IsDeleted))
+            using (f.Keep(admin, (user, copy) => user.UserPreferences = copy.UserPreferences))
             {
+                // A Fahrenheit user: the trip's temperatures (stored in Celsius) come in F.
+                var temperature = admin.UserPreferences.First(p => p.DataTypeName == "Temperature");
+                (temperature.UnitName, temperature.UnitLabel, temperature.UoMId) = ("Fahrenheit", "F", 7);
+                double Shown(string dataType, double stored) => dataType == "Temperature" ? Math.Round(stored * 9 / 5 + 32, 1) : stored;
+                f.SignOut();
+                var token = f.Token();
                 OpenTrip(trip.Trip.Name);
                 var graph = f.ViewModel<TripGraphInfoPageViewModel>();
                 Assert.Equal("sensor1", graph.SelectedTripChannel.ChannelName);
@@ -407,21 +415,24 @@ namespace BridaRa.Tests
                 var events = f.Rows("EventsList").Select(r => (DeviceAlarmViewModel)r.Item).ToList();
                 Assert.Equal(trip.Events.Count, events.Count);
                 Assert.Equal(events.OrderByDescending(e => e.Timestamp), events);
+                Assert.All(trip.Events.OrderByDescending(e => e.Timestamp).Zip(events), p =>
+                    Assert.StartsWith(Shown(p.First.DataType, double.Parse(p.First.AlarmData, CultureInfo.InvariantCulture)).ToString("0.0", CultureInfo.InvariantCulture), p.Second.AlarmData));
 
                 f.Do("tap Summary");
                 var summary = f.Api.GetTripSummary(trip.Trip.Id, token).GetAwaiter().GetResult();
                 var channels = f.ViewModel<TripSummaryPageViewModel>().Channels;
-                var units = Cloud.Users.First(u => u.User.UserName == "admin").User.UserPreferences;
+                var units = admin.UserPreferences;
                 string Unit(string channel) => units.First(p => p.DataTypeName == trip.Trip.TripSettings.First(t => t.ChannelName == channel).DataType).UnitLabel;
                 Assert.Equal(summary.Channels.Select(c => c.Max + Unit(c.Name)), channels.Select(c => c.Max));
                 Assert.Equal(summary.Channels.Select(c => c.Min + Unit(c.Name)), channels.Select(c => c.Min));
 
                 f.Do("tap Settings");
                 Assert.Contains(trip.Trip.SerialNumber, f.Screen);
-                Assert.All(trip.Trip.TripSettings, t => Assert.Contains($"\"{t.Min}\"", f.Screen));
-                Assert.All(trip.Trip.TripSettings, t => Assert.Contains($"\"{t.Max}\"", f.Screen));
+                Assert.All(trip.Trip.TripSettings, t => Assert.Contains($"\"{Shown(t.DataType, t.Min)}\"", f.Screen));
+                Assert.All(trip.Trip.TripSettings, t => Assert.Contains($"\"{Shown(t.DataType, t.Max)}\"", f.Screen));
                 f.Do("tap DeleteButton", "1");
                 Assert.True(trip.Trip.IsDeleted);
+                f.Logout();
             }
         }
 
