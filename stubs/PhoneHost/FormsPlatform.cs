@@ -1,5 +1,6 @@
 // Stand-in for the Xamarin.Forms Android platform's set-up (Forms.Init): platform services on the main
-// loop, device info of a phone, the system resources, and a ticker that finishes animations at once.
+// loop, device info of a phone, the system resources, a ticker that finishes animations at once, and the
+// platform's dialogs (page alerts, a picker's list) shown as the Acr.UserDialogs stand-in shows its own.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -16,6 +18,17 @@ namespace PhoneHost
 {
     public static class FormsPlatform
     {
+        // The activity's popup manager: a page's DisplayAlert is a dialog; its answer is the alert's result.
+        static FormsPlatform()
+        {
+            MessagingCenter.Subscribe<Page, AlertArguments>(typeof(FormsPlatform), Page.AlertSignalName, (page, alert) =>
+            {
+                if (alert.Accept == null)
+                    UserDialogs.Instance.AlertAsync(alert.Message, alert.Title, alert.Cancel);
+                alert.SetResult(alert.Accept != null && UserDialogs.Instance.ConfirmAsync(alert.Message, alert.Title, alert.Accept, alert.Cancel).Result);
+            });
+        }
+
         /// <summary>What Forms.Init does on the phone: Device.PlatformServices, Device.Info, idiom, system resources.</summary>
         public static void Install(MainLoop loop)
         {
@@ -28,8 +41,9 @@ namespace PhoneHost
     }
 
     /// <summary>
-    /// What the Android renderers do as pages come and go: a page that becomes visible gets
-    /// SendAppearing, one that is no longer visible SendDisappearing (Xamarin.Forms itself sends neither).
+    /// What the Android renderers do as pages come and go: a page that becomes visible is platform-enabled
+    /// (its alerts show) and gets SendAppearing, one that is no longer visible SendDisappearing
+    /// (Xamarin.Forms itself sends neither); its pickers open their list when focused.
     /// </summary>
     public sealed class PageLifecycle
     {
@@ -56,8 +70,37 @@ namespace PhoneHost
                         page.SendDisappearing();
                 foreach (var page in now)
                     if (!before.Contains(page))
+                    {
+                        page.IsPlatformEnabled = true;
+                        OpenOnFocus(page);
                         page.SendAppearing();
+                    }
             }
+        }
+
+        private static void OpenOnFocus(Element element)
+        {
+            if (element is Picker picker)
+            {
+                picker.FocusChangeRequested -= OpenPicker;
+                picker.FocusChangeRequested += OpenPicker;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                if (!(child is Page))
+                    OpenOnFocus(child);
+        }
+
+        // The picker's list opens after Focus() returns; a choice selects its item, cancel leaves the selection.
+        private static void OpenPicker(object sender, VisualElement.FocusRequestArgs request)
+        {
+            var picker = (Picker)sender;
+            request.Result = true;
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                var index = picker.Items.IndexOf(await UserDialogs.Instance.ActionSheetAsync(picker.Title, "Cancel", null, null, picker.Items.ToArray()));
+                if (index >= 0)
+                    picker.SelectedIndex = index;
+            });
         }
 
         private static void AddVisible(Page page, List<Page> visible)

@@ -1,5 +1,5 @@
 // Stand-in for the phone: boots the app as its MainActivity would and runs it on a text screen, reading
-// typed commands (tap, type, pick, row, back, push, quit) from standard input.
+// typed commands (tap, type, pick, row, scroll, back, push, quit) from standard input.
 using System;
 
 namespace PhoneHost

@@ -1,5 +1,5 @@
 // Stand-in for the user's finger and keyboard on the phone's screen: the typed commands tap, type, pick,
-// row and back, carried out on the Xamarin.Forms elements the screen shows (as the Android renderers
+// row, scroll and back, carried out on the Xamarin.Forms elements the screen shows (as the Android renderers
 // would pass a touch or a key on to them).
 using System;
 using System.Collections.Generic;
@@ -24,8 +24,8 @@ namespace PhoneHost
         /// Carries out one command on the main thread: `tap NAME|TEXT`, `type NAME TEXT` (entries, search
         /// bars, date pickers, sliders; a TEXT ending in \n also presses the return key; on a scanner
         /// page the camera reads TEXT), `pick NAME INDEX`, `row LIST INDEX` (or `row INDEX`: the first list
-        /// shown), `back`. Returns what was done;
-        /// throws CommandException when the screen has no such thing.
+        /// shown), `scroll [LIST]` (to its end), `back`. NAME#N names the N-th (from 0) of the controls so named.
+        /// Returns what was done; throws CommandException when the screen has no such thing.
         /// </summary>
         public static string Execute(Application application, string command)
         {
@@ -45,10 +45,12 @@ namespace PhoneHost
                     return Pick(screen, rest);
                 case "row":
                     return Row(screen, rest);
+                case "scroll":
+                    return Scroll(screen, rest);
                 case "back":
                     return Back(application);
                 default:
-                    throw new CommandException($"unknown command \"{verb}\" (tap, type, pick, row, back, push, quit)");
+                    throw new CommandException($"unknown command \"{verb}\" (tap, type, pick, row, scroll, back, push, quit)");
             }
         }
 
@@ -86,12 +88,23 @@ namespace PhoneHost
             foreach (var shown in new[] { true, false })
             {
                 var candidates = items.Where(i => i.Shown == shown && filter(i)).ToList();
-                var found = candidates.FirstOrDefault(i => i.HasName(target))
-                    ?? candidates.FirstOrDefault(i => string.Equals(ShownText(i).Trim(), target, StringComparison.OrdinalIgnoreCase));
+                var found = Nth(candidates, target)
+                    ?? Nth(candidates, target, (i, text) => string.Equals(ShownText(i).Trim(), text, StringComparison.OrdinalIgnoreCase));
                 if (found != null)
                     return found;
             }
             return null;
+        }
+
+        // NAME or NAME#N: the N-th (from 0) item that matches NAME (by name unless told), shown ones first.
+        private static ScreenItem Nth(IEnumerable<ScreenItem> items, string target, Func<ScreenItem, string, bool> matches = null)
+        {
+            var hash = target.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(target.Substring(hash + 1), out var n))
+                target = target.Substring(0, hash);
+            else
+                n = 0;
+            return items.Where(i => matches?.Invoke(i, target) ?? i.HasName(target)).OrderBy(i => i.Shown ? 0 : 1).ElementAtOrDefault(n);
         }
 
         private static string ShownText(ScreenItem item)
@@ -185,8 +198,8 @@ namespace PhoneHost
                 throw new CommandException("type into what? (type NAME TEXT)");
 
             Func<ScreenItem, bool> isInput = i => i.Kind == "entry" || i.Kind == "search" || i.Kind == "date" || i.Element is Slider;
-            var item = screen.Items.Where(isInput).OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.HasName(name))
-                ?? screen.Items.Where(isInput).FirstOrDefault(i => i.Element is InputView input && string.Equals(input.Placeholder, name, StringComparison.OrdinalIgnoreCase));
+            var item = Nth(screen.Items.Where(isInput), name)
+                ?? Nth(screen.Items.Where(isInput), name, (i, text) => i.Element is InputView input && string.Equals(input.Placeholder, text, StringComparison.OrdinalIgnoreCase));
 
             if (item == null)
             {
@@ -199,6 +212,10 @@ namespace PhoneHost
                 }
                 throw new CommandException($"no entry named \"{name}\" on the screen");
             }
+            // The phone passes no touch to a disabled control or into a disabled layout.
+            for (var element = item.Element; element != null; element = element.Parent)
+                if (element is VisualElement visual && !visual.IsEnabled)
+                    throw new CommandException($"{Describe(item)} is disabled");
 
             switch (item.Element)
             {
@@ -218,8 +235,6 @@ namespace PhoneHost
                         searchBar.OnSearchButtonPressed();
                     return $"typed \"{text}\" into {Describe(item)}";
                 case Entry entry:
-                    if (!entry.IsEnabled)
-                        throw new CommandException($"{Describe(item)} is disabled");
                     entry.Text = text;
                     if (pressReturn)
                         entry.SendCompleted();
@@ -234,7 +249,7 @@ namespace PhoneHost
             var parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length != 2 || !int.TryParse(parts[1], out var index))
                 throw new CommandException("pick NAME INDEX (INDEX from 0)");
-            var item = screen.Items.OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.HasName(parts[0]) && i.Element is Picker);
+            var item = Nth(screen.Items.Where(i => i.Element is Picker), parts[0]);
             if (item == null)
                 throw new CommandException($"no picker named \"{parts[0]}\" on the screen");
             var picker = (Picker)item.Element;
@@ -247,27 +262,32 @@ namespace PhoneHost
         private static string Row(Screen screen, string rest)
         {
             var parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            int index;
-            ScreenItem list;
-            if (parts.Length == 1 && int.TryParse(parts[0], out index))
-            {
-                // No name: the first list shown.
-                list = screen.Items.FirstOrDefault(i => i.Kind == "list" && i.Shown);
-                if (list == null)
-                    throw new CommandException("no list on the screen");
-            }
-            else
-            {
-                if (parts.Length != 2 || !int.TryParse(parts[1], out index))
-                    throw new CommandException("row LIST INDEX or row INDEX (the first list; INDEX from 0)");
-                list = screen.Items.OrderBy(i => i.Shown ? 0 : 1).FirstOrDefault(i => i.Kind == "list" && i.HasName(parts[0]));
-                if (list == null)
-                    throw new CommandException($"no list named \"{parts[0]}\" on the screen");
-            }
+            if (parts.Length == 0 || parts.Length > 2 || !int.TryParse(parts[parts.Length - 1], out var index))
+                throw new CommandException("row LIST INDEX or row INDEX (the first list; INDEX from 0)");
+            var list = List(screen, parts.Length == 2 ? parts[0] : "");
             var row = screen.Items.FirstOrDefault(i => i.Kind == "row" && i.List == list.Element && i.Index == index);
             if (row == null)
                 throw new CommandException($"list {list.Name} has no row {index} ({list.Text})");
             return TapRow(row);
+        }
+
+        // The list so named; no name: the first list shown.
+        private static ScreenItem List(Screen screen, string name)
+        {
+            var list = name.Length == 0 ? screen.Items.FirstOrDefault(i => i.Kind == "list" && i.Shown) : Nth(screen.Items.Where(i => i.Kind == "list"), name);
+            return list ?? throw new CommandException(name.Length == 0 ? "no list on the screen" : $"no list named \"{name}\" on the screen");
+        }
+
+        private static string Scroll(Screen screen, string name)
+        {
+            var list = List(screen, name);
+            if (!(list.Element is ListView listView))
+                throw new CommandException($"list {list.Name} shows all its rows at once ({list.Text})");
+            // From its top to its end every row comes into view, and the list's renderer tells the list so.
+            var cells = listView.TemplatedItems.ToList();
+            foreach (var cell in cells)
+                ((IListViewController)listView).SendCellAppearing(cell);
+            return $"scrolled list {list.Name} to its end (row {cells.Count - 1})";
         }
 
         private static string Back(Application application)

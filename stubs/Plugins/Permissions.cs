@@ -1,7 +1,7 @@
 // Stand-in for Plugin.Permissions (not served here): CrossPermissions.Current asks for a permission on the
 // console like a dialog (prints the question, reads one line from Console.In: 1 or allow grants, anything
-// else denies) and remembers the answer for the rest of the run. Statuses are Xamarin.Essentials'
-// PermissionStatus, so code importing both namespaces names one type.
+// else denies) each time the app requests it until it is allowed, as the phone asks again after a denial.
+// Statuses are Xamarin.Essentials' PermissionStatus, so code importing both namespaces names one type.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -46,7 +46,7 @@ namespace Plugin.Permissions
             {
                 foreach (var permission in permissions)
                 {
-                    if (!_answers.TryGetValue(permission, out var status))
+                    if (!_answers.TryGetValue(permission, out var status) || status != PermissionStatus.Granted)
                     {
                         Console.WriteLine($"[permission] Allow access to {permission}?");
                         Console.WriteLine("  1) Allow");

@@ -132,10 +132,9 @@ namespace BridaRa.Tests
             try
             {
                 f.Open("Devices");
-                var vm = f.ViewModel<DevicesPageViewModel>();
                 var expected = ActiveDeviceNames("admin");
                 Assert.Equal(expected.Take(15), f.Rows("List_Devices").Select(r => ((DeviceViewModel)r.Item).Name));
-                f.Act(() => vm.LazyCollection.LoadMoreAsync());
+                f.Do("scroll List_Devices");
                 var shown = f.Rows("List_Devices").Select(r => (DeviceViewModel)r.Item).ToList();
                 Assert.Equal(expected, shown.Select(d => d.Name));
 
@@ -208,8 +207,7 @@ namespace BridaRa.Tests
             var alarms = f.Rows("List_DeviceAlarms").Select(r => (DeviceAlarmViewModel)r.Item).ToList();
             Assert.Equal(served.Select(a => a.Id), alarms.Select(a => a.Id));
             Assert.Equal(alarms.OrderByDescending(a => a.Timestamp).Select(a => a.Id), alarms.Select(a => a.Id));
-            var history = f.ViewModel<DeviceHistoryPageViewModel>();
-            f.Act(() => history.LazyCollection.LoadMoreAsync());
+            f.Do("scroll List_DeviceAlarms");
             var next = f.Api.GetEventHistory("6537101", 15, 2, f.Token()).GetAwaiter().GetResult();
             Assert.Equal(served.Concat(next).Select(a => a.Id), f.Rows("List_DeviceAlarms").Select(r => ((DeviceAlarmViewModel)r.Item).Id));
 
@@ -253,13 +251,13 @@ namespace BridaRa.Tests
                 f.Do("tap switchButton");
                 f.Do("type Entry_DeviceName Pharmacy shelf B");
                 f.Do("type MaxEntry 60\\n");
-                f.Do("type Entry_DeviceSettingAlias Shelf humidity");
+                f.Do("type Entry_DeviceSettingAlias#1 Shelf temperature");
                 var saved = f.Do("tap switchButton");
 
                 Assert.Contains(StringResources.SettingsSaved, saved);
                 Assert.Equal("Pharmacy shelf B", shelf.Device.Name);
                 Assert.Equal(60, shelf.Settings.First(s => s.ChannelName == "sensor1").Max);
-                Assert.Equal("Shelf humidity", shelf.Settings.First(s => s.ChannelName == "sensor1").Alias);
+                Assert.Equal("Shelf temperature", shelf.Settings.First(s => s.ChannelName == "sensor2").Alias);
 
                 f.Do("tap switchButton");
                 f.Do("tap delete", "1");
@@ -339,12 +337,13 @@ namespace BridaRa.Tests
 
             f.Do("tap All");
             f.Do("tap Button_GoToAddUser");
+            f.Do("tap Label_PhoneNumberCountryCode", "Germany");
             foreach (var (entry, text) in new[] { ("Entry_FirstName", "Nina"), ("Entry_LastName", "Neu"), ("Entry_Email", "nina@bridara.example"),
                          ("Entry_Password", "Start#2024"), ("Entry_ConfirmPassword", "Start#2024"), ("Entry_PhoneNumber", "4155550100") })
                 f.Do($"type {entry} {text}");
             f.Do("tap Button_Save");
             var nina = Cloud.Users.Single(u => u.User.Email == "nina@bridara.example");
-            Assert.Equal("Start#2024", nina.Password);
+            Assert.Equal(("Start#2024", "+49"), (nina.Password, nina.User.CountryCode));
             Assert.Contains(f.Rows("UsersList"), r => r.Text.Contains("Nina Neu"));
 
             f.Do("row UsersList " + f.RowOf("UsersList", "Nina Neu"));
