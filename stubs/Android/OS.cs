@@ -1,5 +1,5 @@
 // Stand-in for Android's Android.OS, Android.Util and Android.Media types (Mono.Android) that
-// Common.Push.Droid uses: the API level, the saved-state bundle, logcat (written to stderr) and the ringtone URIs.
+// Common.Push.Droid uses: the API level, logcat (written to stderr) and the ringtone URIs.
 using System;
 
 namespace Android.OS
@@ -16,11 +16,6 @@ namespace Android.OS
             /// <summary>The stand-in phone runs API level 29.</summary>
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
         }
-    }
-
-    /// <summary>An activity's saved state; the stand-in phone keeps none.</summary>
-    public class Bundle
-    {
     }
 }
 

@@ -20,7 +20,7 @@ namespace PhoneHost
         /// <summary>OnCreate: Essentials and Forms init, push service, Bluetooth adapter, LoadApplication(new App(adapter)). On the main thread.</summary>
         public void OnCreate(MainLoop loop)
         {
-            Xamarin.Essentials.Platform.Init(this, null);
+            Xamarin.Essentials.Platform.Init(this);
             FormsPlatform.Install(loop);
 
             PushService = new AndroidPushService(this, AppEnvironment.Current.NotificationHubName, AppEnvironment.Current.NotificationHubConnectionString);

@@ -3,7 +3,6 @@
 // PermissionStatus with the package's values.
 using System;
 using Android.App;
-using Android.OS;
 
 namespace Xamarin.Essentials
 {
@@ -12,7 +11,7 @@ namespace Xamarin.Essentials
         /// <summary>The installed app's version: the assembly version of the app head whose activity called Init.</summary>
         internal static Version PackageVersion { get; private set; }
 
-        public static void Init(Activity activity, Bundle bundle)
+        public static void Init(Activity activity)
         {
             PackageVersion = activity.GetType().Assembly.GetName().Version;
         }
