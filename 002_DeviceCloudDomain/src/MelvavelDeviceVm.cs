@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+
 namespace DeviceCloud.Domain {
     /// <summary>
     /// Values are fixed explicitly; Red is 0, so an unset CalibrationStatus reads as Red.
@@ -10,7 +12,9 @@ namespace DeviceCloud.Domain {
 
     public class MelvavelDeviceVm : DocViewModelBase  
     {
-        public string Id { get; set; }
+        // The document id itself, serialized as "id" like every document's.
+        [JsonProperty(PropertyName = "id")]
+        public new string Id { get => base.Id; set => base.Id = value; }
         public long AccountId { get; set; }
         public string Name { get; set; }
         public string SerialNumber { get; set; }

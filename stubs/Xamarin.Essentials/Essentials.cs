@@ -1,7 +1,9 @@
 // Stand-in for Xamarin.Essentials' platform build on the phone stand-in (the package serves only a reference
 // assembly off-device): the app head's activity hands over its package, whose version gives the app info, and
-// PermissionStatus with the package's values.
+// PermissionStatus with the package's values, and SecureStorage.
 using System;
+using System.IO;
+using System.Threading.Tasks;
 using Android.App;
 
 namespace Xamarin.Essentials
@@ -33,5 +35,38 @@ namespace Xamarin.Essentials
         Disabled = 2,
         Granted = 3,
         Restricted = 4
+    }
+
+    /// <summary>
+    /// A phone keeps these values encrypted under a key in its keystore; the phone stand-in keeps each one in
+    /// a file that only the user may read and write (~/.bridara/secure/KEY, mode 600).
+    /// </summary>
+    public static class SecureStorage
+    {
+        private static string PathOf(string key) => Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.UserProfile, Environment.SpecialFolderOption.DoNotVerify), ".bridara", "secure", key);
+
+        public static Task<string> GetAsync(string key) =>
+            Task.FromResult(File.Exists(PathOf(key)) ? File.ReadAllText(PathOf(key)) : null);
+
+        public static Task SetAsync(string key, string value)
+        {
+            if (value == null)
+                throw new ArgumentNullException(nameof(value));
+            Directory.CreateDirectory(Path.GetDirectoryName(PathOf(key)));
+            using (var file = new FileStream(PathOf(key), new FileStreamOptions
+                   { Mode = FileMode.Create, Access = FileAccess.Write, UnixCreateMode = UnixFileMode.UserRead | UnixFileMode.UserWrite }))
+            using (var writer = new StreamWriter(file))
+                writer.Write(value);
+            return Task.CompletedTask;
+        }
+
+        public static bool Remove(string key)
+        {
+            if (!File.Exists(PathOf(key)))
+                return false;
+            File.Delete(PathOf(key));
+            return true;
+        }
     }
 }

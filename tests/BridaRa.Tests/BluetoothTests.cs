@@ -53,6 +53,8 @@ namespace BridaRa.Tests
             _f.Do("tap switchButton");
             _f.Do("tap CH1LowLabel", "35");
             _f.Do("tap PushButtonStopSelected");
+            _f.Do("tap DelayedSelected");
+            _f.Do("type DelayedDaysEntry 3");
             _f.Do("tap switchButton", "OK");
 
             Assert.Equal(new byte[] { 0x01, 0x5E }, _f.Phone.Adapter.Logger.Configuration.Skip(7).Take(2));
@@ -61,6 +63,13 @@ namespace BridaRa.Tests
             Assert.NotSame(before.ConfigInfoCharacteristic, after);
             Assert.Equal(("35%", StopMode.PushButtonStop), (after.CH1Low.Value, after.StopModeValue));
             Assert.Equal(new[] { "Wrap when memory full" }, _f.Phone.Capture().Items.Where(i => i.Text.EndsWith("memory full")).Select(i => i.Text));
+            var delayedDays = after.DelayedDays;
+
+            // Back to an immediate start, so the logger goes on logging for the other tests.
+            _f.Do("tap switchButton");
+            _f.Do("tap ImmediateSelected");
+            _f.Do("tap switchButton", "OK");
+            Assert.Equal(3, delayedDays);
         }
 
         [Fact]
@@ -92,6 +101,15 @@ namespace BridaRa.Tests
 
             _f.Do("type tripNameEntry Truck run 6537001");
             _f.Do("tap Truck HH-BR 17");
+            // The location was deleted elsewhere meanwhile: the server refuses the trip, and the page says so.
+            var truck = _f.Cloud.Locations.Single(l => l.Name == "Truck HH-BR 17");
+            var trips = _f.Cloud.Trips.Count;
+            using (_f.Keep(truck, (location, copy) => location.IsActive = copy.IsActive))
+            {
+                truck.IsActive = false;
+                _f.Do("tap NextButton");
+            }
+            Assert.Equal((StringResources.ApiErrorMessage, trips), (upload.StatusText, _f.Cloud.Trips.Count));
             _f.Do("tap NextButton");
             Assert.Equal("Trip Saved Successfully!", upload.StatusText);
             var posted = _f.Cloud.Trips.Last();

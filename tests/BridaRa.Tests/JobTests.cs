@@ -69,6 +69,7 @@ namespace BridaRa.Tests
         [Fact]
         public void SignIn_LandsOnDevicesListAndSignsInAgainOnNextStart()
         {
+            f.SignOut();
             f.SignIn("user");
 
             Assert.IsType<DevicesPage>(f.Page);
@@ -76,6 +77,10 @@ namespace BridaRa.Tests
             var data = AppFixture.Field<IDataService>(f.ViewModel<DevicesPageViewModel>(), "_dataService");
             Assert.Equal(Cloud.Models.Select(m => m.Model), data.DeviceModels.Select(m => m.Model));
             Assert.Equal(ActiveDeviceNames("user"), f.Rows("List_Devices").Select(r => ((DeviceViewModel)r.Item).Name));
+
+            var password = Cloud.Users.First(u => u.User.UserName == "user").Password;
+            Assert.Equal(password, new LocalSettingsService().Password);
+            Assert.Null(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("password", (string)null));
 
             f.Restart();
             Assert.IsType<DevicesPage>(f.Page);
@@ -213,9 +218,21 @@ namespace BridaRa.Tests
             var next = f.Api.GetEventHistory("6537101", 15, 2, f.Token()).GetAwaiter().GetResult();
             Assert.Equal(served.Concat(next).Select(a => a.Id), f.Rows("List_DeviceAlarms").Select(r => ((DeviceAlarmViewModel)r.Item).Id));
 
+            var corrected = f.Rows("List_DeviceAlarms").Where(r => ((DeviceAlarmViewModel)r.Item).AlarmState == DeviceCloud.Domain.AlarmState.ReadingCorrect).ToList();
+            Assert.NotEmpty(corrected);
+            Assert.All(corrected, r => Assert.Contains(StringResources.AlarmOut, r.Text));
+
             f.Do("row List_DeviceAlarms 0");
             Assert.IsType<CommentsPage>(f.Page);
             f.Do("type Entry_NewComment Door was left open");
+            var aisle = Device("Warehouse aisle 3").Device;
+            using (f.Keep(aisle, (device, copy) => device.SerialNumber = copy.SerialNumber))
+            {
+                aisle.SerialNumber = "6537999";
+                f.Do("tap Button_AddNewComment");
+            }
+            Assert.DoesNotContain(f.Rows("List_Comments"), r => r.Text.Contains("Door was left open"));
+            Assert.Equal("Door was left open", f.ViewModel<CommentsPageViewModel>().CommentContent);
             f.Do("tap Button_AddNewComment");
 
             Assert.Contains(Cloud.AlarmEdits[alarms[0].Id].CommentThread, c => c.Content == "Door was left open");
@@ -240,11 +257,40 @@ namespace BridaRa.Tests
                 Assert.Contains((inAlarm.Days > 0 ? inAlarm.Days + "d " : "") + (inAlarm.Hours > 0 ? inAlarm.Hours + "h" : ""), Row("Time in Alarm"));
             });
             Assert.Contains(served.First(c => c.DataType == "Temperature").Mkt24Hour, Row("Kinetic"));
+
+            // A serial number with a space: its settings do not match, and the readings show without limits.
+            var template = Device("Pharmacy shelf");
+            var spaced = AppFixture.Copy(template.Device);
+            (spaced.Id, spaced.SerialNumber, spaced.Name) = (Cloud.NextId(), "6537 901", "Spaced shelf");
+            var record = new DeviceRecord { Device = spaced, Profiles = template.Profiles, ReadingsFrom = template.ReadingsFrom,
+                Settings = template.Settings.Select(t => { var c = AppFixture.Copy(t); c.SerialNumber = spaced.SerialNumber; return c; }).ToList() };
+            lock (Cloud.Lock)
+                Cloud.Devices.Add(record);
+            try
+            {
+                OpenDevice("Spaced shelf");
+                f.Do("tap Summary");
+                Assert.False(f.ViewModel<DeviceSummaryPageViewModel>().ErrorLoadingData);
+            }
+            finally
+            {
+                lock (Cloud.Lock)
+                    Cloud.Devices.Remove(record);
+            }
         }
 
         [Fact]
         public void DeviceSettings_SaveReachesServerAndDeactivate()
         {
+            var cleanRoom = Device("Pharmacy clean room").Device;
+            using (f.Keep(cleanRoom, (device, copy) => device.Altitude = copy.Altitude))
+            {
+                cleanRoom.Altitude = 1500;
+                OpenDevice("Pharmacy clean room");
+                f.Do("tap Settings");
+                Assert.Equal(1500, f.ViewModel<DeviceSettingsPageViewModel>().Altitude);
+            }
+
             var shelf = Device("Pharmacy shelf");
             using (f.Keep(shelf, (record, copy) => { record.Device = copy.Device; record.Settings = copy.Settings; }))
             {
@@ -313,6 +359,8 @@ namespace BridaRa.Tests
             Assert.Equal("Kiel", added.City);
 
             f.Do("row LocationList " + f.RowOf("LocationList", "Depot Kiel"));
+            var edit = f.ViewModel<AddEditLocationPageViewModel>();
+            Assert.Equal((true, false), (edit.SaveCancelVisible, edit.EditButtonVisible));
             f.Do("type description Harbour depot");
             f.Do("tap switchButton");
             Assert.Equal("Harbour depot", added.Description);
@@ -372,6 +420,7 @@ namespace BridaRa.Tests
             var copy = new TripRecord { Trip = AppFixture.Copy(seeded.Trip), Data = seeded.Data, Events = seeded.Events };
             copy.Trip.Id = "trip-copy";
             copy.Trip.Name = "Kiel - Berlin";
+            copy.Trip.SerialNumber = "AB6537001";
             lock (Cloud.Lock)
                 Cloud.Trips.Add(copy);
             try
@@ -382,11 +431,19 @@ namespace BridaRa.Tests
 
                 f.Do("type SearchBar Munich\\n");
                 Assert.Equal(new[] { seeded.Trip.Name }, f.Rows("TripsList").Select(r => r.Text.Split('|')[0].Trim()));
+                f.Do("type SearchBar AB65\\n");
+                Assert.Equal(new[] { copy.Trip.Name }, f.Rows("TripsList").Select(r => r.Text.Split('|')[0].Trim()));
+
+                // A server fault while loading the list is told, and the page is not left busy.
+                lock (Cloud.Lock)
+                    Cloud.Trips.Add(new TripRecord());
+                Assert.Contains(StringResources.RetrieveDataErrorTitle, f.Open("TripsGo"));
+                Assert.False(f.ViewModel<TripsPageViewModel>().IsBusy);
             }
             finally
             {
                 lock (Cloud.Lock)
-                    Cloud.Trips.Remove(copy);
+                    Cloud.Trips.RemoveAll(t => t == copy || t.Trip == null);
             }
         }
 
@@ -397,7 +454,10 @@ namespace BridaRa.Tests
             var admin = Cloud.Users.First(u => u.User.UserName == "admin").User;
             using (f.Keep(trip.Trip, (t, copy) => t.IsDeleted = copy.IsDeleted))
             using (f.Keep(admin, (user, copy) => user.UserPreferences = copy.UserPreferences))
+            using (f.Keep(trip, (t, copy) => t.Data = copy.Data))
             {
+                // sensor2 reads a whole 20 throughout: its axis still has a height.
+                trip.Data.Where(d => d.Channel == "sensor2").ToList().ForEach(d => d.Data = 20);
                 // A Fahrenheit user: the trip's temperatures (stored in Celsius) come in F.
                 var temperature = admin.UserPreferences.First(p => p.DataTypeName == "Temperature");
                 (temperature.UnitName, temperature.UnitLabel, temperature.UoMId) = ("Fahrenheit", "F", 7);
@@ -410,6 +470,7 @@ namespace BridaRa.Tests
                 Assert.Equal(f.Api.GetTripCurveData(trip.Trip.Id, "sensor1", token).GetAwaiter().GetResult().Select(p => p.Data), graph.SfDataPoints.Select(p => p.Data));
                 f.Do("tap rightArrow");
                 Assert.Equal("sensor2", graph.SelectedTripChannel.ChannelName);
+                Assert.True(graph.GraphMax > graph.GraphMin, graph.GraphMin + " - " + graph.GraphMax);
 
                 f.Do("tap History");
                 var events = f.Rows("EventsList").Select(r => (DeviceAlarmViewModel)r.Item).ToList();
@@ -430,6 +491,11 @@ namespace BridaRa.Tests
                 Assert.Contains(trip.Trip.SerialNumber, f.Screen);
                 Assert.All(trip.Trip.TripSettings, t => Assert.Contains($"\"{Shown(t.DataType, t.Min)}\"", f.Screen));
                 Assert.All(trip.Trip.TripSettings, t => Assert.Contains($"\"{Shown(t.DataType, t.Max)}\"", f.Screen));
+                // Deleted elsewhere meanwhile: the server refuses, and the page is not left busy.
+                trip.Trip.IsDeleted = true;
+                f.Do("tap DeleteButton", "1");
+                Assert.False(f.ViewModel<TripSettingsPageViewModel>().IsBusy);
+                trip.Trip.IsDeleted = false;
                 f.Do("tap DeleteButton", "1");
                 Assert.True(trip.Trip.IsDeleted);
                 f.Logout();
@@ -443,6 +509,9 @@ namespace BridaRa.Tests
             OpenTrip(trip.Trip.Name);
             f.Do("tap Button_GoToTripReport");
             Assert.IsType<TripReportPage>(f.Page);
+            f.Do("tap PDFSecuredSelected");
+            f.Do("type Entry_ReportPassword Secret#1");
+            f.Do("type Entry_ReportConfirmPassword Secret#1");
             f.Do("type EmailEntry qa@bridara.example\\n");
             var count = Cloud.Reports.Count;
             f.Do("tap Button_SendReport");
@@ -450,6 +519,7 @@ namespace BridaRa.Tests
             var report = Cloud.Reports.Skip(count).Single();
             Assert.Contains("qa@bridara.example", report.Recipients);
             Assert.Equal(new[] { trip.Trip.Id }, report.SerialNumber);
+            Assert.Equal((DeviceCloud.Domain.ReportType.EncryptedPdf, "***"), (report.ReportType, report.Password));
         }
 
         [Fact]

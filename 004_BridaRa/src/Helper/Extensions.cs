@@ -24,8 +24,8 @@ namespace BridaRa.Helper
                     return StringResources.LowTemperature;
                 case AlarmState.CrossedHigh:
                 case AlarmState.CrossedLow:
-                case AlarmState.ReadingCorrect:
                     return StringResources.AlarmIn;
+                case AlarmState.ReadingCorrect:
                 case AlarmState.ReadingCorrected:
                     return StringResources.AlarmOut;
                 case AlarmState.Normal:

@@ -50,7 +50,7 @@ namespace BridaRa.Services
             }
             catch (ApiException exception)
             {
-                var apiError = JsonConvert.DeserializeObject<ApiError>(exception.Content ?? "");
+                var apiError = ApiError.FromContent(exception.Content);
                 await _userDialogs.AlertAsync(apiError?.ErrorDescription ?? StringResources.ApiErrorMessage,
                     StringResources.ApiErrorTitle, StringResources.Ok);
                 return false;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -325,10 +326,9 @@ namespace BridaRa.Services
                 requestContent.Add(new StringContent(trip.IsAlarmEnabled.ToString()), "IsAlarmEnabled");
                 requestContent.Add(new StringContent(trip.LoggingInterval.ToString()), "LoggingInterval");
                 requestContent.Add(new StringContent(trip.DeviceModelId.ToString()), "DeviceModelId");
-                // DateTime.ToString() follows the device's current culture, so the text sent for
-                // StartTime and EndTime changes with the phone's locale.
-                requestContent.Add(new StringContent(trip.StartDate.ToString()), "StartTime");
-                requestContent.Add(new StringContent(trip.EndDate.ToString()), "EndTime");
+                // Times go in the invariant culture, whatever the phone's locale.
+                requestContent.Add(new StringContent(trip.StartDate.ToString(CultureInfo.InvariantCulture)), "StartTime");
+                requestContent.Add(new StringContent(trip.EndDate.ToString(CultureInfo.InvariantCulture)), "EndTime");
                 requestContent.Add(new StringContent(trip.AccountId.ToString()), "AccountId");
                 requestContent.Add(new StringContent(trip.LocationId.ToString()), "LocationId");
                 // Settings go as a JSON string in a plain form field, not as a file part.
@@ -365,9 +365,8 @@ namespace BridaRa.Services
                 // The base address is read from the current environment at call time, so the
                 // upload goes to whatever environment is active then.
                 var uri = AppEnvironment.Current.BaseApiUri + "/api/Trips";
-                // The response is not read. An HTTP error status does not throw here, and only
-                // transport failures reach the caller.
-                await client.PostAsync(uri, requestContent);
+                // An HTTP error status throws here, as transport failures do.
+                (await client.PostAsync(uri, requestContent)).EnsureSuccessStatusCode();
             }
         }
 

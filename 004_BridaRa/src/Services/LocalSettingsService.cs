@@ -1,4 +1,5 @@
 using Plugin.Settings.Abstractions;
+using Xamarin.Essentials;
 
 namespace BridaRa.Services
 {
@@ -16,10 +17,11 @@ namespace BridaRa.Services
             set => _settings.AddOrUpdateValue(UsernameKey, value);
         }
 
+        /// <summary>Kept in the platform's secure storage (Keystore/Keychain), not in the plain preferences.</summary>
         public string Password
         {
-            get => _settings.GetValueOrDefault(PasswordKey, (string)null);
-            set => _settings.AddOrUpdateValue(PasswordKey, value);
+            get => SecureStorage.GetAsync(PasswordKey).GetAwaiter().GetResult();
+            set => SecureStorage.SetAsync(PasswordKey, value).GetAwaiter().GetResult();
         }
 
         public int SelectedTabIndex
@@ -32,6 +34,7 @@ namespace BridaRa.Services
         {
             _settings.Remove(UsernameKey);
             _settings.Remove(PasswordKey);
+            SecureStorage.Remove(PasswordKey);
             _settings.Remove(SelectedTabIndexKey);
         }
     }

@@ -140,7 +140,8 @@ namespace BridaRa.ViewModels {
             config.Title = "Select a parent";
             config.Cancel = new ActionSheetOption("Cancel");
             
-            foreach (var item in ParentLocationItems) {
+            // Before the parents have loaded (or when loading them failed) only Cancel is offered.
+            foreach (var item in ParentLocationItems ?? new List<LocationItem>()) {
                 // The lambda captures this loop's item, so each option sets its own parent id and
                 // name, and clears the others' selection before marking itself.
                 var opt = new ActionSheetOption(item.Name, () => { Location.ParentLocationId = item.Location.Id;
@@ -170,8 +171,9 @@ namespace BridaRa.ViewModels {
                 }
 
                 // The refetch may return null, and the passed location may also be null; either
-                // way the page stops here with IsBusy still true and no fields copied.
+                // way the page stops here with no fields copied.
                 if (CurrentLocation == null) {
+                    IsBusy = false;
                     return;
                 }
 
@@ -185,11 +187,12 @@ namespace BridaRa.ViewModels {
                 await _userDialogs
                     .AlertAsync(StringResources.RetrieveDataErrorTitle, StringResources.TryAgain, "OK")
                     ;
+                IsBusy = false;
                 return;
             }
 
-            EditButtonVisible = _mode == LocationDetailMode.Add;
-            SaveCancelVisible = _authenticationService.LoggedInUser.IsAdmin && _mode == LocationDetailMode.ReadOnly;
+            EditButtonVisible = _mode == LocationDetailMode.ReadOnly;
+            SaveCancelVisible = _authenticationService.LoggedInUser.IsAdmin && _mode != LocationDetailMode.ReadOnly;
             DropDownButtonVisible = SaveCancelVisible;
             IsAdmin = _authenticationService.LoggedInUser.IsAdmin;
 
@@ -243,8 +246,8 @@ namespace BridaRa.ViewModels {
                 if (exception.HasContent) {
                     // A Refit error body is read as ApiError; its description replaces the generic
                     // message only when it holds visible text.
-                    var apiError = JsonConvert.DeserializeObject<ApiError>(exception.Content);
-                    if (!string.IsNullOrWhiteSpace(apiError.ErrorDescription)) {
+                    var apiError = ApiError.FromContent(exception.Content);
+                    if (!string.IsNullOrWhiteSpace(apiError?.ErrorDescription)) {
                         msg = apiError.ErrorDescription;
                     }
                 }
@@ -279,7 +282,8 @@ namespace BridaRa.ViewModels {
                     Location.LocationUsers = new List<UserViewModel>();
                 }
                 var successful = false;
-                if (_mode == LocationDetailMode.Edit) {
+                // Only a new location is added; one opened read-only or for editing is stored already.
+                if (_mode != LocationDetailMode.Add) {
 
                     using (UserDialogs.Instance.Loading()) {
                         await _dataService.EditLocation(Location);
@@ -311,8 +315,8 @@ namespace BridaRa.ViewModels {
             } catch (ApiException exception) {
                 var msg = StringResources.ApiErrorMessage;
                 if (exception.HasContent) {
-                    var apiError = JsonConvert.DeserializeObject<ApiError>(exception.Content);
-                    if (!string.IsNullOrWhiteSpace(apiError.ErrorDescription)) {
+                    var apiError = ApiError.FromContent(exception.Content);
+                    if (!string.IsNullOrWhiteSpace(apiError?.ErrorDescription)) {
                         msg = apiError.ErrorDescription;
                     }
                 }
@@ -363,8 +367,8 @@ namespace BridaRa.ViewModels {
 
             // The chosen parent name must still match a loaded item or be "None"; the selection
             // dialog sets ParentName only from ParentLocationItems, so this mostly catches a stale
-            // name after the list is reloaded.
-            if (ParentLocationItems.All(x => x.Name != ParentName) && ParentName != StringResources.None) {
+            // name after the list is reloaded, or a parent list that never loaded.
+            if ((ParentLocationItems == null || ParentLocationItems.All(x => x.Name != ParentName)) && ParentName != StringResources.None) {
                 _userDialogs.AlertAsync(StringResources.GeneralErrorMessage, StringResources.LocationParentError, "OK");
                 return false;
             }

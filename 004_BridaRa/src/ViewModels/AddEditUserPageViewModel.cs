@@ -738,7 +738,8 @@ namespace BridaRa.ViewModels
         private async Task GetAllLocations()
         {
             var allLoc = await _dataService.GetAllLocations();
-            if (allLoc == null) return;
+            // Without the account's list the user's own locations stand, so a save keeps them.
+            if (allLoc == null) { _allLocations = _userLocations; return; }
             foreach (var location in allLoc)
             {
                 // Locations with a non-positive Id or no name are skipped, both here and in

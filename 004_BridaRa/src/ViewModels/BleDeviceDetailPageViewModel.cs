@@ -112,14 +112,14 @@ namespace BridaRa.ViewModels
             var logmode2 = StatusByte[0].ToString();
 
             // The delay in days is stored high byte first in bytes 1-2. It is reversed into
-            // little-endian order for BitConverter. If decoding fails, the delay falls back to 0
-            // days.
+            // little-endian order for BitConverter and read as an unsigned 16-bit count. If
+            // decoding fails, the delay falls back to 0 days.
             var delayCode = new List<byte>();
             try
             {
                 delayCode.Add(bytes[2]);
                 delayCode.Add(bytes[1]);
-                ConfigInfoCharacteristic.DelayedDays = BitConverter.ToInt32(delayCode.ToArray(), 0);
+                ConfigInfoCharacteristic.DelayedDays = BitConverter.ToUInt16(delayCode.ToArray(), 0);
             }
             catch (Exception e)
             {
@@ -257,8 +257,11 @@ namespace BridaRa.ViewModels
                 ConfigInfoCharacteristic.UnitPreferenceValue =
                     UnitOfMeasure.Fahrenheit;
 
-                ConfigInfoCharacteristic.CH2Low.Value = CelsiusToFahrenheit(float.Parse(ConfigInfoCharacteristic.CH2Low.Value.Substring(0, ConfigInfoCharacteristic.CH2Low.Value.Length - 2))) + "°F";
-                ConfigInfoCharacteristic.CH2High.Value = CelsiusToFahrenheit(float.Parse(ConfigInfoCharacteristic.CH2High.Value.Substring(0, ConfigInfoCharacteristic.CH2High.Value.Length - 2))) + "°F";
+                // A limit not loaded yet (null) stays unset.
+                if (ConfigInfoCharacteristic.CH2Low.Value != null)
+                    ConfigInfoCharacteristic.CH2Low.Value = CelsiusToFahrenheit(float.Parse(ConfigInfoCharacteristic.CH2Low.Value.Substring(0, ConfigInfoCharacteristic.CH2Low.Value.Length - 2))) + "°F";
+                if (ConfigInfoCharacteristic.CH2High.Value != null)
+                    ConfigInfoCharacteristic.CH2High.Value = CelsiusToFahrenheit(float.Parse(ConfigInfoCharacteristic.CH2High.Value.Substring(0, ConfigInfoCharacteristic.CH2High.Value.Length - 2))) + "°F";
 
                 RaisePropertyChanged("ConfigInfoCharacteristic");
             }
@@ -656,8 +659,9 @@ namespace BridaRa.ViewModels
 
                     HideHumiditySetting = true;
 
+                    // Temperature is signed (two's complement), so 0xFF 0x38 is -20.0.
                     float tempVal =
-                       Convert.ToInt32(Convert.ToString(deviceInfoCharacteristicBytes[2], 16).PadLeft(2, '0') +
+                       (short)Convert.ToInt32(Convert.ToString(deviceInfoCharacteristicBytes[2], 16).PadLeft(2, '0') +
                                        Convert.ToString(deviceInfoCharacteristicBytes[3], 16).PadLeft(2, '0'), 16) / 10.0f;
 
                     // The display unit comes from the configuration last decoded by
@@ -681,7 +685,7 @@ namespace BridaRa.ViewModels
                 if (deviceInfoCharacteristicBytes[9] == 1)
                 {
                     float temVal =
-                      Convert.ToInt32(Convert.ToString(deviceInfoCharacteristicBytes[2], 16).PadLeft(2, '0') +
+                      (short)Convert.ToInt32(Convert.ToString(deviceInfoCharacteristicBytes[2], 16).PadLeft(2, '0') +
                                       Convert.ToString(deviceInfoCharacteristicBytes[3], 16).PadLeft(2, '0'), 16) / 10.0f;
                     HideHumiditySetting = false;
                     var unit = ConfigInfoCharacteristic.UnitPreferenceValue ==

@@ -193,7 +193,7 @@ namespace BridaRa.ViewModels
             }
             else
             {
-                await _acrDialogs.AlertAsync(StringResources.GeneralErrorTitle, "Please enable Location Permission", "Dismiss");
+                await _acrDialogs.AlertAsync("Please enable Location Permission", StringResources.GeneralErrorTitle, "Dismiss");
             }
         }
 

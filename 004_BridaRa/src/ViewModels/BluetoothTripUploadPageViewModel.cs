@@ -179,7 +179,7 @@ namespace BridaRa.ViewModels
                 ageoptemp.Add(bytes[2]);
                 ageoptemp.Add(bytes[1]);
 
-                var bateryvoltage = BitConverter.ToInt32(ageoptemp.ToArray(), 0);
+                var bateryvoltage = BitConverter.ToInt16(ageoptemp.ToArray(), 0);
             }
             catch (Exception e) { }
 
@@ -403,12 +403,12 @@ namespace BridaRa.ViewModels
                 RunTimeAlarmTimePackets.RunTime.Minutes = bytes[4];
 
                 RunTimeAlarmTimePackets.CH1AlarmTime = new TimeFormat();
-                RunTimeAlarmTimePackets.CH1AlarmTime.Days = BitConverter.ToInt16(bytes, 5);
+                RunTimeAlarmTimePackets.CH1AlarmTime.Days = BitConverter.ToInt16(new[] { bytes[6], bytes[5] }, 0);
                 RunTimeAlarmTimePackets.CH1AlarmTime.Hours = bytes[7];
                 RunTimeAlarmTimePackets.CH1AlarmTime.Minutes = bytes[8];
 
                 RunTimeAlarmTimePackets.CH2AlarmTime = new TimeFormat();
-                RunTimeAlarmTimePackets.CH2AlarmTime.Days = BitConverter.ToInt16(bytes, 9);
+                RunTimeAlarmTimePackets.CH2AlarmTime.Days = BitConverter.ToInt16(new[] { bytes[10], bytes[9] }, 0);
                 RunTimeAlarmTimePackets.CH2AlarmTime.Hours = bytes[11];
                 RunTimeAlarmTimePackets.CH2AlarmTime.Minutes = bytes[12];
 
@@ -446,6 +446,8 @@ namespace BridaRa.ViewModels
                     NextButtonEnabled = true;
                     StatusText = "Ready to Save Trip";
                 }
+                // The done or canceled status stays; no progress line follows the end packet.
+                return;
             }
 
             UploadedDataCount = $" {count} of {RunTimeAlarmTimePackets.DataPointsCount} uploaded";
@@ -501,7 +503,17 @@ namespace BridaRa.ViewModels
             StatusText = "Uploading Trip...";
             NextButtonEnabled = false;
 
-            await _dataService.AddNewTrip(CachedTrip.Trip);
+            try
+            {
+                await _dataService.AddNewTrip(CachedTrip.Trip);
+            }
+            catch (Exception)
+            {
+                // Not saved: the trip stays ready for another try.
+                StatusText = StringResources.ApiErrorMessage;
+                NextButtonEnabled = true;
+                return;
+            }
             StatusText = "Trip Saved Successfully!";
         }
 

@@ -159,13 +159,22 @@ namespace BridaRa.ViewModels
                 // from this collection so both keep the same order.
                 _commentHistory.Insert(0, comment);
                 _deviceAlarm.CommentThread = new System.Collections.Generic.List<AlarmCommentThreadItemVm>(_commentHistory);
-                // Clearing the text happens before the save, so the entry is already empty while
-                // the loading dialog shows.
-                CommentContent = "";
-                using (var progress = _dialogService.Loading())
+                try
                 {
-                    await _dataService.UpdateDeviceAlarm(_deviceAlarm);
+                    using (var progress = _dialogService.Loading())
+                    {
+                        await _dataService.UpdateDeviceAlarm(_deviceAlarm);
+                    }
                 }
+                catch (Exception)
+                {
+                    // Not saved: the comment leaves the thread and its text stays in the entry.
+                    _commentHistory.Remove(comment);
+                    _deviceAlarm.CommentThread.Remove(comment);
+                    throw;
+                }
+                // The text is cleared once the comment is saved.
+                CommentContent = "";
                 // Reloads from _deviceAlarm.CommentThread, which was replaced above, so the list,
                 // table and placeholder visibility reflect the new comment.
                 DoRefresh();

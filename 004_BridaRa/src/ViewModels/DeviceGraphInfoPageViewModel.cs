@@ -506,14 +506,14 @@ namespace BridaRa.ViewModels
                 string errorMessage = StringResources.ApiErrorMessage;
                 if (apiEx.HasContent)
                 {
-                    var errorContent = JsonConvert.DeserializeObject<ApiError>(apiEx.Content);
-                    if (!string.IsNullOrWhiteSpace(errorContent.ErrorDescription))
+                    var errorContent = ApiError.FromContent(apiEx.Content);
+                    if (!string.IsNullOrWhiteSpace(errorContent?.ErrorDescription))
                     {
                         errorMessage = errorContent.ErrorDescription;
                     }
                 }
 
-                await _dialogService.AlertAsync(StringResources.ApiErrorTitle, errorMessage, "OK").ConfigureAwait(true);
+                await _dialogService.AlertAsync(errorMessage, StringResources.ApiErrorTitle, "OK").ConfigureAwait(true);
             }
             catch (Exception ex)
             {
@@ -620,14 +620,14 @@ namespace BridaRa.ViewModels
                 string errorMessage = StringResources.ApiErrorMessage;
                 if (apiEx.HasContent)
                 {
-                    var errorContent = JsonConvert.DeserializeObject<ApiError>(apiEx.Content);
-                    if (!string.IsNullOrWhiteSpace(errorContent.ErrorDescription))
+                    var errorContent = ApiError.FromContent(apiEx.Content);
+                    if (!string.IsNullOrWhiteSpace(errorContent?.ErrorDescription))
                     {
                         errorMessage = errorContent.ErrorDescription;
                     }
                 }
 
-                await _dialogService.AlertAsync(StringResources.ApiErrorTitle, errorMessage, "OK").ConfigureAwait(true);
+                await _dialogService.AlertAsync(errorMessage, StringResources.ApiErrorTitle, "OK").ConfigureAwait(true);
                 // Callers get null on failure, not an empty list, after the alert has been shown.
                 return null;
             }
@@ -691,8 +691,8 @@ namespace BridaRa.ViewModels
                 // SelectedChannel before loading.
                 _currentChannel = SelectedChannel;
 
-                // First throws when the channel has no setting. The empty catch below then leaves
-                // the new selection shown, but the graph is not reloaded.
+                // First throws when the channel has no setting. The catch below then tells the
+                // error; the new selection stays shown, but the graph is not reloaded.
                 var deviceSetting = _settingsList.Select(arg => arg).First(x => x.ChannelName == SelectedChannel.Name);
 
                 SelectedChannel.Alias = string.IsNullOrEmpty(deviceSetting.Alias) ? deviceSetting.ChannelName : deviceSetting.Alias;
@@ -702,6 +702,7 @@ namespace BridaRa.ViewModels
             }
             catch (Exception e)
             {
+                await _dialogService.AlertAsync(StringResources.GraphErrorMessage, StringResources.GraphError, "OK").ConfigureAwait(true);
             }
         }
 

@@ -73,8 +73,8 @@ namespace BridaRa.ViewModels
                 string message = StringResources.ApiErrorMessage;
                 if (ae.HasContent)
                 {
-                    var apiError = JsonConvert.DeserializeObject<ApiError>(ae.Content);
-                    if (!string.IsNullOrWhiteSpace(apiError.ErrorDescription))
+                    var apiError = ApiError.FromContent(ae.Content);
+                    if (!string.IsNullOrWhiteSpace(apiError?.ErrorDescription))
                         message = apiError.ErrorDescription;
                 }
                 // A failed page is reported to the user and then handled as an empty page, as
@@ -83,9 +83,10 @@ namespace BridaRa.ViewModels
             }
             catch (Exception)
             {
+                await _userDialogs.AlertAsync(StringResources.TryAgain, StringResources.RetrieveDataErrorTitle, "Ok");
             }
 
-            // Any failure ends here, so the lazy list gets an empty page.
+            // Any failure is told and ends here, so the lazy list gets an empty page.
             return new List<object>();
         }
 

@@ -177,8 +177,7 @@ namespace BridaRa.ViewModels
 
 
         /// <summary>
-        /// Holds the last three-digit positive altitude seen by RoundPositiveNumber. A later
-        /// four-digit read builds on it, so its value depends on the order of earlier reads.
+        /// Holds the last three-digit positive altitude seen by RoundPositiveNumber.
         /// </summary>
         int? tempAltitude = null;
 
@@ -285,7 +284,7 @@ namespace BridaRa.ViewModels
 
         /// <summary>
         /// Handles three- and four-digit positives; five digits or more give null. A three-digit
-        /// value is cached in tempAltitude and rounded, so 347 becomes 350.
+        /// value is cached in tempAltitude and rounded, so 347 becomes 350; 1234 becomes 1230.
         /// </summary>
         private int? RoundPositiveNumber()
         {
@@ -296,10 +295,8 @@ namespace BridaRa.ViewModels
             }
             else if (_altitude.ToString().Length == 4)
             {
-                // Joins the cached tempAltitude with the last digit of the current value as text.
-                // With tempAltitude 123 and _altitude 1234, this gives "1234", which rounds to
-                // 1230.
-                var localAlt = tempAltitude + _altitude.ToString().Substring(_altitude.ToString().Length -1, 1);
+                // The current value itself, whatever was read before it: 1234 rounds to 1230.
+                var localAlt = _altitude.ToString();
                 int finalAltitude = RoundValue(localAlt);
                 // A rounded result above 2500 comes back as null rather than being clamped.
                 if (finalAltitude > 2500)
@@ -641,9 +638,9 @@ namespace BridaRa.ViewModels
                 if (apiException.HasContent)
                 {
                     var apiError =
-                        JsonConvert.DeserializeObject<Common.DeviceCloud.APIClient.Models.ApiError>(
+                        Common.DeviceCloud.APIClient.Models.ApiError.FromContent(
                             apiException.Content);
-                    if (!string.IsNullOrWhiteSpace(apiError.ErrorDescription))
+                    if (!string.IsNullOrWhiteSpace(apiError?.ErrorDescription))
                     {
                         content = apiError.ErrorDescription;
                     }
@@ -678,7 +675,7 @@ namespace BridaRa.ViewModels
             //if there is a predecessor check to make sure it is selected
             if (PredecessorList.FirstOrDefault(x => x.name == PredecessorName) == null && HasPredecessor)
             {
-                _userDialogs.AlertAsync(StringResources.GeneralErrorTitle, StringResources.SelectPredecessorDevice, "OK");
+                _userDialogs.AlertAsync(StringResources.SelectPredecessorDevice, StringResources.GeneralErrorTitle, "OK");
                 return false;
             }
 
@@ -770,7 +767,7 @@ namespace BridaRa.ViewModels
             }
             catch (Exception ex)
             {
-                await _userDialogs.AlertAsync(StringResources.GeneralErrorTitle, ex.Message, "OK");
+                await _userDialogs.AlertAsync(ex.Message, StringResources.GeneralErrorTitle, "OK");
             }
         }
 
@@ -885,8 +882,7 @@ namespace BridaRa.ViewModels
 
         /// <summary>
         /// async void, and dispatched on its own, so it can finish after the caller has moved on.
-        /// Errors while rebuilding channels are swallowed, and the scalar fields below are still
-        /// set.
+        /// Errors while rebuilding channels are told, and the scalar fields below are still set.
         /// </summary>
         private async void PopulateFields(DeviceViewModel device)
         {
@@ -933,6 +929,7 @@ namespace BridaRa.ViewModels
             }
             catch (Exception ex)
             {
+                _userDialogs.Alert(StringResources.TryAgain, StringResources.RetrieveDataErrorTitle);
             }
 
             DeviceName = device.Name;

@@ -307,9 +307,10 @@ namespace BridaRa.ViewModels
 				return result;
 			}
 
-			var setting = _channelSettings.First(x => x.ChannelName == channelName);
+			// A channel without a setting has no limits to check against.
+			var setting = _channelSettings.FirstOrDefault(x => x.ChannelName == channelName);
 
-			if (doubleResult < setting.Min || doubleResult > setting.Max)
+			if (setting != null && (doubleResult < setting.Min || doubleResult > setting.Max))
 			{
 				result = AppStyles.FormsOrange;
 			}

@@ -127,8 +127,8 @@ namespace BridaRa.ViewModels
 				var message = StringResources.ApiErrorMessage;
 				if (apiEx.HasContent)
 				{
-					var detailError = JsonConvert.DeserializeObject<ApiError>(apiEx.Content);
-					if (!string.IsNullOrWhiteSpace(detailError.ErrorDescription))
+					var detailError = ApiError.FromContent(apiEx.Content);
+					if (!string.IsNullOrWhiteSpace(detailError?.ErrorDescription))
 					{
 						message = detailError.ErrorDescription;
 					}

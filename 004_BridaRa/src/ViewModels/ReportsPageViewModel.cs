@@ -547,8 +547,8 @@ namespace BridaRa.ViewModels
                 // the page with all entered values kept.
                 await _dataService.GenerateReport(reportRequest);
                 await _userDialogs.AlertAsync(
-                    StringResources.ReportSuccessTitle,
                     StringResources.ReportSuccessMessage,
+                    StringResources.ReportSuccessTitle,
                     "OK");
                 await _navigationService.PopAsync();
             }

@@ -136,11 +136,11 @@ namespace BridaRa.ViewModels
                     // Pads the axis by 10% of the data span on each side, then rounds outward to
                     // whole numbers. For example, with min 20.3 and max 24.8 the span is 4.5,
                     // giving 0.45 padding and an axis from 19 to 26. If all values are equal the
-                    // padding is 0, and the axis just floors and ceils that value, so a
-                    // whole-number reading gives a zero-height axis.
+                    // padding is 0, and the axis floors and ceils that value, at least one unit
+                    // high, so a whole-number reading of 20 gives an axis from 20 to 21.
                     double range = (max - min) * 0.1;
                     GraphMin = Math.Floor(min - range);
-                    GraphMax = Math.Ceiling(max + range);
+                    GraphMax = Math.Max(Math.Ceiling(max + range), GraphMin + 1);
                 }
                 else
                 {
@@ -156,11 +156,11 @@ namespace BridaRa.ViewModels
         /// <summary>
         /// Switches between the first two channels: from Sensor1 it moves to Settings[1], and from
         /// any other channel to Settings[0]. The guard skips the switch when the trip has only one
-        /// setting.
+        /// setting, or while a channel is still loading (its refresh would be skipped).
         /// </summary>
         private void DoPreviousChannel()
         {
-            if ((SelectedTripChannel.ChannelName == Sensors.Sensor1 ? 1 : 0) >= this.SelectedTrip.Settings.Count) return;
+            if (this.IsBusy || (SelectedTripChannel.ChannelName == Sensors.Sensor1 ? 1 : 0) >= this.SelectedTrip.Settings.Count) return;
             this.SelectedTripChannel = SelectedTripChannel.ChannelName == Sensors.Sensor1
                 ? this.SelectedTrip.Settings[1]
                 : this.SelectedTrip.Settings[0];

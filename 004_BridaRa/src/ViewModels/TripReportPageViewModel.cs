@@ -238,7 +238,7 @@ namespace BridaRa.ViewModels
             try
             {
                 await _dataService.GenerateReport(reportRequest);
-                await _dialogService.AlertAsync(StringResources.ReportSuccessTitle, StringResources.ReportSuccessMessage, "OK");
+                await _dialogService.AlertAsync(StringResources.ReportSuccessMessage, StringResources.ReportSuccessTitle, "OK");
                 // The page is popped only after a successful request; on any error the user stays
                 // on the page to retry.
                 await _navigationService.PopAsync();

@@ -90,30 +90,33 @@ namespace BridaRa.ViewModels
                     try
                     {
                         IsBusy = true;
-                        // The flag is set before the call and is not cleared if DeleteTrip throws.
+                        // The flag is set before the call and cleared again if the server refuses.
                         SelectedTrip.IsDeleted = true;
                         await _dataService.DeleteTrip(SelectedTrip);
                         
                         _navigationService.GoToTrips();
-                        // IsBusy is reset only on success; after an ApiException it stays true,
-                        // and later refreshes are then skipped.
                         IsBusy = false;
                     }
                     catch (ApiException ex)
                     {
+                        SelectedTrip.IsDeleted = false;
                         await _dialogService.AlertAsync(ex.Message, "Error", "OK");
+                    }
+                    finally
+                    {
+                        // Cleared on failure too, or later refreshes would be skipped.
+                        IsBusy = false;
                     }
                 }
             }
             catch (ApiException ex)
             {
-                // Here the title and message arguments are passed in the opposite order from the
-                // inner handler.
-                await _dialogService.AlertAsync(StringResources.GeneralErrorTitle, ex.Message, "OK");
+                // Message first, then title, as in the inner handler.
+                await _dialogService.AlertAsync(ex.Message, StringResources.GeneralErrorTitle, "OK");
             }
             catch (Exception ex)
             {
-                await _dialogService.AlertAsync(StringResources.GeneralErrorTitle, ex.Message, "OK");
+                await _dialogService.AlertAsync(ex.Message, StringResources.GeneralErrorTitle, "OK");
             }
         }
 

@@ -45,29 +45,36 @@ namespace BridaRa.ViewModels
         }
 
         /// <summary>
-        /// async void override: a fetch failure escapes to the caller's context, and IsBusy is then
-        /// left true.
+        /// async void override: a fetch failure is told here and clears IsBusy.
         /// </summary>
         public async override void OnNavigatedTo()
         {
             IsBusy = true;
             // The loading dialog is disposed when the block exits, including on an exception.
-            using (_idialogService.Loading())
+            try
             {
-                var results = new ObservableCollection<TripViewModel>(await _dataService.GetAllTripsLite());
-                var ordered = new System.Collections.Generic.List<TripViewModel>(results)
-                           .OrderByDescending(arg => arg.StartDate).ToList();
+                using (_idialogService.Loading())
+                {
+                    var results = new ObservableCollection<TripViewModel>(await _dataService.GetAllTripsLite());
+                    var ordered = new System.Collections.Generic.List<TripViewModel>(results)
+                               .OrderByDescending(arg => arg.StartDate).ToList();
 
-                Trips = new ObservableCollection<TripViewModel>(ordered);
+                    Trips = new ObservableCollection<TripViewModel>(ordered);
 
-                // The snapshot is a copy, so filtering Trips never shrinks the set that searches
-                // run against.
-                _allTrips = new ObservableCollection<TripViewModel>(Trips);
+                    // The snapshot is a copy, so filtering Trips never shrinks the set that searches
+                    // run against.
+                    _allTrips = new ObservableCollection<TripViewModel>(Trips);
 
+                    IsBusy = false;
+
+                    NoTrips = !Trips.Any();
+                    ShowTripsList = !NoTrips;                
+                }
+            }
+            catch (System.Exception)
+            {
                 IsBusy = false;
-
-                NoTrips = !Trips.Any();
-                ShowTripsList = !NoTrips;                
+                await _idialogService.AlertAsync(StringResources.TryAgain, StringResources.RetrieveDataErrorTitle, "OK");
             }
         }
       
@@ -109,10 +116,8 @@ namespace BridaRa.ViewModels
                 // Throws if set before the first load, because _allTrips is still null.
                 if (!string.IsNullOrEmpty(_searchText))
                 {
-                    // Name matching ignores case. The serial number is compared as-is against
-                    // lowercased text, so serials containing uppercase letters match only
-                    // lowercase or digit queries.
-                    var results = _allTrips.Where(x => x.Name.ToLower().Contains(_searchText.ToLower()) || x.SerialNumber.Contains(_searchText.ToLower())).ToList();
+                    // Name and serial number matching ignore case.
+                    var results = _allTrips.Where(x => x.Name.ToLower().Contains(_searchText.ToLower()) || x.SerialNumber.ToLower().Contains(_searchText.ToLower())).ToList();
                     Trips = new ObservableCollection<TripViewModel>(results);
                 }
                 else

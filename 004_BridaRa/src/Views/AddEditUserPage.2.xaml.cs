@@ -295,7 +295,7 @@ namespace BridaRa.Views
                 BorderWidth = 1,
                 BackgroundColor = Color.White
             };
-            delete.SetBinding(VisualElement.IsEnabledProperty, "IsDeleteVisble");
+            delete.SetBinding(VisualElement.IsVisibleProperty, "IsDeleteVisble");
             buttonsLayout.Children.Add(delete);
             formLayout.Children.Add(buttonsLayout);
 

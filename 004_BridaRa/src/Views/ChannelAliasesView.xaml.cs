@@ -17,7 +17,7 @@ namespace BridaRa.Views
 		public static readonly BindableProperty DeviceSettingsProperty =
 			BindableProperty.Create(nameof(DeviceSettings),
 				typeof(ICollection<DeviceSettingViewModel>),
-				typeof(ChannelAliasView), null,
+				typeof(ChannelAliasesView), null,
 				propertyChanged: ((bindable, value, newValue) =>
 				{
 					((ChannelAliasesView)bindable).OnDeviceSettingsChanged();

@@ -145,7 +145,8 @@ namespace BridaRa.Views
                 var label = new Label
                 {
                     Text = channel.ToString(),
-                    FontSize = 8,
+                    // The reading's font size, so the rows stay as tall as the readings beside them.
+                    FontSize = 14,
                     TextColor = FromResources<Color>("TextGreyActive")
                 };
                 // Each channel label and its reading share the same ReadingVisible path, so the

@@ -36,9 +36,10 @@ namespace BridaRa.Views
 
 				var numberStack = CreateColumnStack (new Thickness (0, 20, 0, 20), LayoutOptions.Fill);
 				for (int channel = 1; channel <= ChannelCount; channel++) {
+					// The same font size as the readings, so each number is as tall as its reading.
 					var numberLabel = new Label {
 						Text = channel.ToString (),
-						FontSize = 8
+						FontSize = 14
 					};
 					numberLabel.SetDynamicResource (Label.TextColorProperty, "TextGreyActive");
 					// Binds to the same ReadingVisible flag as both reading labels, so a channel's

@@ -104,7 +104,7 @@ namespace BridaRa.Views
                 if (PDFSecuredSelected.IsChecked.Value)
                 {
                     ViewModel.SecuredPDFSelected = true;
-                    ViewModel.SelectedReportFormat = ReportType.pdf;
+                    ViewModel.SelectedReportFormat = ReportType.EncryptedPdf;
                     
                     PasswordLayout.IsVisible = true;
                     this.ReportTypesLayout.IsVisible = true;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Common.DeviceCloud.APIClient.Models;
 using Common.Xamarin.TimeZone;
-using Newtonsoft.Json;
 using Refit;
 
 namespace Common.Xamarin.UserDialogs
@@ -81,15 +80,8 @@ namespace Common.Xamarin.UserDialogs
                 return null;
             }
 
-            try
-            {
-                var apiError = JsonConvert.DeserializeObject<ApiError>(apiException.Content);
-                return string.IsNullOrWhiteSpace(apiError?.ErrorDescription) ? null : apiError.ErrorDescription;
-            }
-            catch (JsonException)
-            {
-                return null;
-            }
+            var apiError = ApiError.FromContent(apiException.Content);
+            return string.IsNullOrWhiteSpace(apiError?.ErrorDescription) ? null : apiError.ErrorDescription;
         }
     }
 }
