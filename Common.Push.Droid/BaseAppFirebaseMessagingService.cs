@@ -51,19 +51,19 @@ namespace Common.Push.Droid
                 // Commit writes synchronously, so the next message reads the updated number.
                 preferences.Edit().PutInt(LastNotificationIdPreferenceKey, notificationNumber).Commit();
                 
-                var iServerStatus = new Intent(this, MainActivityType ); // activity to launch
-                iServerStatus.AddFlags(ActivityFlags.ClearTop);
+                var launchIntent = new Intent(this, MainActivityType ); // activity to launch
+                launchIntent.AddFlags(ActivityFlags.ClearTop);
 
                 foreach (var key in intentData.Keys)
                 {
                     // Every data entry, including "message", is passed to the launched activity as
                     // a string extra.
-                    iServerStatus.PutExtra(key, intentData[key]);
+                    launchIntent.PutExtra(key, intentData[key]);
                 }
                 
                 // The notification number is also the request code, so each pending intent stays
                 // distinct and one tap does not overwrite another's extras.
-                var resultIntent = PendingIntent.GetActivity(this, notificationNumber, iServerStatus, PendingIntentFlags.OneShot);
+                var resultIntent = PendingIntent.GetActivity(this, notificationNumber, launchIntent, PendingIntentFlags.OneShot);
                 var notificationBuilder = new NotificationCompat.Builder( this, AndroidPushService.NotificationChannelId )
                     .SetSmallIcon( SmallIconResourceId )
                     .SetVisibility( (int)NotificationVisibility.Public )
