@@ -45,7 +45,7 @@ namespace Common.Push.Droid
         {
             // Notification channels exist only from API level 26; older devices post notifications
             // without one.
-            if ((int)Build.VERSION.SdkInt < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
                 return;
 
             var channel = new NotificationChannel(NotificationChannelId, "All Notifications", NotificationImportance.Default)

@@ -6,6 +6,7 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
+        O = 26,
         Q = 29
     }
 
