@@ -13,7 +13,7 @@ namespace DeviceCloud.Domain
     /// Declared before the static fields below so that it already exists when their constructors
     /// add to it.
     /// </summary>
-    private static readonly Dictionary<string, AccessoryType> instance =
+    private static readonly Dictionary<string, AccessoryType> instancesByName =
       new Dictionary<string, AccessoryType>();
 
     public static readonly AccessoryType SipperPump = new AccessoryType(1, "sipper");
@@ -28,7 +28,7 @@ namespace DeviceCloud.Domain
       _value = value;
       _name = name;
       // Indexer assignment means a repeated name keeps the instance created last.
-      instance[name] = this;
+      instancesByName[name] = this;
     }
 
     public override string ToString()
@@ -42,7 +42,7 @@ namespace DeviceCloud.Domain
     public static explicit operator AccessoryType(string str)
     {
       AccessoryType result;
-      if (instance.TryGetValue(str, out result)) return result;
+      if (instancesByName.TryGetValue(str, out result)) return result;
 
       throw new InvalidCastException(str + " is not a valid AccessoryType name");
     }
