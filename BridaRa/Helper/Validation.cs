@@ -13,7 +13,7 @@ namespace BridaRa.Helper
         /// <param name="emailList">The email or list of emails.</param>
         /// <param name="single">Whether only a single email is expected and provided.</param>
         /// <returns>Whether the string is a valid email.</returns>
-        public static bool IsEmailVaild(string emailList, bool single)
+        public static bool IsEmailValid(string emailList, bool single)
         {
             var result = true;
 

@@ -196,9 +196,9 @@ namespace BridaRa.Services
 
 
         //GET Device Settings by SerialNumber
-        public Task<List<DeviceSettingVm>> GetDeviceSettingsBySerialNumber(string serinalNumber)
+        public Task<List<DeviceSettingVm>> GetDeviceSettingsBySerialNumber(string serialNumber)
         {
-            return _api.GetDeviceSettingsBySerialNumber(serinalNumber, _authSvc.Token.AccessToken);
+            return _api.GetDeviceSettingsBySerialNumber(serialNumber, _authSvc.Token.AccessToken);
         }
         #endregion
         #region Device History and alarm filter
@@ -294,8 +294,8 @@ namespace BridaRa.Services
                 {
                     // The id is used as the whole request URI, and no authorization header is set
                     // on this client.
-                    var respone = await client.GetAsync(id);
-                    var content = respone.Content.ReadAsStringAsync().Result;
+                    var response = await client.GetAsync(id);
+                    var content = response.Content.ReadAsStringAsync().Result;
                     var deviceAlarms = JsonConvert.DeserializeObject<List<DeviceAlarmVm>>(content);
                     return deviceAlarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
                 }

@@ -38,11 +38,7 @@ namespace BridaRa.Services
         Task<DeviceSummaryViewModel> GetLatestDeviceData(string serialnumber);
         Task<List<DeviceSettingVm>> GetAllDeviceSettings();
         Task<List<DeviceSettingVm>> GetDeviceSettings(string serialnumber);
-        /// <summary>
-        /// The serinalNumber parameter spelling is as it stands; renaming it breaks callers using
-        /// named arguments.
-        /// </summary>
-        Task<List<DeviceSettingVm>> GetDeviceSettingsBySerialNumber(string serinalNumber);
+        Task<List<DeviceSettingVm>> GetDeviceSettingsBySerialNumber(string serialNumber);
         /// <summary>
         /// hours sets the span of history returned, e.g. a GraphTimeFrame value cast to int such as
         /// 24 for one day.

@@ -690,7 +690,7 @@ namespace BridaRa.ViewModels
                 _userDialogService.AlertAsync(StringResources.GeneralErrorMessage, StringResources.EmailError, "OK");
                 return false;
             }
-            else if (!Validation.IsEmailVaild(SelectedUser.Email, true))
+            else if (!Validation.IsEmailValid(SelectedUser.Email, true))
             {
                 _userDialogService.AlertAsync(StringResources.GeneralErrorMessage, StringResources.EmailFormatMessage, "OK");
                 return false;
