@@ -20,13 +20,13 @@ namespace BridaRa
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			// A null value throws here.
-			var retVal1 = value.ToString();
+			var name = value.ToString();
 			// Only the last character is kept, and it is returned as a char, not a string.
 			// "sensor1" gives '1', and "sensor12" gives '2'. Names not starting with "sensor" pass
 			// through unchanged.
-			if (retVal1.StartsWith("sensor"))
-				return retVal1[retVal1.Length - 1];
-			return retVal1;
+			if (name.StartsWith("sensor"))
+				return name[name.Length - 1];
+			return name;
 		}
 	}
 	

@@ -33,8 +33,8 @@ namespace BridaRa.Helper
                 {
                     int indexOf = email.IndexOf('@');
                     string localName = email.Substring(0, indexOf);
-                    string str2 = email.Substring(indexOf);
-                    if (((localName.Length > 0) && (str2.Length > 3)) && ((str2.Contains(".") && (str2[str2.Length - 1] != '.')) && (str2[1] != '.')))
+                    string domain = email.Substring(indexOf);
+                    if (((localName.Length > 0) && (domain.Length > 3)) && ((domain.Contains(".") && (domain[domain.Length - 1] != '.')) && (domain[1] != '.')))
                     {
                         continue;
                     }

@@ -60,8 +60,8 @@ namespace BridaRa.Services
         public async Task<ObservableCollection<DeviceViewModel>> GetDevices(int pageSize, int pageIndex,
             bool isActive)
         {
-            var thisdevices = await _api.GetDevices(pageSize, pageIndex, isActive, _authSvc.Token.AccessToken);
-            var newdevices = thisdevices.Select(device => device.ToViewModel()).ToObservableCollection();
+            var devices = await _api.GetDevices(pageSize, pageIndex, isActive, _authSvc.Token.AccessToken);
+            var newdevices = devices.Select(device => device.ToViewModel()).ToObservableCollection();
             return newdevices;
         }
 
@@ -73,8 +73,8 @@ namespace BridaRa.Services
         //GET Devices for Location
         public async Task<ObservableCollection<DeviceViewModel>> GetDevicesForLocationPaginated(int locId, int pagesize, int index)
         {  
-            var thisdevices = await _api.GetDevicesForLocationPaginated(locId, pagesize, index, _authSvc.Token.AccessToken);
-            var newdevices = thisdevices.Select(device => device.ToViewModel()).ToObservableCollection();
+            var devices = await _api.GetDevicesForLocationPaginated(locId, pagesize, index, _authSvc.Token.AccessToken);
+            var newdevices = devices.Select(device => device.ToViewModel()).ToObservableCollection();
             return newdevices;
         }
 
@@ -237,22 +237,22 @@ namespace BridaRa.Services
         //GET 24 HOUR ALARM FOR SPECIFIC CHANNEL
         public async Task<List<DeviceAlarmViewModel>> GetDeviceAlarm24HourFiltered(string serialnumber, string channel)
         {
-            var Alarms = await _api.GetDeviceAlarm24HourFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
-            return Alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
+            var alarms = await _api.GetDeviceAlarm24HourFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
+            return alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
         }
 
         //GET 30 DAY ALARM FOR SPECIFIC CHANNEL
         public async Task<List<DeviceAlarmViewModel>> GetDeviceAlarm30DayFiltered(string serialnumber, string channel)
         {
-            var Alarms = await _api.GetDeviceAlarm30DayFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
-            return Alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
+            var alarms = await _api.GetDeviceAlarm30DayFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
+            return alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
         }
 
         //GET 1 YEAR ALARM FOR SPECIFIC CHANNEL
         public async Task<List<DeviceAlarmViewModel>> GetDeviceAlarm1YearFiltered(string serialnumber, string channel)
         {
-            var Alarms = await _api.GetDeviceAlarm1YearFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
-            return Alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
+            var alarms = await _api.GetDeviceAlarm1YearFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
+            return alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
         }
         #endregion
 

@@ -12,10 +12,10 @@ namespace BridaRa.Services
         private readonly IDataAPI _api;
         private readonly IAuthenticationService _authSvc;
 
-        public UserService(IDataAPI api, IAuthenticationService _authService)
+        public UserService(IDataAPI api, IAuthenticationService authService)
         {
             _api = api;
-            _authSvc = _authService;
+            _authSvc = authService;
 
         }
         public async Task<List<UserViewModel>> GetAllUsers()
