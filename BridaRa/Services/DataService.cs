@@ -61,8 +61,7 @@ namespace BridaRa.Services
             bool isActive)
         {
             var devices = await _api.GetDevices(pageSize, pageIndex, isActive, _authSvc.Token.AccessToken);
-            var newdevices = devices.Select(device => device.ToViewModel()).ToObservableCollection();
-            return newdevices;
+            return devices.Select(device => device.ToViewModel()).ToObservableCollection();
         }
 
         public async Task<List<DeviceViewModel>> GetDevicesInUserLocations(int pageSize, int pageIndex, bool isActive)
@@ -74,8 +73,7 @@ namespace BridaRa.Services
         public async Task<ObservableCollection<DeviceViewModel>> GetDevicesForLocationPaginated(int locId, int pagesize, int index)
         {  
             var devices = await _api.GetDevicesForLocationPaginated(locId, pagesize, index, _authSvc.Token.AccessToken);
-            var newdevices = devices.Select(device => device.ToViewModel()).ToObservableCollection();
-            return newdevices;
+            return devices.Select(device => device.ToViewModel()).ToObservableCollection();
         }
 
         //GET Devices for specified Locations.
