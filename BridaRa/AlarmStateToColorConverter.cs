@@ -25,8 +25,8 @@ namespace BridaRa
 			if (value is ChannelStateViewModel channelVM)
 			{
 				if (channelVM.Reading == "--" || channelVM.AlarmState == AlarmState.Hi2 || channelVM.AlarmState == AlarmState.IP)
-					return Color.FromHex("#FF7042"); //orange
-				return Color.FromHex("#8DC63F"); //green
+					return AppStyles.Orange;
+				return AppStyles.Green;
 			}
 
 			return AppStyles.FormsTextGreyActive; //grey
