@@ -82,7 +82,7 @@ namespace BridaRa
 			public override string NotificationHubName => "bridarahub";
 			public override string NotificationHubConnectionString => "Endpoint=sb://notifications-ns.example/;SharedAccessKeyName=DefaultListenSharedAccessSignature;SharedAccessKey=<prod-shared-access-key>";
 			/// <summary>
-			/// Production keeps AppEnvironment integrations off for the Android startup crash
+			/// Production keeps App Center integrations off for the Android startup crash
 			/// described on the base property.
 			/// </summary>
 			public override bool EnableAppCenterIntegrations => false; // On Android, this must be false until the OneSignal extension package is resolved.  They don't work together and produce a fatal crash on startup.
