@@ -13,7 +13,7 @@ namespace BridaRa.Helper
         /// <param name="emailList">The email or list of emails.</param>
         /// <param name="single">Whether only a single email is expected and provided.</param>
         /// <returns>Whether the string is a valid email.</returns>
-        public static bool IsEmailVaild(string emailList, bool single)
+        public static bool IsEmailValid(string emailList, bool single)
         {
             var result = true;
 
@@ -33,8 +33,8 @@ namespace BridaRa.Helper
                 {
                     int indexOf = email.IndexOf('@');
                     string localName = email.Substring(0, indexOf);
-                    string str2 = email.Substring(indexOf);
-                    if (((localName.Length > 0) && (str2.Length > 3)) && ((str2.Contains(".") && (str2[str2.Length - 1] != '.')) && (str2[1] != '.')))
+                    string domain = email.Substring(indexOf);
+                    if (((localName.Length > 0) && (domain.Length > 3)) && ((domain.Contains(".") && (domain[domain.Length - 1] != '.')) && (domain[1] != '.')))
                     {
                         continue;
                     }

@@ -60,9 +60,8 @@ namespace BridaRa.Services
         public async Task<ObservableCollection<DeviceViewModel>> GetDevices(int pageSize, int pageIndex,
             bool isActive)
         {
-            var thisdevices = await _api.GetDevices(pageSize, pageIndex, isActive, _authSvc.Token.AccessToken);
-            var newdevices = thisdevices.Select(device => device.ToViewModel()).ToObservableCollection();
-            return newdevices;
+            var devices = await _api.GetDevices(pageSize, pageIndex, isActive, _authSvc.Token.AccessToken);
+            return devices.Select(device => device.ToViewModel()).ToObservableCollection();
         }
 
         public async Task<List<DeviceViewModel>> GetDevicesInUserLocations(int pageSize, int pageIndex, bool isActive)
@@ -73,9 +72,8 @@ namespace BridaRa.Services
         //GET Devices for Location
         public async Task<ObservableCollection<DeviceViewModel>> GetDevicesForLocationPaginated(int locId, int pagesize, int index)
         {  
-            var thisdevices = await _api.GetDevicesForLocationPaginated(locId, pagesize, index, _authSvc.Token.AccessToken);
-            var newdevices = thisdevices.Select(device => device.ToViewModel()).ToObservableCollection();
-            return newdevices;
+            var devices = await _api.GetDevicesForLocationPaginated(locId, pagesize, index, _authSvc.Token.AccessToken);
+            return devices.Select(device => device.ToViewModel()).ToObservableCollection();
         }
 
         //GET Devices for specified Locations.
@@ -196,9 +194,9 @@ namespace BridaRa.Services
 
 
         //GET Device Settings by SerialNumber
-        public Task<List<DeviceSettingVm>> GetDeviceSettingsBySerialNumber(string serinalNumber)
+        public Task<List<DeviceSettingVm>> GetDeviceSettingsBySerialNumber(string serialNumber)
         {
-            return _api.GetDeviceSettingsBySerialNumber(serinalNumber, _authSvc.Token.AccessToken);
+            return _api.GetDeviceSettingsBySerialNumber(serialNumber, _authSvc.Token.AccessToken);
         }
         #endregion
         #region Device History and alarm filter
@@ -237,22 +235,22 @@ namespace BridaRa.Services
         //GET 24 HOUR ALARM FOR SPECIFIC CHANNEL
         public async Task<List<DeviceAlarmViewModel>> GetDeviceAlarm24HourFiltered(string serialnumber, string channel)
         {
-            var Alarms = await _api.GetDeviceAlarm24HourFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
-            return Alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
+            var alarms = await _api.GetDeviceAlarm24HourFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
+            return alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
         }
 
         //GET 30 DAY ALARM FOR SPECIFIC CHANNEL
         public async Task<List<DeviceAlarmViewModel>> GetDeviceAlarm30DayFiltered(string serialnumber, string channel)
         {
-            var Alarms = await _api.GetDeviceAlarm30DayFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
-            return Alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
+            var alarms = await _api.GetDeviceAlarm30DayFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
+            return alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
         }
 
         //GET 1 YEAR ALARM FOR SPECIFIC CHANNEL
         public async Task<List<DeviceAlarmViewModel>> GetDeviceAlarm1YearFiltered(string serialnumber, string channel)
         {
-            var Alarms = await _api.GetDeviceAlarm1YearFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
-            return Alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
+            var alarms = await _api.GetDeviceAlarm1YearFiltered(serialnumber, channel, _authSvc.Token.AccessToken);
+            return alarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
         }
         #endregion
 
@@ -294,8 +292,8 @@ namespace BridaRa.Services
                 {
                     // The id is used as the whole request URI, and no authorization header is set
                     // on this client.
-                    var respone = await client.GetAsync(id);
-                    var content = respone.Content.ReadAsStringAsync().Result;
+                    var response = await client.GetAsync(id);
+                    var content = response.Content.ReadAsStringAsync().Result;
                     var deviceAlarms = JsonConvert.DeserializeObject<List<DeviceAlarmVm>>(content);
                     return deviceAlarms.Select(deviceAlarm => deviceAlarm.ToViewModel()).ToList();
                 }
