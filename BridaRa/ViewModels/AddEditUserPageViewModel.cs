@@ -135,7 +135,7 @@ namespace BridaRa.ViewModels
         }
 
         private bool _isSmsAdded;
-        private bool _isAdminCheckboxVisble;
+        private bool _isAdminCheckboxVisible;
 
         public bool IsSmsAdded
         {
@@ -164,17 +164,17 @@ namespace BridaRa.ViewModels
             set => SetProperty(ref _isAdmin, value);
         }
 
-        public bool IsAdminCheckboxVisble
+        public bool IsAdminCheckboxVisible
         {
-            get => _isAdminCheckboxVisble;
-            set => SetProperty(ref _isAdminCheckboxVisble, value);
+            get => _isAdminCheckboxVisible;
+            set => SetProperty(ref _isAdminCheckboxVisible, value);
         }
 
-        private bool _isDeleteVisble;
-        public bool IsDeleteVisble
+        private bool _isDeleteVisible;
+        public bool IsDeleteVisible
         {
-            get => _isDeleteVisble;
-            set => SetProperty(ref _isDeleteVisble, value);
+            get => _isDeleteVisible;
+            set => SetProperty(ref _isDeleteVisible, value);
         }
 
         private bool _emailSelected;
@@ -343,7 +343,7 @@ namespace BridaRa.ViewModels
 
             CountriesList = JsonConvert.DeserializeObject<List<Country>>(countriesJsonString);
 
-            IsAdminCheckboxVisble = _authenticationService.LoggedInUser.IsAdmin;
+            IsAdminCheckboxVisible = _authenticationService.LoggedInUser.IsAdmin;
             if (_authenticationService.LoggedInUser.IsAdmin)
             {
                 if (id == -1)
@@ -388,7 +388,7 @@ namespace BridaRa.ViewModels
             // Delete is offered only for an existing user, and only when either the admin is not
             // on the Core service level or the user is editing themselves. For example, a Core
             // admin viewing someone else sees no delete button.
-            IsDeleteVisble = (id != -1) &&
+            IsDeleteVisible = (id != -1) &&
                                 (
                                  (_authenticationService.LoggedInUser.IsAdmin &&
                                  _authenticationService.LoggedInUser.Account.ServiceLevel != DeviceCloud.Domain.ServiceLevel.Core)

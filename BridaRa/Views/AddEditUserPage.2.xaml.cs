@@ -61,7 +61,7 @@ namespace BridaRa.Views
                 Margin = new Thickness(40, 0, 0, 0)
             };
             isAdminCheckBox.SetBinding(SfCheckBox.IsCheckedProperty, "IsAdmin");
-            isAdminCheckBox.SetBinding(VisualElement.IsVisibleProperty, "IsAdminCheckboxVisble");
+            isAdminCheckBox.SetBinding(VisualElement.IsVisibleProperty, "IsAdminCheckboxVisible");
             adminLayout.Children.Add(isAdminCheckBox);
             rootGrid.Children.Add(adminLayout);
 
@@ -295,7 +295,7 @@ namespace BridaRa.Views
                 BorderWidth = 1,
                 BackgroundColor = Color.White
             };
-            delete.SetBinding(VisualElement.IsVisibleProperty, "IsDeleteVisble");
+            delete.SetBinding(VisualElement.IsVisibleProperty, "IsDeleteVisible");
             buttonsLayout.Children.Add(delete);
             formLayout.Children.Add(buttonsLayout);
 
