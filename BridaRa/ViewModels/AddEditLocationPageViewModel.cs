@@ -146,7 +146,7 @@ namespace BridaRa.ViewModels {
                 // name, and clears the others' selection before marking itself.
                 var opt = new ActionSheetOption(item.Name, () => { Location.ParentLocationId = item.Location.Id;
                     
-                    DesSelectLocations();
+                    DeselectLocations();
                     item.Selected = true;
                     ParentName = item.Name;
                 });
@@ -441,7 +441,7 @@ namespace BridaRa.ViewModels {
             }
         }
 
-        private void DesSelectLocations() {
+        private void DeselectLocations() {
             foreach (var locationUsersListItem in ParentLocationItems) {
                 locationUsersListItem.Selected = false;
             }
@@ -459,7 +459,7 @@ namespace BridaRa.ViewModels {
             DropDownButtonVisible = false;
         }
 
-        private void GotToEditMode() {
+        private void GoToEditMode() {
             Mode = LocationDetailMode.Edit;
             SaveCancelVisible = true;
             EditButtonVisible = false;
