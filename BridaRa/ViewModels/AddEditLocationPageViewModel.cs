@@ -392,25 +392,25 @@ namespace BridaRa.ViewModels {
 
                     _parentIds = new Dictionary<long, string>();
                     var parentList = new List<LocationItem>();
-                    var helpIds = data.Where(x => !string.IsNullOrEmpty(x.Name)).ToList();
+                    var candidates = data.Where(x => !string.IsNullOrEmpty(x.Name)).ToList();
 
                     // A "None" entry with Id 0 always heads the list, so clearing the parent sets
                     // ParentLocationId to 0 through the same selection path as a real parent.
-                    helpIds.Insert(0, new LocationViewModel() {Id = 0, Name = StringResources.None});
+                    candidates.Insert(0, new LocationViewModel() {Id = 0, Name = StringResources.None});
                     
-                    foreach (var parentId in helpIds) {
+                    foreach (var candidate in candidates) {
 
                         // Entries are matched by name, not id: two locations sharing the current
                         // name are both dropped, and a duplicate name elsewhere makes the Add
                         // below throw only on a duplicate Id.
-                        if (string.IsNullOrEmpty(parentId.Name) || parentId.Name == Location.Name) {
+                        if (string.IsNullOrEmpty(candidate.Name) || candidate.Name == Location.Name) {
                             continue;
                         }
                         
-                        _parentIds.Add(parentId.Id, parentId.Name);
+                        _parentIds.Add(candidate.Id, candidate.Name);
                         var listItem = new LocationItem();
-                        listItem.Location = parentId;
-                        listItem.Name = parentId.Name;
+                        listItem.Location = candidate;
+                        listItem.Name = candidate.Name;
                         listItem.Selected = false;
                         parentList.Add(listItem);
                     }
@@ -442,8 +442,8 @@ namespace BridaRa.ViewModels {
         }
 
         private void DeselectLocations() {
-            foreach (var locationUsersListItem in ParentLocationItems) {
-                locationUsersListItem.Selected = false;
+            foreach (var parentItem in ParentLocationItems) {
+                parentItem.Selected = false;
             }
         }
 

@@ -289,8 +289,7 @@ namespace BridaRa.ViewModels
             foreach (var country in CountriesList)
             {
 
-                // Each entry captures its own dial code through CountryCodeSelected. The parameter
-                // is named countryName, but it receives a dial code such as "+44".
+                // Each entry captures its own dial code, such as "+44", through CountryCodeSelected.
                 config.Add(country.name, CountryCodeSelected(country.dial_code), null);
             }
             config.SetCancel("Cancel");
@@ -300,9 +299,9 @@ namespace BridaRa.ViewModels
 
         }
 
-        private Action CountryCodeSelected(string countryName)
+        private Action CountryCodeSelected(string dialCode)
         {
-            return () => { DialCode = countryName; };
+            return () => { DialCode = dialCode; };
         }
 
         /// <summary>
@@ -590,13 +589,13 @@ namespace BridaRa.ViewModels
                 // throws a null reference.
                 if (this.FahrenheitSelected)
                 {
-                    var celsiusPref = prefs.FirstOrDefault(arg => arg.DataTypeName == StringResources.Temperature);
-                    celsiusPref.UpdateUom(UnitOfMeasure.Fahrenheit);
+                    var temperaturePref = prefs.FirstOrDefault(arg => arg.DataTypeName == StringResources.Temperature);
+                    temperaturePref.UpdateUom(UnitOfMeasure.Fahrenheit);
                 }
                 else
                 {
-                    var celsiusPref = prefs.FirstOrDefault(arg => arg.DataTypeName == StringResources.Temperature);
-                    celsiusPref.UpdateUom(UnitOfMeasure.Celsius);
+                    var temperaturePref = prefs.FirstOrDefault(arg => arg.DataTypeName == StringResources.Temperature);
+                    temperaturePref.UpdateUom(UnitOfMeasure.Celsius);
                 }
 
                 // Pressure falls through to millimeters of mercury when neither of the other two
@@ -763,15 +762,15 @@ namespace BridaRa.ViewModels
             {
                 var uloc = SelectedUser.UserLocations;
                 if (uloc == null) return;
-                foreach (var us in uloc)
+                foreach (var userLocation in uloc)
                 {
-                    if (us.Id > 0 && !string.IsNullOrEmpty(us.Name))
+                    if (userLocation.Id > 0 && !string.IsNullOrEmpty(userLocation.Name))
                     {
                         var l = new LocationItem
                         {
-                            Name = us.Name,
+                            Name = userLocation.Name,
                             Selected = true,
-                            Location = us
+                            Location = userLocation
                         };
                         _userLocations.Add(l);
                     }

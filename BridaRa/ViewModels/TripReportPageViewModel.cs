@@ -157,8 +157,8 @@ namespace BridaRa.ViewModels
 
             if (EmailText[EmailText.Length - 1] == ' ' || EmailText[EmailText.Length - 1] == ',')
             {
-                string newString = EmailText.Substring(0, EmailText.Length - 1);
-                AddToEmailList(newString);
+                string email = EmailText.Substring(0, EmailText.Length - 1);
+                AddToEmailList(email);
             }
         }
 

@@ -15,7 +15,7 @@ namespace BridaRa.ViewModels
     public class TripsPageViewModel : BaseViewModel
     {
         readonly IDataService _dataService;
-        readonly IUserDialogs _idialogService;
+        readonly IUserDialogs _dialogService;
         readonly NavigationService _navigationService;
         /// <summary>
         /// An unfiltered snapshot that the search filter runs against; Trips holds the currently
@@ -24,19 +24,19 @@ namespace BridaRa.ViewModels
         ObservableCollection<TripViewModel> _allTrips;
         ObservableCollection<TripViewModel> trips;
         public TripsPageViewModel(NavigationService navigationService,
-                                     IUserDialogs idialogService,
+                                     IUserDialogs dialogService,
                                      IDataService dataService)
         {
             _navigationService = navigationService;
             Title = "Trips";
             _dataService = dataService;
-            _idialogService = idialogService;
+            _dialogService = dialogService;
 
-            SelectTrip = new Command<object>(OnTripSelectedAsync);
+            SelectTrip = new Command<object>(OnTripSelected);
 
         }
 
-        void OnTripSelectedAsync(object obj)
+        void OnTripSelected(object obj)
         {
             var tripViewModel = obj as TripViewModel;
             // The navigation task is not awaited; a null results if the selected object is not a
@@ -53,7 +53,7 @@ namespace BridaRa.ViewModels
             // The loading dialog is disposed when the block exits, including on an exception.
             try
             {
-                using (_idialogService.Loading())
+                using (_dialogService.Loading())
                 {
                     var results = new ObservableCollection<TripViewModel>(await _dataService.GetAllTripsLite());
                     var ordered = new System.Collections.Generic.List<TripViewModel>(results)
@@ -74,7 +74,7 @@ namespace BridaRa.ViewModels
             catch (System.Exception)
             {
                 IsBusy = false;
-                await _idialogService.AlertAsync(StringResources.TryAgain, StringResources.RetrieveDataErrorTitle, "OK");
+                await _dialogService.AlertAsync(StringResources.TryAgain, StringResources.RetrieveDataErrorTitle, "OK");
             }
         }
       
