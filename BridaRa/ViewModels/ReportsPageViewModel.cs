@@ -92,7 +92,7 @@ namespace BridaRa.ViewModels
             }
             EmailEntryTextChangedCommand = new Command(CheckEmailEntered);
             EmailEntryCompletedCommand = new Command(HandleEmailEntryCompleted);
-            DeleteEmailCommand = new Command<object>(RemoveRecepientEmail);
+            DeleteEmailCommand = new Command<object>(RemoveRecipientEmail);
             Emails = new ObservableCollection<Email>();
             // The logged-in user's own address is always the first recipient; LoggedInUser must be
             // non-null when this page is built.
@@ -139,7 +139,7 @@ namespace BridaRa.ViewModels
         /// The parameter must be an Email; any other type throws InvalidCastException from the
         /// cast.
         /// </summary>
-        public void RemoveRecepientEmail(object param)
+        public void RemoveRecipientEmail(object param)
         {
              Email email = (Email) param;
              Emails.Remove(email);

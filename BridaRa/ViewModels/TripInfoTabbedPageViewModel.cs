@@ -58,19 +58,19 @@ namespace BridaRa.ViewModels
             ReportCommand = new Command(DoReport);
             
             var tripGraphViewModel = new TripGraphInfoPageViewModel(_selectedTrip, authenticationService, _dataService, _userDialogs);
-            var tripHisoryViewModel = new TripHistoryPageViewModel(_selectedTrip, authenticationService, _dataService);
+            var tripHistoryViewModel = new TripHistoryPageViewModel(_selectedTrip, authenticationService, _dataService);
             var tripSummaryViewModel = new TripSummaryPageViewModel(_selectedTrip, authenticationService, _dataService, _userDialogs);
             var tripSettingsViewModel = new TripSettingsPageViewModel(authenticationService, _navigationService, _selectedTrip, _dataService, _userDialogs);
 
             var tripGraphInfoPage = new TripGraphInfoPage(tripGraphViewModel){Icon = "ic_graph"};
-            var tripHisoryPage = new TripHistoryPage(tripHisoryViewModel){Icon = "ic_history"};
+            var tripHistoryPage = new TripHistoryPage(tripHistoryViewModel){Icon = "ic_history"};
             var tripSummaryPage = new TripSummaryPage(tripSummaryViewModel){ Icon = "ic_summary" };
            
             var tripSettingsPage = new TripSettingsPage(tripSettingsViewModel){Icon = "ic_gear"};
             
             // The order of these Add calls sets the tab order: graph, history, summary, settings.
             Pages.Add(tripGraphInfoPage);
-            Pages.Add(tripHisoryPage);
+            Pages.Add(tripHistoryPage);
             Pages.Add(tripSummaryPage);
            
             Pages.Add(tripSettingsPage);

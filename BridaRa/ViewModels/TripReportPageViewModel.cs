@@ -65,11 +65,11 @@ namespace BridaRa.ViewModels
             set => SetProperty(ref _selectedReportTime, value);
         }
 
-        ReportType _selectedreportFormat;
+        ReportType _selectedReportFormat;
         public ReportType SelectedReportFormat
         {
-            get => _selectedreportFormat;
-            set => SetProperty(ref _selectedreportFormat, value);
+            get => _selectedReportFormat;
+            set => SetProperty(ref _selectedReportFormat, value);
         }
 
         bool _securedPDFSelected;
@@ -135,7 +135,7 @@ namespace BridaRa.ViewModels
             SubmitReport = new Command(DoSubmit);
             EmailEntryTextChangedCommand = new Command(CheckEmailEntered);
             EmailEntryCompletedCommand = new Command(HandleEmailEntryCompleted);
-            DeleteEmailCommand = new Command<object>(RemoveRecepientEmail);
+            DeleteEmailCommand = new Command<object>(RemoveRecipientEmail);
             Emails = new ObservableCollection<Email>();
             // The logged-in user's address is always the first recipient, added without
             // validation.
@@ -181,7 +181,7 @@ namespace BridaRa.ViewModels
             }
         }
 
-        public void RemoveRecepientEmail(object param)
+        public void RemoveRecipientEmail(object param)
         {
             var email = (Email)param;
             Emails.Remove(email);
