@@ -168,7 +168,7 @@ namespace BridaRa.ViewModels
 				{
 					item.Users += user.FullName;
 
-					if ((object)user != location.LocationUsers.Last())
+					if (user != location.LocationUsers.Last())
 					{
 						item.Users += ", ";
 					}

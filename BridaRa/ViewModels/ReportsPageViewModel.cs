@@ -554,8 +554,7 @@ namespace BridaRa.ViewModels
             }
             catch (ApiException apiException)
             {
-                var apiMessage = StringResources.ApiErrorMessage;
-                await _userDialogs.AlertAsync(apiMessage,
+                await _userDialogs.AlertAsync(StringResources.ApiErrorMessage,
                     StringResources.ApiErrorTitle, "OK");
             }
             catch (Exception e)

@@ -245,8 +245,7 @@ namespace BridaRa.ViewModels
             }
             catch (ApiException)
             {
-                var message = StringResources.ApiErrorMessage;
-                await _dialogService.AlertAsync(message, StringResources.ApiErrorTitle, "OK");
+                await _dialogService.AlertAsync(StringResources.ApiErrorMessage, StringResources.ApiErrorTitle, "OK");
             }
             catch (Exception)
             {
