@@ -8,7 +8,7 @@ using BridaRa.ViewModels;
 using Xamarin.Forms;
 using XFX = Xamarin.Forms.Xaml;
 
-namespace BridaRa .Views
+namespace BridaRa.Views
 {
     [XFX.XamlCompilation(XFX.XamlCompilationOptions.Compile)]
     public partial class TripGraphInfoPage
