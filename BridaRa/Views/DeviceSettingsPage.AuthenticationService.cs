@@ -11,11 +11,11 @@ namespace BridaRa.Views
         /// Returns the view model's authentication service typed as object, so callers see no
         /// service members.
         /// </summary>
-        private static object xx(DeviceSettingsPageViewModel b) {return b.AuthenticationService;}
+        private static object GetAuthenticationService(DeviceSettingsPageViewModel viewModel) {return viewModel.AuthenticationService;}
         /// <summary>
         /// Dereferences AuthenticationService, so a null service throws NullReferenceException
         /// here.
         /// </summary>
-        private static object xy(DeviceSettingsPageViewModel b) {return b.AuthenticationService.LoggedInUser;}
+        private static object GetLoggedInUser(DeviceSettingsPageViewModel viewModel) {return viewModel.AuthenticationService.LoggedInUser;}
     }
 }
