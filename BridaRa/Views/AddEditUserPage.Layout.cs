@@ -18,7 +18,7 @@ namespace BridaRa.Views
         private BorderlessEntry emailEntry;
         private BorderlessEntry passwordEntry;
         private BorderlessEntry confirmPasswordEntry;
-        private Picker DailCodeLabel;
+        private Picker DialCodePicker;
         private Label CountryCodeLabel;
         private BorderlessEntry phoneEntry;
         private Image locationsDropDown;
@@ -113,7 +113,7 @@ namespace BridaRa.Views
 
             formLayout.Children.Add(SectionLabel("Phone Number"));
             var phoneLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
-            DailCodeLabel = new Picker
+            DialCodePicker = new Picker
             {
                 IsVisible = false,
                 BackgroundColor = Color.Fuchsia,
@@ -121,8 +121,8 @@ namespace BridaRa.Views
                 Title = "+1 ",
                 TextColor = FromResources<Color>("TextGreyActive")
             };
-            DailCodeLabel.SetBinding(Picker.ItemsSourceProperty, "CountriesList");
-            phoneLayout.Children.Add(DailCodeLabel);
+            DialCodePicker.SetBinding(Picker.ItemsSourceProperty, "CountriesList");
+            phoneLayout.Children.Add(DialCodePicker);
             CountryCodeLabel = new Label
             {
                 AutomationId = "Label_PhoneNumberCountryCode",

@@ -66,12 +66,12 @@ namespace BridaRa.Views
                 {
                     // Focusing the picker opens its list, so tapping the country label acts as a
                     // shortcut into the dial-code picker.
-                    DailCodeLabel.Focus();
+                    DialCodePicker.Focus();
                 }),
                 NumberOfTapsRequired = 1
             });
 
-            DailCodeLabel.SelectedIndexChanged += (sender, e) =>
+            DialCodePicker.SelectedIndexChanged += (sender, e) =>
             {
                 // The cast assumes the picker's items are Country objects; if no item is selected,
                 // country is null and the next line throws.
