@@ -64,8 +64,8 @@ namespace BridaRa.Views
                 description.Focus();
             };
 
-            switchButton.Clicked += switchCommand;
-            cancel.Clicked += close;
+            switchButton.Clicked += OnSwitchButtonClicked;
+            cancel.Clicked += OnCancelClicked;
             delete.Clicked += deleteClicked;
             // Taps on the parent label run ParentCommand; the label sits inside a panel disabled
             // for non-admins.
@@ -84,12 +84,12 @@ namespace BridaRa.Views
             ViewModel.DeleteCommand.Execute(null);
         }
 
-        private void switchCommand(object sender, EventArgs e)
+        private void OnSwitchButtonClicked(object sender, EventArgs e)
         {
             ViewModel.EditSaveCommand.Execute(null);
         }
 
-        private void close(object sender, EventArgs e)
+        private void OnCancelClicked(object sender, EventArgs e)
         {
             ViewModel.CancelCommand.Execute(null);
         }

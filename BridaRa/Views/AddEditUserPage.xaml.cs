@@ -176,8 +176,8 @@ namespace BridaRa.Views
                 }),
                 NumberOfTapsRequired = 1
             });
-            switchButton.Clicked += switchCommand;
-            cancel.Clicked += close;
+            switchButton.Clicked += OnSwitchButtonClicked;
+            cancel.Clicked += OnCancelClicked;
             delete.Clicked += (sender, e) =>
             {
                 ViewModel.DeleteCommand.Execute(sender);
@@ -219,12 +219,12 @@ namespace BridaRa.Views
             }
         }
 
-        private void switchCommand(object sender, EventArgs e)
+        private void OnSwitchButtonClicked(object sender, EventArgs e)
         {
             ViewModel.EditSaveCommand.Execute(sender);
         }
 
-        private void close(object sender, EventArgs e)
+        private void OnCancelClicked(object sender, EventArgs e)
         {
             ViewModel.CancelCommand.Execute(sender);
         }
