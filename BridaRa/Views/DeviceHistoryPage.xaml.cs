@@ -31,8 +31,8 @@ namespace BridaRa.Views
             {
                 // The item template is typed to DeviceAlarmViewModel, so any other item type
                 // throws here.
-                var da = (Common.Xamarin.Device.Alarm.DeviceAlarmViewModel)e.SelectedItem;
-                await ViewModel.GoToComments(da);
+                var deviceAlarm = (Common.Xamarin.Device.Alarm.DeviceAlarmViewModel)e.SelectedItem;
+                await ViewModel.GoToComments(deviceAlarm);
                 ((ListView)sender).SelectedItem = null; //To return item's color to normal
             }
         }
