@@ -99,7 +99,7 @@ namespace BridaRa.Views
             // before this page is built, or the indexer throws.
             deviceChannelName.SetBinding(Label.TextProperty, new Binding("SelectedChannel.Alias", converter: (IValueConverter)Application.Current.Resources["SensorToChannelNamingConverter"]));
             deviceChannelName.TextColor = (Color)Application.Current.Resources["PrimaryColor"];
-            deviceChannelName.FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("16");
+            deviceChannelName.FontSize = 16;
             deviceChannelName.HorizontalOptions = LayoutOptions.CenterAndExpand;
             channelInfoView.Children.Add(deviceChannelName);
 
@@ -109,7 +109,7 @@ namespace BridaRa.Views
             // the reading and its unit.
             deviceChannelValueAndUnit.SetBinding(Label.TextProperty, new Binding("SelectedChannel", converter: (IValueConverter)Application.Current.Resources["CombineReadingWithUnitConverter"]));
             deviceChannelValueAndUnit.SetBinding(Label.TextColorProperty, new Binding("SelectedChannel.ChannelReadingColor"));
-            deviceChannelValueAndUnit.FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("26");
+            deviceChannelValueAndUnit.FontSize = 26;
             deviceChannelValueAndUnit.HorizontalOptions = LayoutOptions.CenterAndExpand;
             channelInfoView.Children.Add(deviceChannelValueAndUnit);
             headerView.Children.Add(channelInfoView);
@@ -161,7 +161,7 @@ namespace BridaRa.Views
             // that GraphButtonConverter gives from the matching *Selected flag.
             OneDay = new Label();
             OneDay.AutomationId = "Button_SelectOneDayGraphTimespan";
-            OneDay.FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("18");
+            OneDay.FontSize = 18;
             OneDay.SetBinding(Label.TextColorProperty, new Binding("OneDaySelected", converter: (IValueConverter)Application.Current.Resources["GraphButtonConverter"]));
             OneDay.HorizontalOptions = LayoutOptions.Start;
             OneDay.Margin = new Thickness(10, 0, 0, 0);
@@ -171,7 +171,7 @@ namespace BridaRa.Views
             //one month button
             OneMonth = new Label();
             OneMonth.AutomationId = "Button_SelectOneMonthGraphTimespan";
-            OneMonth.FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("18");
+            OneMonth.FontSize = 18;
             OneMonth.SetBinding(Label.TextColorProperty, new Binding("OneMonthSelected", converter: (IValueConverter)Application.Current.Resources["GraphButtonConverter"]));
             OneMonth.HorizontalOptions = LayoutOptions.Start;
             OneMonth.Margin = new Thickness(10, 0, 0, 0);
@@ -181,7 +181,7 @@ namespace BridaRa.Views
             //one year button
             OneYear = new Label();
             OneYear.AutomationId = "Button_SelectOneYearGraphTimespan";
-            OneYear.FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("18");
+            OneYear.FontSize = 18;
             OneYear.SetBinding(Label.TextColorProperty, new Binding("OneYearSelected", converter: (IValueConverter)Application.Current.Resources["GraphButtonConverter"]));
             // StartAndExpand on the last label takes the spare width, so the three labels stay
             // packed at the left.
@@ -284,8 +284,8 @@ namespace BridaRa.Views
             noGraphDataLabel.Text = StringResources.DeviceGraphInfoPage_NoData;
             noGraphDataLabel.HorizontalOptions = LayoutOptions.CenterAndExpand;
             noGraphDataLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
-            noGraphDataLabel.HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center");
-            noGraphDataLabel.VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center");
+            noGraphDataLabel.HorizontalTextAlignment = TextAlignment.Center;
+            noGraphDataLabel.VerticalTextAlignment = TextAlignment.Center;
             return noGraphDataLabel;
         }
 
@@ -312,7 +312,7 @@ namespace BridaRa.Views
 
             Label wifiLabel = new Label();
             wifiLabel.SetBinding(Label.TextProperty, new Binding("WifiIconUnicode"));
-            wifiLabel.FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("20");
+            wifiLabel.FontSize = 20;
             wifiLabel.SetBinding(Label.TextColorProperty, new Binding("WifiIconColor"));
             wifiLabel.SetValue(Grid.RowProperty, 0);
             wifiLabel.SetValue(Grid.ColumnProperty, 0);
@@ -348,8 +348,8 @@ namespace BridaRa.Views
             // The Wi-Fi value is formatted with the battery percent converter, so both values are
             // expected on the same scale.
             wifiValueLabel.SetBinding(Label.TextProperty, new Binding("SelectedDevice.WifiStrength", converter: (IValueConverter)Application.Current.Resources["BatteryValueToPercentConverter"]));
-            wifiValueLabel.FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("16");
-            wifiValueLabel.FontAttributes = (FontAttributes)new FontAttributesConverter().ConvertFromInvariantString("Bold");
+            wifiValueLabel.FontSize = 16;
+            wifiValueLabel.FontAttributes = FontAttributes.Bold;
             wifiValueLabel.SetBinding(Label.TextColorProperty, new Binding("WifiIconColor"));
             wifiValueLabel.SetValue(Grid.RowProperty, 0);
             wifiValueLabel.SetValue(Grid.ColumnProperty, 2);
@@ -360,7 +360,7 @@ namespace BridaRa.Views
             //Battery stuff
             Label batteryIconLabel = new Label();
             batteryIconLabel.SetBinding(Label.TextProperty, new Binding("BatteryIconUnicode"));
-            batteryIconLabel.FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("20");
+            batteryIconLabel.FontSize = 20;
             batteryIconLabel.SetBinding(Label.TextColorProperty, new Binding("BatteryIconColor"));
             batteryIconLabel.SetValue(Grid.RowProperty, 1);
             batteryIconLabel.SetValue(Grid.ColumnProperty, 0);
@@ -389,8 +389,8 @@ namespace BridaRa.Views
             var batteryValueLabel = new Label();
             batteryValueLabel.AutomationId = "Label_Battery";
             batteryValueLabel.SetBinding(Label.TextProperty, new Binding("SelectedDevice.Battery", converter: (IValueConverter)Application.Current.Resources["BatteryValueToPercentConverter"]));
-            batteryValueLabel.FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("16");
-            batteryValueLabel.FontAttributes = (FontAttributes)new FontAttributesConverter().ConvertFromInvariantString("Bold");
+            batteryValueLabel.FontSize = 16;
+            batteryValueLabel.FontAttributes = FontAttributes.Bold;
             batteryValueLabel.SetBinding(Label.TextColorProperty, new Binding("BatteryIconColor"));
             batteryValueLabel.SetValue(Grid.RowProperty, 1);
             batteryValueLabel.SetValue(Grid.ColumnProperty, 2);
