@@ -66,12 +66,12 @@ namespace BridaRa.Views
                 {
                     // Focusing the picker opens its list, so tapping the country label acts as a
                     // shortcut into the dial-code picker.
-                    DailCodeLabel.Focus();
+                    DialCodePicker.Focus();
                 }),
                 NumberOfTapsRequired = 1
             });
 
-            DailCodeLabel.SelectedIndexChanged += (sender, e) =>
+            DialCodePicker.SelectedIndexChanged += (sender, e) =>
             {
                 // The cast assumes the picker's items are Country objects; if no item is selected,
                 // country is null and the next line throws.
@@ -176,8 +176,8 @@ namespace BridaRa.Views
                 }),
                 NumberOfTapsRequired = 1
             });
-            switchButton.Clicked += switchCommand;
-            cancel.Clicked += close;
+            switchButton.Clicked += OnSwitchButtonClicked;
+            cancel.Clicked += OnCancelClicked;
             delete.Clicked += (sender, e) =>
             {
                 ViewModel.DeleteCommand.Execute(sender);
@@ -219,12 +219,12 @@ namespace BridaRa.Views
             }
         }
 
-        private void switchCommand(object sender, EventArgs e)
+        private void OnSwitchButtonClicked(object sender, EventArgs e)
         {
             ViewModel.EditSaveCommand.Execute(sender);
         }
 
-        private void close(object sender, EventArgs e)
+        private void OnCancelClicked(object sender, EventArgs e)
         {
             ViewModel.CancelCommand.Execute(sender);
         }
