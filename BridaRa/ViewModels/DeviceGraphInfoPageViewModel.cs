@@ -72,7 +72,7 @@ namespace BridaRa.ViewModels
         #region Commands
 
         public Command RefreshCommand { get; }
-        public Command OndeDayCommand { get; }
+        public Command OneDayCommand { get; }
         public Command OneMonthCommand { get; }
         public Command OneYearCommand { get; }
         public Command NextChannelCommand { get; }
@@ -91,7 +91,7 @@ namespace BridaRa.ViewModels
             SfDataPoints = new ObservableCollection<GraphDataModel>();
             _dialogService = userDialogs;
             SetupInit();
-            OndeDayCommand = new Command(DoOneDay);
+            OneDayCommand = new Command(DoOneDay);
             OneMonthCommand = new Command(DoOneMonth);
             OneYearCommand = new Command(DoOneYear);
             NextChannelCommand = new Command(DoNextChannel);
@@ -358,14 +358,14 @@ namespace BridaRa.ViewModels
         /// The colour thresholds (25 and 45) differ from the icon thresholds, so a strength of 30
         /// shows the second icon in orange.
         /// </summary>
-        private Color GetWifiColor(double wifiStrenght)
+        private Color GetWifiColor(double wifiStrength)
         {
-            if (wifiStrenght <= 25)
+            if (wifiStrength <= 25)
             {
                 return Color.Red;
             }
 
-            if (wifiStrenght > 25 && wifiStrenght <= 45)
+            if (wifiStrength > 25 && wifiStrength <= 45)
             {
                 return Color.Orange;
             }

@@ -37,7 +37,7 @@ namespace BridaRa.Views
             {
                 Command = new Command(() =>
                                       {
-                                          ViewModel.OndeDayCommand.Execute(null);
+                                          ViewModel.OneDayCommand.Execute(null);
                                           dateTimeAxis.LabelStyle.LabelFormat = "HH:mm";
                                           dateTimeAxis.IntervalType = DateTimeIntervalType.Hours;
                                           // The window ends at the moment of the tap and does not
