@@ -461,36 +461,36 @@ namespace BridaRa.ViewModels
                     SelectedChannel = _currentChannel;
                 }
 
-                foreach (var o in Channels)
+                foreach (var channel in Channels)
                 {
                     // Configured, Ok and Limbo count as a normal channel. Any other alarm state is
                     // shown as a partial alarm.
-                    o.ChannelSelection = o.AlarmState == DeviceCloud.Domain.AlarmState.Configured ||
-                                         o.AlarmState == DeviceCloud.Domain.AlarmState.Ok ||
-                                         o.AlarmState == DeviceCloud.Domain.AlarmState.Limbo
+                    channel.ChannelSelection = channel.AlarmState == DeviceCloud.Domain.AlarmState.Configured ||
+                                               channel.AlarmState == DeviceCloud.Domain.AlarmState.Ok ||
+                                               channel.AlarmState == DeviceCloud.Domain.AlarmState.Limbo
                         ? ChannelSelection.Selected
                         : ChannelSelection.PartialAlarm;
-                    o.ChannelTitleColor = o.ChannelSelection == ChannelSelection.Unselected
+                    channel.ChannelTitleColor = channel.ChannelSelection == ChannelSelection.Unselected
                         ? Helper.AppStyles.LightGreyInactive
                         : Helper.AppStyles.Blue;
                     // The reading colour comes from ChannelSelection, so it must be set after the
                     // selection line above.
-                    o.ChannelReadingColor = SetChannelColor(o);
+                    channel.ChannelReadingColor = GetChannelColor(channel);
                 }
 
                 _settingsList = _device.DeviceSettings.ToList();
                 // When a setting exists for the selected channel, its alias is shown. An empty
                 // alias falls back to the channel name.
-                var response = _settingsList.FirstOrDefault(x => x.ChannelName == SelectedChannel?.Name);
-                if (response != null)
+                var channelSetting = _settingsList.FirstOrDefault(x => x.ChannelName == SelectedChannel?.Name);
+                if (channelSetting != null)
                 {
-                    if (!string.IsNullOrEmpty(response.Alias))
+                    if (!string.IsNullOrEmpty(channelSetting.Alias))
                     {
-                        SelectedChannel.Alias = response.Alias;
+                        SelectedChannel.Alias = channelSetting.Alias;
                     }
                     else
                     {
-                        SelectedChannel.Alias = response.ChannelName;
+                        SelectedChannel.Alias = channelSetting.ChannelName;
                     }
                 }
 
@@ -738,7 +738,7 @@ namespace BridaRa.ViewModels
         /// <summary>
         /// Maps the selection state to a reading colour. Unknown values fall back to grey.
         /// </summary>
-        public Color SetChannelColor(ChannelStateViewModel ch)
+        public Color GetChannelColor(ChannelStateViewModel ch)
         {
             switch (ch.ChannelSelection)
             {
