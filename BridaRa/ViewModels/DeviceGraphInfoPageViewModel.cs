@@ -693,7 +693,7 @@ namespace BridaRa.ViewModels
 
                 // First throws when the channel has no setting. The catch below then tells the
                 // error; the new selection stays shown, but the graph is not reloaded.
-                var deviceSetting = _settingsList.Select(arg => arg).First(x => x.ChannelName == SelectedChannel.Name);
+                var deviceSetting = _settingsList.First(x => x.ChannelName == SelectedChannel.Name);
 
                 SelectedChannel.Alias = string.IsNullOrEmpty(deviceSetting.Alias) ? deviceSetting.ChannelName : deviceSetting.Alias;
 
@@ -722,7 +722,7 @@ namespace BridaRa.ViewModels
 
                 // FirstOrDefault gives null when there is no setting. Reading the alias then
                 // throws, and the alert below is shown.
-                var deviceSetting = _settingsList.Select(arg => arg).Where(x => x.ChannelName == SelectedChannel.Name).FirstOrDefault();
+                var deviceSetting = _settingsList.Where(x => x.ChannelName == SelectedChannel.Name).FirstOrDefault();
 
                 SelectedChannel.Alias = string.IsNullOrEmpty(deviceSetting.Alias) ? deviceSetting.ChannelName : deviceSetting.Alias;
 
