@@ -380,7 +380,7 @@ namespace BridaRa.ViewModels
             PredecessorSelectedCommand = new Command<PredecessorViewModel>(DoPredecessorSelectLocation);
             RefreshCommand = new Command(GetInfo);
             DeactivateCommand = new Command(Deactivate);
-            ShowLocationsCommand = new Command(DoShowLocationCommnad);
+            ShowLocationsCommand = new Command(DoShowLocationCommand);
             ShowLoggingIntervalCommand = new Command(DoShowLoggingIntervalCommand);
             ShowPredecessorCandidatesCommand = new Command(DoPredecessorCandidate);
             LocationsItems = new List<LocationItem>();
@@ -405,7 +405,7 @@ namespace BridaRa.ViewModels
         /// The pickers open only in edit mode; SaveCancelVisible is true only after
         /// SwitchToEditMode.
         /// </summary>
-        private void DoShowLocationCommnad()
+        private void DoShowLocationCommand()
         {
             if (!SaveCancelVisible)
             {
