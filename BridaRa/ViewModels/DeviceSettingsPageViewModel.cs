@@ -377,7 +377,7 @@ namespace BridaRa.ViewModels
             EditSaveCommand = new Command(HandleEditCommand);
             CancelCommand = new Command(CancelAndReset);
             LocationSelectedCommand = new Command<LocationItem>(DoSelectLocation);
-            PredecessorSelectedCommand = new Command<PredecessorViewModel>(DoPredecessorSelectLocation);
+            PredecessorSelectedCommand = new Command<PredecessorViewModel>(DoSelectPredecessor);
             RefreshCommand = new Command(GetInfo);
             DeactivateCommand = new Command(Deactivate);
             ShowLocationsCommand = new Command(DoShowLocationCommand);
@@ -448,17 +448,17 @@ namespace BridaRa.ViewModels
         /// Clears every selection and then marks the first entry with the same serial number, so at
         /// most one entry ends up selected.
         /// </summary>
-        private void DoPredecessorSelectLocation(PredecessorViewModel SelectedPredecessoritem)
+        private void DoSelectPredecessor(PredecessorViewModel selectedPredecessor)
         {
             foreach (var obj in PredecessorList)
             {
                 obj.Selected = false;
             }
 
-            PredecessorName = SelectedPredecessoritem.name;
+            PredecessorName = selectedPredecessor.name;
 
 
-            var prevItem = PredecessorList.FirstOrDefault(x => x.serialNumber == SelectedPredecessoritem.serialNumber);
+            var prevItem = PredecessorList.FirstOrDefault(x => x.serialNumber == selectedPredecessor.serialNumber);
             if (prevItem != null)
             {
                 prevItem.Selected = true;
