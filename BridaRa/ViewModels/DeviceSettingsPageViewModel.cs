@@ -450,9 +450,9 @@ namespace BridaRa.ViewModels
         /// </summary>
         private void DoSelectPredecessor(PredecessorViewModel selectedPredecessor)
         {
-            foreach (var obj in PredecessorList)
+            foreach (var predecessor in PredecessorList)
             {
-                obj.Selected = false;
+                predecessor.Selected = false;
             }
 
             PredecessorName = selectedPredecessor.name;
@@ -471,9 +471,9 @@ namespace BridaRa.ViewModels
         /// </summary>
         private void DoSelectLocation(LocationItem location)
         {
-            foreach (var obj in LocationsItems)
+            foreach (var locationItem in LocationsItems)
             {
-                obj.Selected = false;
+                locationItem.Selected = false;
             }
 
             Location = location.Location;
@@ -846,12 +846,12 @@ namespace BridaRa.ViewModels
             {
                 candidates = await _dataService.GetPredecessorCandidates(Device.SerialNumber);
                 var list = new List<PredecessorViewModel>();
-                foreach (var n in candidates)
+                foreach (var candidate in candidates)
                 {
                     var model = new PredecessorViewModel
                     {
-                        name = n.name, serialNumber = n.serialNumber,
-                        Selected = n.serialNumber == Device.PredecessorSerialNumber
+                        name = candidate.name, serialNumber = candidate.serialNumber,
+                        Selected = candidate.serialNumber == Device.PredecessorSerialNumber
                     };
                     PredecessorName = model.Selected ? model.name : "";
                     list.Add(model);
@@ -868,9 +868,9 @@ namespace BridaRa.ViewModels
 
             // The altitude field appears only when at least one channel's data type equals the
             // Pressure string.
-            foreach (var d in Device.DeviceSettings)
+            foreach (var setting in Device.DeviceSettings)
             {
-                if (d.DataType == StringResources.Pressure)
+                if (setting.DataType == StringResources.Pressure)
                 {
                     AltitudeVisibility = true;
                     AltitudePlaceHolder = StringResources.AltitudePlaceHolder;
@@ -955,9 +955,9 @@ namespace BridaRa.ViewModels
 
             if (HasPredecessor)
             {
-                foreach (var obj in PredecessorList)
+                foreach (var predecessor in PredecessorList)
                 {
-                    obj.Selected = false;
+                    predecessor.Selected = false;
                 }
             }
 
