@@ -124,12 +124,12 @@ namespace BridaRa.ViewModels
                    CachedTrip.Trip.DeviceModelId = _dataService.DeviceModels.First().Id;
             }
 
-            var serialNumebr = new  List<byte>();
-            serialNumebr.Add(infoCharacteristic[8]);
-            serialNumebr.Add(infoCharacteristic[7]);
-            serialNumebr.Add(infoCharacteristic[6]);
-            serialNumebr.Add(infoCharacteristic[5]);
-            CachedTrip.Trip.SerialNumber = BitConverter.ToInt32(serialNumebr.ToArray(), 0).ToString();
+            var serialNumber = new  List<byte>();
+            serialNumber.Add(infoCharacteristic[8]);
+            serialNumber.Add(infoCharacteristic[7]);
+            serialNumber.Add(infoCharacteristic[6]);
+            serialNumber.Add(infoCharacteristic[5]);
+            CachedTrip.Trip.SerialNumber = BitConverter.ToInt32(serialNumber.ToArray(), 0).ToString();
 
             BleCustomService = SelectedBlePeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab230-9aa6-4ca8-9329-1154c1d88d51");
             var bytes = await _bluetoothService.ConfigCharacteristics(BleCustomService);
