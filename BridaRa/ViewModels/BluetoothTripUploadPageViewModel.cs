@@ -173,23 +173,23 @@ namespace BridaRa.ViewModels
             binary[1].ToString();
             binary[0].ToString();
 
-            var ageoptemp = new List<byte>();
+            var delayDaysBytes = new List<byte>();
             try
             {
-                ageoptemp.Add(bytes[2]);
-                ageoptemp.Add(bytes[1]);
+                delayDaysBytes.Add(bytes[2]);
+                delayDaysBytes.Add(bytes[1]);
 
-                var bateryvoltage = BitConverter.ToInt16(ageoptemp.ToArray(), 0);
+                var delayDays = BitConverter.ToInt16(delayDaysBytes.ToArray(), 0);
             }
             catch (Exception e) { }
 
-            var coin = bytes[3];
-            var timezone = bytes[4];
-            var lh = int.Parse(bytes[6].ToString());
-            var lm = int.Parse(bytes[5].ToString());
+            var delayHours = bytes[3];
+            var delayMinutes = bytes[4];
+            var loggingMinutes = int.Parse(bytes[6].ToString());
+            var loggingHours = int.Parse(bytes[5].ToString());
 
             if (CachedTrip.Trip != null)
-                CachedTrip.Trip.LoggingInterval = lh + (lm * 60);
+                CachedTrip.Trip.LoggingInterval = loggingMinutes + (loggingHours * 60);
         }
 
         void AddTripSettings(byte[] bytes)
