@@ -52,7 +52,7 @@ namespace BridaRa.ViewModels
             DataPointsPackets = new List<DeviceDataVm>();
             AlarmPackets = new List<Common.Xamarin.Device.Alarm.DeviceAlarmViewModel>();
             
-            UploadedDataCount = $"0{' '}packets uploaded";
+            UploadedDataCount = "0 packets uploaded";
 
             GrabLocations();
 
