@@ -75,7 +75,7 @@ namespace BridaRa.ViewModels
             DisconnectCommand = new Command(CloseConnection);
             CelsiusSelectedCommand = new Command(DoCelsiusSelected);
             FahrenheitSelectedCommand = new Command(DoFahrenheitSelected);
-            UpdateLowHighValues = new Command<string>(DoUpdateLowHighvalues);
+            UpdateLowHighValues = new Command<string>(DoUpdateLowHighValues);
         }
 
         /// <summary>
@@ -740,7 +740,7 @@ namespace BridaRa.ViewModels
             }
         }
 
-        private void DoUpdateLowHighvalues(string u)
+        private void DoUpdateLowHighValues(string u)
         {
             var config = new PromptConfig();
             config.Title = "Enter new value";           
