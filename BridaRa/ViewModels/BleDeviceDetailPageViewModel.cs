@@ -17,7 +17,7 @@ namespace BridaRa.ViewModels
     public class BleDeviceDetailPageViewModel : BaseViewModel
     {
         private BlePeripheralViewModel _currentPeripheral;
-        private BleGattServiceViewModel _services;
+        private BleGattServiceViewModel _bleCustomService;
         private BleGattCharacteristicViewModel _deviceInfoCharacteristic;
         private BleGattCharacteristicViewModel _configInfoCharacteristic;
 
@@ -290,9 +290,9 @@ namespace BridaRa.ViewModels
                 // carries both the command frames and the configuration block. If the service or
                 // characteristic is missing, the catch below reports it and returns to the
                 // Bluetooth page.
-                Services = CurrentPeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab230-9aa6-4ca8-9329-1154c1d88d51");
+                BleCustomService = CurrentPeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab230-9aa6-4ca8-9329-1154c1d88d51");
             
-                ConfigInfoCharacteristic = Services.Characteristic[1];
+                ConfigInfoCharacteristic = BleCustomService.Characteristic[1];
                 var deviceInfoService = CurrentPeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab240-9aa6-4ca8-9329-1154c1d88d51");
                 DeviceInfoCharacteristic = deviceInfoService.Characteristic[0];
             }
@@ -448,11 +448,11 @@ namespace BridaRa.ViewModels
                 ConfigCommandBytes.Add(configCMD);
                 ConfigCommandBytes.Add(secondByte);
 
-                 await _bluetoothService.WriteCharacteristics(Services.Guid,
+                 await _bluetoothService.WriteCharacteristics(BleCustomService.Guid,
                     ConfigInfoCharacteristic.Id, ConfigCommandBytes.ToArray());
 
                 await
-                    _bluetoothService.WriteCharacteristics(Services.Guid,
+                    _bluetoothService.WriteCharacteristics(BleCustomService.Guid,
                         ConfigInfoCharacteristic.Id, configInfoCharacteristicBytes);
 
                 // The screen returns to read-only mode only after both writes have been awaited.
@@ -619,13 +619,13 @@ namespace BridaRa.ViewModels
 
                 
 
-               _bluetoothService.Notify(Services.Guid, ConfigInfoCharacteristic.Id,"Config","BleService");
+               _bluetoothService.Notify(BleCustomService.Guid, ConfigInfoCharacteristic.Id,"Config","BleService");
 
                 
-                await _bluetoothService.WriteCharacteristics(Services.Guid,
+                await _bluetoothService.WriteCharacteristics(BleCustomService.Guid,
                     ConfigInfoCharacteristic.Id, ConfigCommandBytes.ToArray());
 
-                await _bluetoothService.WriteCharacteristics(Services.Guid,
+                await _bluetoothService.WriteCharacteristics(BleCustomService.Guid,
                     ConfigInfoCharacteristic.Id, ConfigCommandBytes.ToArray());
 
                 var deviceInfoService = CurrentPeripheral.Services
@@ -806,10 +806,10 @@ namespace BridaRa.ViewModels
             set => SetProperty(ref _currentPeripheral, value);
         }
 
-        public BleGattServiceViewModel Services
+        public BleGattServiceViewModel BleCustomService
         {
-            get => _services;
-            set => SetProperty(ref _services, value);
+            get => _bleCustomService;
+            set => SetProperty(ref _bleCustomService, value);
         }
 
         public int Days
