@@ -497,24 +497,24 @@ namespace BridaRa.ViewModels
             // the checks below and the encoder see Celsius.
             if(ConfigInfoCharacteristic.UnitPreferenceValue == UnitOfMeasure.Fahrenheit)
             {
-                float cellval = FahrenheitToCelsius(float.Parse(ConfigInfoCharacteristic.CH2Low.Value.Substring(0, ConfigInfoCharacteristic.CH2Low.Value.Length - 2)));
+                float celsiusLow = FahrenheitToCelsius(float.Parse(ConfigInfoCharacteristic.CH2Low.Value.Substring(0, ConfigInfoCharacteristic.CH2Low.Value.Length - 2)));
 
-                if(cellval < -20)
+                if(celsiusLow < -20)
                 {
                     _acrDialog.AlertAsync(StringResources.GeneralErrorTitle, "Ch2 Low value not valid", "OK");
                     return false;
                 }
 
-                float cellhigh = FahrenheitToCelsius(float.Parse(ConfigInfoCharacteristic.CH2High.Value.Substring(0, ConfigInfoCharacteristic.CH2High.Value.Length - 2)));
+                float celsiusHigh = FahrenheitToCelsius(float.Parse(ConfigInfoCharacteristic.CH2High.Value.Substring(0, ConfigInfoCharacteristic.CH2High.Value.Length - 2)));
 
-                if (cellhigh > 70)
+                if (celsiusHigh > 70)
                 {
                     _acrDialog.AlertAsync(StringResources.GeneralErrorTitle, "Ch2 High value not valid", "OK");
                     return false;
                 }
 
-                ConfigInfoCharacteristic.CH2Low.Value = cellval + "°C";
-                ConfigInfoCharacteristic.CH2High.Value = cellhigh + "°C";
+                ConfigInfoCharacteristic.CH2Low.Value = celsiusLow + "°C";
+                ConfigInfoCharacteristic.CH2High.Value = celsiusHigh + "°C";
             }
 
             if (float.Parse(ConfigInfoCharacteristic.CH2Low.Value.Substring(0, ConfigInfoCharacteristic.CH2Low.Value.Length - 2)) < -20)
@@ -713,13 +713,13 @@ namespace BridaRa.ViewModels
         /// The key is "Channel*Limit" and must match the command parameter exactly. Any other key
         /// leaves no limit selected, so OnResult changes nothing.
         /// </summary>
-        private void SetSelectedChannel(string v)
+        private void SetSelectedChannel(string channelLimitKey)
         {
             ConfigInfoCharacteristic.CH1Low.Selected = false;
             ConfigInfoCharacteristic.CH1High.Selected = false;
             ConfigInfoCharacteristic.CH2Low.Selected = false;
             ConfigInfoCharacteristic.CH2High.Selected = false;
-            switch(v)
+            switch(channelLimitKey)
             {
                 case "Humidity*Low":
                     ConfigInfoCharacteristic.CH1Low.Selected = true;
@@ -740,13 +740,13 @@ namespace BridaRa.ViewModels
             }
         }
 
-        private void DoUpdateLowHighValues(string u)
+        private void DoUpdateLowHighValues(string channelLimitKey)
         {
             var config = new PromptConfig();
             config.Title = "Enter new value";           
             // Example: "Temperature*Low" becomes the message "Low Temperature".
-            config.Message = u.Split('*')[1] + " " + u.Split('*')[0];
-            SetSelectedChannel(u);
+            config.Message = channelLimitKey.Split('*')[1] + " " + channelLimitKey.Split('*')[0];
+            SetSelectedChannel(channelLimitKey);
            
             config.IsCancellable = true;
             config.OnAction += OnResult;
