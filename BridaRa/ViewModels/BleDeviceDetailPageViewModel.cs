@@ -45,7 +45,7 @@ namespace BridaRa.ViewModels
         /// </summary>
         public static float FahrenheitToCelsius(float input)
         {
-            return (float) Math.Round((double) (5f * (input - 32f) / 9f), 1, MidpointRounding.AwayFromZero);
+            return (float) Math.Round(5f * (input - 32f) / 9f, 1, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>
