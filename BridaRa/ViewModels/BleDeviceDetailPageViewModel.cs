@@ -570,15 +570,15 @@ namespace BridaRa.ViewModels
 
             string StartModeBits = "";
             // Enum values above 2, such as Undefined, are all encoded as "11".
-            switch ((int)ConfigInfoCharacteristic.StartModeValue)
+            switch (ConfigInfoCharacteristic.StartModeValue)
             {
-                case 0:
+                case StartMode.ImmediateStart:
                     StartModeBits = "00";
                     break;
-                case 1:
+                case StartMode.PushButtonStart:
                     StartModeBits = "01";
                     break;
-                case 2:
+                case StartMode.DelayedTimeStart:
                     StartModeBits = "10";
                     break;
                 default:
