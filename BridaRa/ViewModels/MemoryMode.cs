@@ -1,10 +1,10 @@
 namespace BridaRa.ViewModels
 {
+    /// <summary>
+    /// Logging behaviour once device memory fills: overwrite oldest data or halt.
+    /// </summary>
     public enum MemoryMode
     {
-        /// <summary>
-        /// Logging behaviour once device memory fills: overwrite oldest data or halt.
-        /// </summary>
         WrapWhenMemoryFull,
         StopWhenMemoryFull,
     }

@@ -1,10 +1,10 @@
 namespace BridaRa.ViewModels
 {
+    /// <summary>
+    /// Undefined is last, so the other modes keep their values if it is ignored.
+    /// </summary>
     public enum StartMode
     {
-        /// <summary>
-        /// Undefined is last, so the other modes keep their values if it is ignored.
-        /// </summary>
         ImmediateStart,
         PushButtonStart,
         DelayedTimeStart,

@@ -1,10 +1,10 @@
 namespace BridaRa.ViewModels
 {
+    /// <summary>
+    /// How logging ends; only never stopping or stopping by push button.
+    /// </summary>
     public enum StopMode
     {
-        /// <summary>
-        /// How logging ends; only never stopping or stopping by push button.
-        /// </summary>
         NeverStop,
         PushButtonStop,
     }
