@@ -17,7 +17,7 @@ namespace BridaRa.ViewModels
     public class BleDeviceDetailPageViewModel : BaseViewModel
     {
         private BlePeripheralViewModel _currentPeripheral;
-        private BleGattServiceViewModel _services;
+        private BleGattServiceViewModel _bleCustomService;
         private BleGattCharacteristicViewModel _deviceInfoCharacteristic;
         private BleGattCharacteristicViewModel _configInfoCharacteristic;
 
@@ -45,7 +45,7 @@ namespace BridaRa.ViewModels
         /// </summary>
         public static float FahrenheitToCelsius(float input)
         {
-            return (float) Math.Round((double) (5f * (input - 32f) / 9f), 1, MidpointRounding.AwayFromZero);
+            return (float) Math.Round(5f * (input - 32f) / 9f, 1, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace BridaRa.ViewModels
             DisconnectCommand = new Command(CloseConnection);
             CelsiusSelectedCommand = new Command(DoCelsiusSelected);
             FahrenheitSelectedCommand = new Command(DoFahrenheitSelected);
-            UpdateLowHighValues = new Command<string>(DoUpdateLowHighvalues);
+            UpdateLowHighValues = new Command<string>(DoUpdateLowHighValues);
         }
 
         /// <summary>
@@ -290,9 +290,9 @@ namespace BridaRa.ViewModels
                 // carries both the command frames and the configuration block. If the service or
                 // characteristic is missing, the catch below reports it and returns to the
                 // Bluetooth page.
-                Services = CurrentPeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab230-9aa6-4ca8-9329-1154c1d88d51");
+                BleCustomService = CurrentPeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab230-9aa6-4ca8-9329-1154c1d88d51");
             
-                ConfigInfoCharacteristic = Services.Characteristic[1];
+                ConfigInfoCharacteristic = BleCustomService.Characteristic[1];
                 var deviceInfoService = CurrentPeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab240-9aa6-4ca8-9329-1154c1d88d51");
                 DeviceInfoCharacteristic = deviceInfoService.Characteristic[0];
             }
@@ -448,11 +448,11 @@ namespace BridaRa.ViewModels
                 ConfigCommandBytes.Add(configCMD);
                 ConfigCommandBytes.Add(secondByte);
 
-                 await _bluetoothService.WriteCharacteristics(Services.Guid,
+                 await _bluetoothService.WriteCharacteristics(BleCustomService.Guid,
                     ConfigInfoCharacteristic.Id, ConfigCommandBytes.ToArray());
 
                 await
-                    _bluetoothService.WriteCharacteristics(Services.Guid,
+                    _bluetoothService.WriteCharacteristics(BleCustomService.Guid,
                         ConfigInfoCharacteristic.Id, configInfoCharacteristicBytes);
 
                 // The screen returns to read-only mode only after both writes have been awaited.
@@ -497,24 +497,24 @@ namespace BridaRa.ViewModels
             // the checks below and the encoder see Celsius.
             if(ConfigInfoCharacteristic.UnitPreferenceValue == UnitOfMeasure.Fahrenheit)
             {
-                float cellval = FahrenheitToCelsius(float.Parse(ConfigInfoCharacteristic.CH2Low.Value.Substring(0, ConfigInfoCharacteristic.CH2Low.Value.Length - 2)));
+                float celsiusLow = FahrenheitToCelsius(float.Parse(ConfigInfoCharacteristic.CH2Low.Value.Substring(0, ConfigInfoCharacteristic.CH2Low.Value.Length - 2)));
 
-                if(cellval < -20)
+                if(celsiusLow < -20)
                 {
                     _acrDialog.AlertAsync(StringResources.GeneralErrorTitle, "Ch2 Low value not valid", "OK");
                     return false;
                 }
 
-                float cellhigh = FahrenheitToCelsius(float.Parse(ConfigInfoCharacteristic.CH2High.Value.Substring(0, ConfigInfoCharacteristic.CH2High.Value.Length - 2)));
+                float celsiusHigh = FahrenheitToCelsius(float.Parse(ConfigInfoCharacteristic.CH2High.Value.Substring(0, ConfigInfoCharacteristic.CH2High.Value.Length - 2)));
 
-                if (cellhigh > 70)
+                if (celsiusHigh > 70)
                 {
                     _acrDialog.AlertAsync(StringResources.GeneralErrorTitle, "Ch2 High value not valid", "OK");
                     return false;
                 }
 
-                ConfigInfoCharacteristic.CH2Low.Value = cellval + "°C";
-                ConfigInfoCharacteristic.CH2High.Value = cellhigh + "°C";
+                ConfigInfoCharacteristic.CH2Low.Value = celsiusLow + "°C";
+                ConfigInfoCharacteristic.CH2High.Value = celsiusHigh + "°C";
             }
 
             if (float.Parse(ConfigInfoCharacteristic.CH2Low.Value.Substring(0, ConfigInfoCharacteristic.CH2Low.Value.Length - 2)) < -20)
@@ -570,15 +570,15 @@ namespace BridaRa.ViewModels
 
             string StartModeBits = "";
             // Enum values above 2, such as Undefined, are all encoded as "11".
-            switch ((int)ConfigInfoCharacteristic.StartModeValue)
+            switch (ConfigInfoCharacteristic.StartModeValue)
             {
-                case 0:
+                case StartMode.ImmediateStart:
                     StartModeBits = "00";
                     break;
-                case 1:
+                case StartMode.PushButtonStart:
                     StartModeBits = "01";
                     break;
-                case 2:
+                case StartMode.DelayedTimeStart:
                     StartModeBits = "10";
                     break;
                 default:
@@ -619,13 +619,13 @@ namespace BridaRa.ViewModels
 
                 
 
-               _bluetoothService.Notify(Services.Guid, ConfigInfoCharacteristic.Id,"Config","BleService");
+               _bluetoothService.Notify(BleCustomService.Guid, ConfigInfoCharacteristic.Id,"Config","BleService");
 
                 
-                await _bluetoothService.WriteCharacteristics(Services.Guid,
+                await _bluetoothService.WriteCharacteristics(BleCustomService.Guid,
                     ConfigInfoCharacteristic.Id, ConfigCommandBytes.ToArray());
 
-                await _bluetoothService.WriteCharacteristics(Services.Guid,
+                await _bluetoothService.WriteCharacteristics(BleCustomService.Guid,
                     ConfigInfoCharacteristic.Id, ConfigCommandBytes.ToArray());
 
                 var deviceInfoService = CurrentPeripheral.Services
@@ -713,13 +713,13 @@ namespace BridaRa.ViewModels
         /// The key is "Channel*Limit" and must match the command parameter exactly. Any other key
         /// leaves no limit selected, so OnResult changes nothing.
         /// </summary>
-        private void SetSelectedChannel(string v)
+        private void SetSelectedChannel(string channelLimitKey)
         {
             ConfigInfoCharacteristic.CH1Low.Selected = false;
             ConfigInfoCharacteristic.CH1High.Selected = false;
             ConfigInfoCharacteristic.CH2Low.Selected = false;
             ConfigInfoCharacteristic.CH2High.Selected = false;
-            switch(v)
+            switch(channelLimitKey)
             {
                 case "Humidity*Low":
                     ConfigInfoCharacteristic.CH1Low.Selected = true;
@@ -740,13 +740,13 @@ namespace BridaRa.ViewModels
             }
         }
 
-        private void DoUpdateLowHighvalues(string u)
+        private void DoUpdateLowHighValues(string channelLimitKey)
         {
             var config = new PromptConfig();
             config.Title = "Enter new value";           
             // Example: "Temperature*Low" becomes the message "Low Temperature".
-            config.Message = u.Split('*')[1] + " " + u.Split('*')[0];
-            SetSelectedChannel(u);
+            config.Message = channelLimitKey.Split('*')[1] + " " + channelLimitKey.Split('*')[0];
+            SetSelectedChannel(channelLimitKey);
            
             config.IsCancellable = true;
             config.OnAction += OnResult;
@@ -806,10 +806,10 @@ namespace BridaRa.ViewModels
             set => SetProperty(ref _currentPeripheral, value);
         }
 
-        public BleGattServiceViewModel Services
+        public BleGattServiceViewModel BleCustomService
         {
-            get => _services;
-            set => SetProperty(ref _services, value);
+            get => _bleCustomService;
+            set => SetProperty(ref _bleCustomService, value);
         }
 
         public int Days

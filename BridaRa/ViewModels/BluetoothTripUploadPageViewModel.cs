@@ -52,7 +52,7 @@ namespace BridaRa.ViewModels
             DataPointsPackets = new List<DeviceDataVm>();
             AlarmPackets = new List<Common.Xamarin.Device.Alarm.DeviceAlarmViewModel>();
             
-            UploadedDataCount = $"0{' '}packets uploaded";
+            UploadedDataCount = "0 packets uploaded";
 
             GrabLocations();
 
@@ -124,12 +124,12 @@ namespace BridaRa.ViewModels
                    CachedTrip.Trip.DeviceModelId = _dataService.DeviceModels.First().Id;
             }
 
-            var serialNumebr = new  List<byte>();
-            serialNumebr.Add(infoCharacteristic[8]);
-            serialNumebr.Add(infoCharacteristic[7]);
-            serialNumebr.Add(infoCharacteristic[6]);
-            serialNumebr.Add(infoCharacteristic[5]);
-            CachedTrip.Trip.SerialNumber = BitConverter.ToInt32(serialNumebr.ToArray(), 0).ToString();
+            var serialNumber = new  List<byte>();
+            serialNumber.Add(infoCharacteristic[8]);
+            serialNumber.Add(infoCharacteristic[7]);
+            serialNumber.Add(infoCharacteristic[6]);
+            serialNumber.Add(infoCharacteristic[5]);
+            CachedTrip.Trip.SerialNumber = BitConverter.ToInt32(serialNumber.ToArray(), 0).ToString();
 
             BleCustomService = SelectedBlePeripheral.Services.FirstOrDefault(arg => arg.Id == "4aeab230-9aa6-4ca8-9329-1154c1d88d51");
             var bytes = await _bluetoothService.ConfigCharacteristics(BleCustomService);
@@ -173,23 +173,23 @@ namespace BridaRa.ViewModels
             binary[1].ToString();
             binary[0].ToString();
 
-            var ageoptemp = new List<byte>();
+            var delayDaysBytes = new List<byte>();
             try
             {
-                ageoptemp.Add(bytes[2]);
-                ageoptemp.Add(bytes[1]);
+                delayDaysBytes.Add(bytes[2]);
+                delayDaysBytes.Add(bytes[1]);
 
-                var bateryvoltage = BitConverter.ToInt16(ageoptemp.ToArray(), 0);
+                var delayDays = BitConverter.ToInt16(delayDaysBytes.ToArray(), 0);
             }
             catch (Exception e) { }
 
-            var coin = bytes[3];
-            var timezone = bytes[4];
-            var lh = int.Parse(bytes[6].ToString());
-            var lm = int.Parse(bytes[5].ToString());
+            var delayHours = bytes[3];
+            var delayMinutes = bytes[4];
+            var loggingMinutes = int.Parse(bytes[6].ToString());
+            var loggingHours = int.Parse(bytes[5].ToString());
 
             if (CachedTrip.Trip != null)
-                CachedTrip.Trip.LoggingInterval = lh + (lm * 60);
+                CachedTrip.Trip.LoggingInterval = loggingMinutes + (loggingHours * 60);
         }
 
         void AddTripSettings(byte[] bytes)

@@ -72,7 +72,7 @@ namespace BridaRa.ViewModels
         #region Commands
 
         public Command RefreshCommand { get; }
-        public Command OndeDayCommand { get; }
+        public Command OneDayCommand { get; }
         public Command OneMonthCommand { get; }
         public Command OneYearCommand { get; }
         public Command NextChannelCommand { get; }
@@ -91,7 +91,7 @@ namespace BridaRa.ViewModels
             SfDataPoints = new ObservableCollection<GraphDataModel>();
             _dialogService = userDialogs;
             SetupInit();
-            OndeDayCommand = new Command(DoOneDay);
+            OneDayCommand = new Command(DoOneDay);
             OneMonthCommand = new Command(DoOneMonth);
             OneYearCommand = new Command(DoOneYear);
             NextChannelCommand = new Command(DoNextChannel);
@@ -358,14 +358,14 @@ namespace BridaRa.ViewModels
         /// The colour thresholds (25 and 45) differ from the icon thresholds, so a strength of 30
         /// shows the second icon in orange.
         /// </summary>
-        private Color GetWifiColor(double wifiStrenght)
+        private Color GetWifiColor(double wifiStrength)
         {
-            if (wifiStrenght <= 25)
+            if (wifiStrength <= 25)
             {
                 return Color.Red;
             }
 
-            if (wifiStrenght > 25 && wifiStrenght <= 45)
+            if (wifiStrength > 25 && wifiStrength <= 45)
             {
                 return Color.Orange;
             }
@@ -461,36 +461,36 @@ namespace BridaRa.ViewModels
                     SelectedChannel = _currentChannel;
                 }
 
-                foreach (var o in Channels)
+                foreach (var channel in Channels)
                 {
                     // Configured, Ok and Limbo count as a normal channel. Any other alarm state is
                     // shown as a partial alarm.
-                    o.ChannelSelection = o.AlarmState == DeviceCloud.Domain.AlarmState.Configured ||
-                                         o.AlarmState == DeviceCloud.Domain.AlarmState.Ok ||
-                                         o.AlarmState == DeviceCloud.Domain.AlarmState.Limbo
+                    channel.ChannelSelection = channel.AlarmState == DeviceCloud.Domain.AlarmState.Configured ||
+                                               channel.AlarmState == DeviceCloud.Domain.AlarmState.Ok ||
+                                               channel.AlarmState == DeviceCloud.Domain.AlarmState.Limbo
                         ? ChannelSelection.Selected
                         : ChannelSelection.PartialAlarm;
-                    o.ChannelTitleColor = o.ChannelSelection == ChannelSelection.Unselected
+                    channel.ChannelTitleColor = channel.ChannelSelection == ChannelSelection.Unselected
                         ? Helper.AppStyles.LightGreyInactive
                         : Helper.AppStyles.Blue;
                     // The reading colour comes from ChannelSelection, so it must be set after the
                     // selection line above.
-                    o.ChannelReadingColor = SetChannelColor(o);
+                    channel.ChannelReadingColor = GetChannelColor(channel);
                 }
 
                 _settingsList = _device.DeviceSettings.ToList();
                 // When a setting exists for the selected channel, its alias is shown. An empty
                 // alias falls back to the channel name.
-                var response = _settingsList.FirstOrDefault(x => x.ChannelName == SelectedChannel?.Name);
-                if (response != null)
+                var channelSetting = _settingsList.FirstOrDefault(x => x.ChannelName == SelectedChannel?.Name);
+                if (channelSetting != null)
                 {
-                    if (!string.IsNullOrEmpty(response.Alias))
+                    if (!string.IsNullOrEmpty(channelSetting.Alias))
                     {
-                        SelectedChannel.Alias = response.Alias;
+                        SelectedChannel.Alias = channelSetting.Alias;
                     }
                     else
                     {
-                        SelectedChannel.Alias = response.ChannelName;
+                        SelectedChannel.Alias = channelSetting.ChannelName;
                     }
                 }
 
@@ -693,7 +693,7 @@ namespace BridaRa.ViewModels
 
                 // First throws when the channel has no setting. The catch below then tells the
                 // error; the new selection stays shown, but the graph is not reloaded.
-                var deviceSetting = _settingsList.Select(arg => arg).First(x => x.ChannelName == SelectedChannel.Name);
+                var deviceSetting = _settingsList.First(x => x.ChannelName == SelectedChannel.Name);
 
                 SelectedChannel.Alias = string.IsNullOrEmpty(deviceSetting.Alias) ? deviceSetting.ChannelName : deviceSetting.Alias;
 
@@ -722,7 +722,7 @@ namespace BridaRa.ViewModels
 
                 // FirstOrDefault gives null when there is no setting. Reading the alias then
                 // throws, and the alert below is shown.
-                var deviceSetting = _settingsList.Select(arg => arg).Where(x => x.ChannelName == SelectedChannel.Name).FirstOrDefault();
+                var deviceSetting = _settingsList.Where(x => x.ChannelName == SelectedChannel.Name).FirstOrDefault();
 
                 SelectedChannel.Alias = string.IsNullOrEmpty(deviceSetting.Alias) ? deviceSetting.ChannelName : deviceSetting.Alias;
 
@@ -738,7 +738,7 @@ namespace BridaRa.ViewModels
         /// <summary>
         /// Maps the selection state to a reading colour. Unknown values fall back to grey.
         /// </summary>
-        public Color SetChannelColor(ChannelStateViewModel ch)
+        public Color GetChannelColor(ChannelStateViewModel ch)
         {
             switch (ch.ChannelSelection)
             {
